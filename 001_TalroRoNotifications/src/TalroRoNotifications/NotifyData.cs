@@ -1,0 +1,12 @@
+using Abp.Notifications;
+
+namespace DALREREL.TORNEVEL.Notifications
+{
+    public class NotifyData:NotificationData
+    {
+        public string Title { get; set; }
+        public string Content { get; set; }
+        public string TypeCode { get; set; }
+        public long SendUserId { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DALREREL.TORNEVEL.Admin.Dtos
+{
+    public class GetCurrentLoginInformationsOutput
+    {
+        public ApplicationInfoDto Application { get; set; }
+
+        public UserLoginInfoDto User { get; set; }
+    }
+}
