@@ -95,8 +95,8 @@ namespace DALREREL.TORNEVEL.Core.Application
         
         private UserCacheItem GetCurrentLoginUser()
         {
-            return cacheManager.GetCache("LoginUserCache")
-                .Get(AbpSession.UserId, () =>
+            return cacheManager.GetCache<string, UserCacheItem>("LoginUserCache")
+                .Get(AbpSession.UserId.ToString(), _ =>
                 {
                     var currentItem = new UserCacheItem();
 
@@ -115,8 +115,8 @@ namespace DALREREL.TORNEVEL.Core.Application
         /// <returns></returns>
         public OrganizationUnit GetOrganizationFromCache(Guid OrgId)
         {
-            return cacheManager.GetCache("OrgCache")
-                .Get(OrgId, () =>
+            return cacheManager.GetCache<string, OrganizationUnit>("OrgCache")
+                .Get(OrgId.ToString(), _ =>
                 {
                     return _orgRepoistory.GetAll().AsNoTracking().Where(x => x.Id == OrgId).FirstOrDefault();
                 });
@@ -127,8 +127,8 @@ namespace DALREREL.TORNEVEL.Core.Application
         /// <returns></returns>
         public Customer GetCustomerFromCache(Guid CustomerId)
         {
-            return cacheManager.GetCache("CustomerCache")
-                .Get(CustomerId, () =>
+            return cacheManager.GetCache<string, Customer>("CustomerCache")
+                .Get(CustomerId.ToString(), _ =>
                 {
                     return _customerRepository.GetAll().AsNoTracking().Where(x => x.Id == CustomerId).FirstOrDefault();
                 });

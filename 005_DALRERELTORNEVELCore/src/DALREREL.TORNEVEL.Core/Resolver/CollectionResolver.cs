@@ -5,12 +5,23 @@ using System.Linq;
 
 namespace DALREREL.TORNEVEL.Core
 {
-    public class CollectionResolver<TDto, TModel, TItemDto, TItemModel> : IMemberValueResolver<TDto, TModel, List<TItemDto>, List<TItemModel>>
+    public class CollectionResolver<TDto, TModel, TItemDto, TItemModel> : IMemberValueResolver<TDto, TModel, List<TItemDto>, List<TItemModel>>, IValueResolver<TDto, TModel, List<TItemModel>>
     {
         private readonly System.Func<TItemDto, TItemModel, bool> _keyMatch;
         public CollectionResolver(System.Func<TItemDto, TItemModel, bool> keyMatch)
         {
             _keyMatch = keyMatch;
+        }
+
+        private readonly System.Func<TDto, List<TItemDto>> _sourceMember;
+        public CollectionResolver(System.Func<TItemDto, TItemModel, bool> keyMatch, System.Func<TDto, List<TItemDto>> sourceMember) : this(keyMatch)
+        {
+            _sourceMember = sourceMember;
+        }
+
+        public List<TItemModel> Resolve(TDto source, TModel destination, List<TItemModel> destMember, ResolutionContext context)
+        {
+            return Resolve(source, destination, _sourceMember(source), destMember, context);
         }
 
         public List<TItemModel> Resolve(TDto sourceDto, TModel destinationModel, List<TItemDto> sourceDtos, List<TItemModel> destinationModels, ResolutionContext context)

@@ -16,6 +16,7 @@ public class InitialHostDbBuilder
     {
         new HostMenuAndFunctionsCreator(_context).Create();
         new HostRoleAndUserCreator(_context).Create();
+        new HostSeedDataCreator(_context).Create();
 
         _context.SaveChanges();
     }

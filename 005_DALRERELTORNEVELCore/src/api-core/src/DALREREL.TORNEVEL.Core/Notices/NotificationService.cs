@@ -76,7 +76,7 @@ namespace DALREREL.TORNEVEL.Notifications
                     userIdentifiers.Add(new UserIdentifier(AbpSession.TenantId, userId));
             }
             if (userIdentifiers.Count>0)
-                _notiticationPublisher.Publish(notifyType.NotificationName, data, severity: NotificationSeverity.Info, userIds: userIdentifiers.ToArray());
+                Abp.Threading.AsyncHelper.RunSync(() => _notiticationPublisher.PublishAsync(notifyType.NotificationName, data, severity: NotificationSeverity.Info, userIds: userIdentifiers.ToArray()));
         }
     }
 }

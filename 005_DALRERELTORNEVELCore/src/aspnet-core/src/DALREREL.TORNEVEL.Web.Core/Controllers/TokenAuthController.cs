@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Abp.BackgroundJobs;
 using Abp.Authorization;
-using Abp.Authorization.Users;
 using Abp.Domain.Uow;
 using Abp.MultiTenancy;
 using Microsoft.AspNetCore.Mvc;

@@ -1,0 +1,8 @@
+using Abp.AspNetCore.Mvc.Controllers;
+
+namespace DALREREL.TORNEVEL.Controllers
+{
+    public abstract class TORNEVELControllerBase : AbpController
+    {
+    }
+}

@@ -1,0 +1,90 @@
+using Abp.AspNetCore;
+using Abp.Castle.Logging.Log4Net;
+using Castle.Facilities.Logging;
+using Abp.Extensions;
+using DALREREL.TORNEVEL.Controllers;
+using DALREREL.TORNEVEL.Extension;
+using Microsoft.AspNetCore.Authentication.JwtBearer;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.IdentityModel.Tokens;
+using Microsoft.OpenApi;
+using System;
+using System.Linq;
+using System.Text;
+
+namespace DALREREL.TORNEVEL.Web.Host.Startup
+{
+    public class Startup
+    {
+        private const string DefaultCorsPolicyName = "localhost";
+        private readonly IConfigurationRoot _appConfiguration;
+
+        public Startup(IHostingEnvironment env)
+        {
+            _appConfiguration = env.GetAppConfiguration();
+        }
+
+        public void ConfigureServices(IServiceCollection services)
+        {
+            services.AddControllersWithViews(options =>
+            {
+                options.OutputFormatters.Insert(0, new HttpResponseMessageOutputFormatter());
+            }).AddNewtonsoftJson();
+
+            //JWT 认证
+            services.AddAuthentication(options =>
+            {
+                options.DefaultAuthenticateScheme = JwtBearerDefaults.AuthenticationScheme;
+                options.DefaultChallengeScheme = JwtBearerDefaults.AuthenticationScheme;
+            }).AddJwtBearer(options =>
+            {
+                options.Audience = _appConfiguration["Authentication:JwtBearer:Audience"];
+                options.TokenValidationParameters = new TokenValidationParameters
+                {
+                    ValidateIssuerSigningKey = true,
+                    IssuerSigningKey = new SymmetricSecurityKey(Encoding.ASCII.GetBytes(_appConfiguration["Authentication:JwtBearer:SecurityKey"])),
+                    ValidateIssuer = true,
+                    ValidIssuer = _appConfiguration["Authentication:JwtBearer:Issuer"],
+                    ValidateAudience = true,
+                    ValidAudience = _appConfiguration["Authentication:JwtBearer:Audience"],
+                    ValidateLifetime = true,
+                    ClockSkew = TimeSpan.Zero
+                };
+            });
+
+            services.AddCors(options => options.AddPolicy(DefaultCorsPolicyName, builder => builder
+                .WithOrigins(_appConfiguration["App:CorsOrigins"].Split(",", StringSplitOptions.RemoveEmptyEntries).Select(o => o.RemovePostFix("/")).ToArray())
+                .AllowAnyHeader().AllowAnyMethod().AllowCredentials()));
+
+            services.AddSwaggerGen(options =>
+            {
+                options.SwaggerDoc("v1", new OpenApiInfo { Title = "TORNEVEL API", Version = "v1" });
+                options.DocInclusionPredicate((docName, description) => true);
+                options.CustomSchemaIds(type => type.FullName);
+            });
+            services.AddSwaggerByAssembly();
+
+            services.AddAbpWithoutCreatingServiceProvider<StartupModule>(options => options.IocManager.IocContainer.AddFacility<LoggingFacility>(
+                f => f.UseAbpLog4Net().WithConfig("log4net.config")));
+        }
+
+        public void Configure(IApplicationBuilder app)
+        {
+            app.UseAbp(options => { options.UseAbpRequestLocalization = false; });
+            app.UseCors(DefaultCorsPolicyName);
+            app.UseStaticFiles();
+            app.UseRouting();
+            app.UseAuthentication();
+            app.UseAuthorization();
+            app.UseEndpoints(endpoints =>
+            {
+                endpoints.MapControllers();
+            });
+            app.UseSwagger();
+            app.UseSwaggerUI(options => options.SwaggerEndpoint("/swagger/v1/swagger.json", "TORNEVEL API V1"));
+        }
+    }
+}
