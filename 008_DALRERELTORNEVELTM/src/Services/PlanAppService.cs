@@ -8,22 +8,14 @@ using System.Threading.Tasks;
 using Abp.Authorization;
 using System.Linq.Dynamic.Core;
 using Abp.Auditing;
-using DALREREL.TORNEVEL.Core.Authorization;
-using DALREREL.TORNEVEL.PubApp.Service;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
-using DALREREL.TORNEVEL.TM.Application.Dtos.Query;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using Abp.Domain.Repositories;
 using Abp.Domain.Uow;
 using Microsoft.EntityFrameworkCore;
-using DALREREL.TORNEVEL.Core.Entities;
 using DALREREL.TORNEVEL.Core.Application;
 using DALREREL.TORNEVEL.Core;
-using DALREREL.TORNEVEL.TM.Domain.Entities.Query;
-using DALREREL.TORNEVEL.TM.Domain.Entities.Enum;
 using DALREREL.TORNEVEL.TM.Domain.Service;
-using DALREREL.TORNEVEL.TM.Domain.Service.Helper;
-using DALREREL.TORNEVEL.TM.Application.Dtos.Command;
 
 namespace DALREREL.TORNEVEL.TM.Application.Services
 {
@@ -74,7 +66,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             foreach (var node in nodeList)
             {
                 var agentUserIds = agentList.Where(x => x.NodeId == node.Id && x.AgentUserId != null).Select(x => x.AgentUserId.Value).Distinct().ToArray();
-                TMPublicService.SendMessage(node.Plan, null, BusinessTypeEnum.PlanRouteDel, node.NodeType == 2? $"运输{node.NodeIndex}" : node.NodeName, true, agentUserIds);
+                TMPublicService.SendMessage(node.Plan, null, (int)PlanNodeMessageState.PlanRouteDel, node.NodeType == 2? $"运输{node.NodeIndex}" : node.NodeName, true, agentUserIds);
             }
             var subList = _planNodesSubRepository.GetAll().Where(x => nodeIdList.Contains(x.NodeId)).ToList();
             foreach (var item in subList)
@@ -95,7 +87,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
         public async Task DeleteNode(PlanNodes node, List<PlanNodesAgent> planNodesAgents, Plan entity)
         {
             var agentUserIdArr = planNodesAgents.Where(x => x.NodeId == node.Id && x.AgentUserId != null).Select(x => x.AgentUserId.Value).Distinct().ToArray();
-            TMPublicService.SendMessage(entity, null, BusinessTypeEnum.PlanRouteDel, node.NodeType == 2? $"运输{node.NodeIndex}" : node.NodeName, true, agentUserIdArr);
+            TMPublicService.SendMessage(entity, null, (int)PlanNodeMessageState.PlanRouteDel, node.NodeType == 2? $"运输{node.NodeIndex}" : node.NodeName, true, agentUserIdArr);
             var subList = _planNodesSubRepository.GetAll().Where(x => x.NodeId == node.Id).ToList();
             foreach(var item in subList)
             {

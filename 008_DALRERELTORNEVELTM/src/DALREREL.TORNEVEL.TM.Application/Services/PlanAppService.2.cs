@@ -5,7 +5,6 @@ using System.Linq.Dynamic.Core;
 using System.Threading.Tasks;
 using Abp.Application.Services;
 using Abp.Application.Services.Dto;
-using DALREREL.TORNEVEL.Pub.IService;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using Abp.Domain.Repositories;
@@ -14,8 +13,6 @@ using Abp.UI;
 using AutoMapper;
 using Microsoft.EntityFrameworkCore;
 using DALREREL.TORNEVEL.Core.Application;
-using DALREREL.TORNEVEL.Core.Application.Dtos;
-using DALREREL.TORNEVEL.TM.Application.Models;
 using DALREREL.TORNEVEL.TM.Domain.Service;
 using Abp.Dapper.Repositories;
 namespace DALREREL.TORNEVEL.TM.Application.Services

@@ -9,16 +9,8 @@ using Abp.Domain.Repositories;
 using NPOI.HSSF.UserModel;
 
 using DALREREL.TORNEVEL.TM.Domain.Entities;
-using DALREREL.TORNEVEL.TM.Contract.Publish;
-using DALREREL.TORNEVEL.Core.StartupModule;
-using DALREREL.TORNEVEL.Contract.StaticData;
-using DALREREL.TORNEVEL.Contract.Assay;
-using MS.Public.Contract.OM;
 using Microsoft.AspNetCore.Mvc;
 using Abp.AutoMapper;
-using DALREREL.TORNEVEL.Core.Helpers;
-using DALREREL.TORNEVEL.Core.Enums;
-using MS.Public.Contract.Outward;
 using AutoMapper;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;

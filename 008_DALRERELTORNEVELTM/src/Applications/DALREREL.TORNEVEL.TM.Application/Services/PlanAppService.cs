@@ -9,15 +9,11 @@ using Abp.Domain.Uow;
 using System.Linq.Dynamic.Core;
 using Abp.Domain.Repositories;
 using DALREREL.TORNEVEL.Core.Extension;
-using DALREREL.TORNEVEL.TM.Application.Extension;
 using Abp.Authorization;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
-using DALREREL.TORNEVEL.TM.Domain.Enums;
 using Abp.Runtime.Session;
 using Microsoft.EntityFrameworkCore;
 using Abp.UI;
-using Abp.Application.Editions;
-using DALREREL.TORNEVEL.Core.Domain.Enum;
 
 namespace DALREREL.TORNEVEL.TM.Application.Services
 {
@@ -77,7 +73,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             //主线
             PlanRoute route = new PlanRoute();
             route.PlanId = entity.Id;
-            route.RouteType = (int)RouterType.Main;
+            route.RouteType = (int)PlanRouteTypeEnum.Main;
             route.BeginNodeId = beginNode.Id;
             route.EndNodeId = endNode.Id;
             route.OrderNum = 1;
@@ -96,7 +92,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
 
                 sideRoute = new PlanRoute();
                 sideRoute.PlanId = entity.Id;
-                sideRoute.RouteType = (int)RouterType.Side;
+                sideRoute.RouteType = (int)PlanRouteTypeEnum.Side;
                 sideRoute.BeginNodeId = beginNode.Id;
                 sideRoute.EndNodeId = endNode.Id;
                 sideRoute.OrderNum = 2;
@@ -132,7 +128,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     nodesSub.NodeId = node.Id;
                     if (node.NodeType == (int)PlanNodeType.Transport)
                     {
-                        nodesSub.SubName = $"{(item.TransType == (int)PlanTransport.Car ? "汽运" : (item.TransType == (int)PlanTransport.Train ? "火运" : "船运"))}{index}";
+                        nodesSub.SubName = $"{(item.TransType == (int)PlanTransType.Car ? "汽运" : (item.TransType == (int)PlanTransType.Train ? "火运" : "船运"))}{index}";
                         nodesSub.SubIndex = index;
                         index++;
                         if (nodesSub.PlanSendAmount.HasValue)
@@ -182,7 +178,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         nodesSub.NodeId = node.Id;
                         if (node.NodeType == (int)PlanNodeType.Transport)
                         {
-                            nodesSub.SubName = $"{(item.TransType == (int)PlanTransport.Car ? "汽运" : (item.TransType == (int)PlanTransport.Train ? "火运" : "船运"))}{index}";
+                            nodesSub.SubName = $"{(item.TransType == (int)PlanTransType.Car ? "汽运" : (item.TransType == (int)PlanTransType.Train ? "火运" : "船运"))}{index}";
                             nodesSub.SubIndex = index;
                             index++;
                             if (nodesSub.PlanSendAmount.HasValue)

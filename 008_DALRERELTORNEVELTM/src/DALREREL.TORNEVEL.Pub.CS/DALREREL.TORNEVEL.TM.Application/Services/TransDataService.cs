@@ -12,8 +12,8 @@ using Microsoft.EntityFrameworkCore;
 using AutoMapper.Configuration;
 using Abp.Runtime.Session;
 using static DALREREL.TORNEVEL.Core.TORNEVELConsts;
-using DALREREL.TORNEVEL.Core.Enums;
 using Abp.Auditing;
+using Abp.Linq.Extensions;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using Microsoft.AspNetCore.Authorization;
@@ -100,7 +100,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                                WHAreaName = x.WHAreaName,
                            };
 
-            var pageResult = await getQuery.OrderByDescending(x => x.RecTime).OrderByDescending(x => x.SendTime).PageBy(input).ToListAsync();
+            var pageResult = await getQuery.OrderByDescending(x => x.RecTime).ThenByDescending(x => x.SendTime).PageBy(input).ToListAsync();
 
             var output = new TransDataPagedResultDto<PlanNodesTransDataDto>();
             if (pageResult != null)
@@ -304,18 +304,6 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             }
 
             return benefit;
-        }
-
-        /// <summary>
-        /// 开始过磅
-        /// </summary>
-        /// <param name="input"></param>
-        /// <returns></returns>
-        public async Task<PlanNodesTransDataDto> Create(PlanNodesTransDataDto input)
-        {
-            var model = ObjectMapper.Map<PlanNodesTransData>(input);
-            await _repository.InsertAsync(model);
-            return ObjectMapper.Map<PlanNodesTransDataDto>(model);
         }
 
         /// <summary>

@@ -256,5 +256,20 @@ namespace DALREREL.TORNEVEL.TM.Application.Dtos
         public virtual string SectionName { get; set; }
 
         public virtual bool IsAgent { get; set; }
+
+        /// <summary>
+        /// 发货人ID
+        /// </summary>
+        public virtual long? SendUserId { get; set; }
+
+        /// <summary>
+        /// 收货人ID
+        /// </summary>
+        public virtual long? ReceiveUserId { get; set; }
+
+        /// <summary>
+        /// 单据明细
+        /// </summary>
+        public IList<Domain.Entities.PlanNodesTransBill> BillList { get; set; }
     }
 }

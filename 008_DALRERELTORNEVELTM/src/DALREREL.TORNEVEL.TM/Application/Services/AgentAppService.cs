@@ -25,7 +25,6 @@ using DALREREL.TORNEVEL.Core.Application;
 using DALREREL.TORNEVEL.Core.Extension;
 using DALREREL.TORNEVEL.Pub.Domain.Service;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
-using DALREREL.TORNEVEL.TM.Application.Extensions;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using DALREREL.TORNEVEL.TM.Domain.Service;
 
@@ -216,7 +215,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         await _agentRepoistory.InsertAsync(entity);
                         if (plan.PlanState == 1)//首发后发发送消息，否则不发送
                         {
-                            TMPublicService.SendMessage(plan, entity, (int)BusinessEnum.Agent, "", false);
+                            TMPublicService.SendMessage(plan, entity, (int)PlanNodeMessageState.Agent, "", false);
                         }
                     }
                     index++;
@@ -232,7 +231,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     await _agentRepoistory.InsertAsync(entity);
                     if (plan.PlanState == 1)//首发后发发送消息，否则不发送
                     {
-                        TMPublicService.SendMessage(plan, entity, (int)BusinessEnum.Agent, "", false);
+                        TMPublicService.SendMessage(plan, entity, (int)PlanNodeMessageState.Agent, "", false);
                     }
                 }
             }
@@ -288,7 +287,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             var plan = _planRepoistory.GetAll().AsNoTracking().Where(x => x.Id.Equals(entity.PlanId)).ToList().FirstOrDefault();
             if (plan.PlanState == 1)//首发后发发送消息，否则不发送
             {
-                TMPublicService.SendMessage(plan, entity, (int)BusinessEnum.Agent, "", true);
+                TMPublicService.SendMessage(plan, entity, (int)PlanNodeMessageState.Agent, "", true);
             }
             await _agentRepoistory.DeleteAsync(entity);
         }
@@ -510,7 +509,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                                             StartName = otherBeginNode.NodeName,
                                             EndName = node.NodeName,
                                             IsHandover = node.IsHandover,
-                                            IsDestination = node.NodeType == (int)PlanNodeTypeEnum.Destination,
+                                            IsDestination = node.NodeType == (int)PlanNodeType.Destination,
                                             AgentType = item.AgentType,
                                             RelaUnit = relaUnit,
                                             BusinessTypes = item.BusinessTypes,
@@ -548,7 +547,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                                             AgentType = item.AgentType,
                                             RelaUnit = relaUnit,
                                             IsHandover = node.IsHandover,
-                                            IsDestination = node.NodeType == (int)PlanNodeTypeEnum.Destination,
+                                            IsDestination = node.NodeType == (int)PlanNodeType.Destination,
                                             BusinessTypes = item.BusinessTypes,
                                             BusinessContent = item.BusinessContent,
                                             CreationTime = item.CreationTime,
@@ -642,7 +641,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                                         AgentType = item.AgentType,
                                         RelaUnit = relaUnit,
                                         IsHandover = node.IsHandover,
-                                        IsDestination = node.NodeType == (int)PlanNodeTypeEnum.Destination,
+                                        IsDestination = node.NodeType == (int)PlanNodeType.Destination,
                                         BusinessTypes = item.BusinessTypes,
                                         BusinessContent = item.BusinessContent,
                                         CreationTime = item.CreationTime,
@@ -678,7 +677,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                                         AgentType = item.AgentType,
                                         RelaUnit = relaUnit,
                                         IsHandover = node.IsHandover,
-                                        IsDestination = node.NodeType == (int)PlanNodeTypeEnum.Destination,
+                                        IsDestination = node.NodeType == (int)PlanNodeType.Destination,
                                         BusinessTypes = item.BusinessTypes,
                                         BusinessContent = item.BusinessContent,
                                         CreationTime = item.CreationTime,
@@ -781,7 +780,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     AgentType = item.AgentType,
                     RelaUnit = relaUnit,
                     IsHandover = node.IsHandover,
-                    IsDestination = node.NodeType == (int)PlanNodeTypeEnum.Destination,
+                    IsDestination = node.NodeType == (int)PlanNodeType.Destination,
                     BusinessTypes = item.BusinessTypes,
                     BusinessContent = item.BusinessContent,
                     CreationTime = item.CreationTime,
@@ -828,7 +827,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                             main.Plan.PlanCode,
                             main.NodeId,
                             main.NodeSubId,
-                            HandoverType = DeliveryTypeManage.IsPortClosure(main.Plan.HandoverType) || main.Plan.HandoverType == "0101" ? (int)PlanHandoverType.Destination : (int)PlanHandoverType.Middle,
+                            HandoverType = DeliveryTypeManage.IsPortClosure(main.Plan.HandoverType) || main.Plan.HandoverType == "0101" ? (int)RecOrSend.Destination : (int)RecOrSend.Middle,
                             t.Id,
                             main.Plan.ContractNo,
                             main.Plan.ContractId,
@@ -985,30 +984,10 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
         [DisableAuditing]
         public async Task<PagedResultDto<PlanNodesTransDataDto>> GetTransDataDtoAsync(NodeSubSearchDto input)
         {
-            var transDataQuery = _transDataRepoistory.GetAll().AsNoTracking().Where(x => x.PlanId == input.PlanId);
-            if (input.NodeId != default(Guid))
-            {
-                transDataQuery = transDataQuery.Where(x => x.NodeId == input.NodeId);
-            }
+            var transDataQuery = _transDataRepoistory.GetAll().AsNoTracking();
             if (input.NodeSubId != default(Guid))
             {
-                transDataQuery = transDataQuery.Where(x => x.NodeSubId == input.NodeSubId);
-            }
-            if (input.RouteType != null)
-            {
-                transDataQuery = transDataQuery.Where(x => x.RouteType == input.RouteType);
-            }
-            if (input.BusinessType != null)
-            {
-
-                if (input.BusinessType == "1-1" || input.BusinessType == "4-1")
-                {
-                    transDataQuery = transDataQuery.Where(x => x.BeginSubId == input.Id);
-                }
-                else
-                {
-                    transDataQuery = transDataQuery.Where(x => x.EndSubId == input.Id);
-                }
+                transDataQuery = transDataQuery.Where(x => input.SendOrReceive == 1 ? x.SendNodeId == input.NodeSubId : x.RecNodeId == input.NodeSubId);
             }
             var count = await transDataQuery.CountAsync();
             transDataQuery = transDataQuery.OrderBy(input.Sorting).Skip(input.SkipCount).Take(input.MaxResultCount);

@@ -21,8 +21,6 @@ using DALREREL.TORNEVEL.TM.Domain.Service;
 using Newtonsoft.Json;
 using NPOI.SS.Formula;
 using Abp.Localization;
-using DALREREL.TORNEVEL.TM.Application.IService;
-using DALREREL.TORNEVEL.TM.Domain.Output;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using DALREREL.TORNEVEL.Authorization.Users;
 using Abp.Runtime.Validation;

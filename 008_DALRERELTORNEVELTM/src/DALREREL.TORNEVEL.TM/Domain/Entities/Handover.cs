@@ -5,7 +5,6 @@ using Abp.Domain.Entities.Auditing;
 using Microsoft.EntityFrameworkCore;
 using System.ComponentModel.DataAnnotations.Schema;
 using System.ComponentModel.DataAnnotations;
-using DALREREL.TORNEVEL.Core.Entities;
 
 namespace DALREREL.TORNEVEL.TM.Domain.Entities
 {

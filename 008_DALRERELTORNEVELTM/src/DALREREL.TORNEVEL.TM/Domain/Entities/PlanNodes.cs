@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities.Auditing;
-using DALREREL.TORNEVEL.Core.Entities;
 using DALREREL.TORNEVEL.Entities;
 
 namespace DALREREL.TORNEVEL.TM.Domain.Entities

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
-using DALREREL.TORNEVEL.Core.Entities;
 using DALREREL.TORNEVEL.Entities;
 
 namespace DALREREL.TORNEVEL.TM.Domain.Entities

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities.Auditing;
-using DALREREL.TORNEVEL.Core.Entities;
 
 namespace DALREREL.TORNEVEL.TM.Domain.Entities
 {

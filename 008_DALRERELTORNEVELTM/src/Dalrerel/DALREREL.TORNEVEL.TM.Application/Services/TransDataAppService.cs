@@ -6,23 +6,11 @@ using Abp.Auditing;
 using Abp.Authorization;
 using Abp.Domain.Repositories;
 using Microsoft.EntityFrameworkCore;
-using DALREREL.TORNEVEL.Application;
-using DALREREL.TORNEVEL.Application.Authorization;
-using DALREREL.TORNEVEL.Application.Users.Dto;
-using DALREREL.TORNEVEL.Application.Users;
-using DALREREL.TORNEVEL.Application.Services.Dto;
 using DALREREL.TORNEVEL.Authorization.Users;
-using DALREREL.TORNEVEL.Common.Dto;
-using DALREREL.TORNEVEL.Application.Dto;
 using AutoMapper.QueryableExtensions;
-using DALREREL.TORNEVEL.Task.Domain.Entities;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
-using DALREREL.TORNEVEL.PM.Domain.Entities;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using Microsoft.AspNetCore.Mvc;
-using DALREREL.TORNEVEL.OBS.Domain.Entities;
-using DALREREL.TORNEVEL.PM.Application.Dto;
-using DALREREL.TORNEVEL.TM.Application.Dto;
 
 namespace DALREREL.TORNEVEL.TM.Application.Services
 {

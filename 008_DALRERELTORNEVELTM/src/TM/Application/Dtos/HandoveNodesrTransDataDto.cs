@@ -1,8 +1,5 @@
 using Abp.Application.Services.Dto;
-using DALREREL.TORNEVEL.Application.Dtos;
 using DALREREL.TORNEVEL.DataAnnotations;
-using DALREREL.TORNEVEL.Entities.Dto;
-using DALREREL.TORNEVEL.Exceptions;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using System;

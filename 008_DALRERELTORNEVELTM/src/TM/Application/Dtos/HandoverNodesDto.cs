@@ -1,10 +1,7 @@
 using Abp.Application.Services.Dto;
 using Abp.Domain.Entities.Auditing;
 using Abp.Runtime;
-using DALREREL.TORNEVEL.Application.Dtos;
 using DALREREL.TORNEVEL.DataAnnotations;
-using DALREREL.TORNEVEL.Entities.Dto;
-using DALREREL.TORNEVEL.Exceptions;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using System;

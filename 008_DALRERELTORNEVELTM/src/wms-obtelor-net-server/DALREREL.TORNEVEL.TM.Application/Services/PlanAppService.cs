@@ -6,8 +6,6 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
     using Abp.Extensions;
     using Abp.Runtime.Caching;
     using AutoMapper;
-    using DALREREL.TORNEVEL.TM.Application.Services.HandlerInterface;
-    using DALREREL.TORNEVEL.TM.Application.Services.Helper;
     using DALREREL.TORNEVEL.TM.Domain.Entities;
     using Abp.UI;
     using AutoMapper.Configuration;
@@ -25,12 +23,6 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
     using System.Linq.Expressions;
     using System.Threading.Tasks;
     using DALREREL.TORNEVEL.Contract.Domain.Service;
-    using DALREREL.TORNEVEL.Core.Helper;
-    using DALREREL.TORNEVEL.Pub.Application.Services.Dto.Org;
-    using DALREREL.TORNEVEL.TM.Application.Repositories;
-    using DALREREL.TORNEVEL.TM.Domain.IServices;
-    using DALREREL.TORNEVEL.TM.Application.Contracts.Services;
-    using DALREREL.TORNEVEL.TM.Application.Contracts.Services.Dto.Plan;
 
     public partial class PlanAppService : ApplicationService
     {
@@ -79,7 +71,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 long userId = cfm.GetContractUserId(entity.ContractId.Value, entity.SuppOrgId == UserService.OrgId? 2:1);
                 if (userId != 0)
                 {
-                    _ = TMPublicService.SendMessage(entity, null, 0, "", false, new long[] { userId });
+                    TMPublicService.SendMessage(entity, null, 0, "", false, new long[] { userId });
                 }
             }
 
@@ -94,9 +86,9 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 {
                     HandoverNodes handoverNode = new HandoverNodes();
                     if(entity.HandoverType == "0104")
-                        handoverNode.TransType = (int)StateTransType.TransferOutWareHouse;
+                        handoverNode.TransType = (int)PlanTransType.TransferOutWareHouse;
                     else if (entity.HandoverType == "0106")
-                        handoverNode.TransType = (int)StateTransType.Porter;
+                        handoverNode.TransType = (int)PlanTransType.Porter;
                     handoverNode.Id = node.PlanNodesSubs[0].Id;
                     handoverNode.NodesName = node.NodeName;
                     handoverNode.PlanNodeSubId = nodesSub.Id;
@@ -115,8 +107,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 {
                     if (route != null)
                     {
-                        var transNode = planNodes.Where(x => x.NodeIndex > node.NodeIndex && x.NodeType == (int)NodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
-                        var sendNode = planNodes.Where(x => x.NodeIndex > node.NodeIndex && x.NodeType != (int)NodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
+                        var transNode = planNodes.Where(x => x.NodeIndex > node.NodeIndex && x.NodeType == (int)PlanNodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
+                        var sendNode = planNodes.Where(x => x.NodeIndex > node.NodeIndex && x.NodeType != (int)PlanNodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
                         if (transNode != null)
                         {
                             foreach (PlanNodesSub item in transNode.PlanNodesSubs)
@@ -145,9 +137,9 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     if (otherRoute != null && otherRoute.BeginNodeId == node.Id)
                     {
 
-                        if (OtherPlanNodes.Where(x => x.NodeType != (int)NodeType.TransNode).Count() == 0)
+                        if (OtherPlanNodes.Where(x => x.NodeType != (int)PlanNodeType.TransNode).Count() == 0)
                         {
-                            foreach (PlanNodes itemNode in OtherPlanNodes.Where(x => x.NodeType == (int)NodeType.TransNode))
+                            foreach (PlanNodes itemNode in OtherPlanNodes.Where(x => x.NodeType == (int)PlanNodeType.TransNode))
                             {
                                 foreach (PlanNodesSub item in itemNode.PlanNodesSubs)
                                 {
@@ -174,8 +166,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         }
                         else
                         {
-                            var sendNode = OtherPlanNodes.Where(x => x.NodeType == (int)NodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
-                            var transNode = OtherPlanNodes.Where(x => x.NodeType != (int)NodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
+                            var sendNode = OtherPlanNodes.Where(x => x.NodeType == (int)PlanNodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
+                            var transNode = OtherPlanNodes.Where(x => x.NodeType != (int)PlanNodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
                             foreach (PlanNodesSub item in transNode.PlanNodesSubs)
                             {
                                 if (handoverNodes.Where(x => x.Id == item.Id).Count() == 0)
@@ -205,8 +197,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 {
                     if(route != null)
                     {
-                        var transNode = planNodes.Where(x => x.NodeIndex < node.NodeIndex && x.NodeType == (int)NodeType.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();
-                        var sendNode = planNodes.Where(x => x.NodeIndex < node.NodeIndex && x.NodeType != (int)NodeType.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();
+                        var transNode = planNodes.Where(x => x.NodeIndex < node.NodeIndex && x.NodeType == (int)PlanNodeType.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();
+                        var sendNode = planNodes.Where(x => x.NodeIndex < node.NodeIndex && x.NodeType != (int)PlanNodeType.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();
                         if (transNode != null)
                         {
                             foreach (PlanNodesSub item in transNode.PlanNodesSubs)
@@ -236,9 +228,9 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     if (otherRoute != null && otherRoute.EndNodeId == node.Id )
                     {
 
-                        if (OtherPlanNodes.Where(x => x.NodeType != (int)NodeType.TransNode).Count() == 0)
+                        if (OtherPlanNodes.Where(x => x.NodeType != (int)PlanNodeType.TransNode).Count() == 0)
                         {
-                            foreach (PlanNodes itemNode in OtherPlanNodes.Where(x => x.NodeType == (int)NodeType.TransNode))
+                            foreach (PlanNodes itemNode in OtherPlanNodes.Where(x => x.NodeType == (int)PlanNodeType.TransNode))
                             {
                                 foreach (PlanNodesSub item in itemNode.PlanNodesSubs)
                                 {
@@ -266,8 +258,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         }
                         else
                         {
-                            var sendNode = OtherPlanNodes.Where(x => x.NodeType != (int)NodeType.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();
-                            var transNode = OtherPlanNodes.Where(x => x.NodeType == (int)NodeType.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();
+                            var sendNode = OtherPlanNodes.Where(x => x.NodeType != (int)PlanNodeType.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();
+                            var transNode = OtherPlanNodes.Where(x => x.NodeType == (int)PlanNodeType.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();
                             foreach (var itemsub in transNode.PlanNodesSubs)
                             {
                                 if (handoverNodes.Where(x => x.Id == itemsub.Id).Count() == 0)

@@ -15,12 +15,9 @@ using Dapper;
 using System.Data;
 using Microsoft.EntityFrameworkCore;
 using DALREREL.TORNEVEL.Core.Application;
-using DALREREL.TORNEVEL.TM.EntityFrameworkCore.EntityFrameworkCore;
 using Abp.Domain.Uow;
 using DALREREL.TORNEVEL.Notifications;
-using DALREREL.TORNEVEL.Notifications.Dto;
 using System.Security.Cryptography;
-using DALREREL.TORNEVEL.TM.Domain.Shared;
 
 namespace DALREREL.TORNEVEL.TM.Application.Services
 {
@@ -192,7 +189,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
 						entity = result; 
 						if (entity.AgentUserId != UserService.UserId)
 						{
-							TMPublicService.SendMessage(item.Plan, entity, AgentActionType.Create, "");
+							TMPublicService.SendMessage(item.Plan, entity, (int)PlanNodeMessageState.Create, "");
 						}
 						i++;
                         
@@ -210,12 +207,12 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
         ///<summary>
         ///代办任务管理表删除
         ///</summary>
-        public override async Task Delete(EntityDto<Guid> input)
+        public override async Task DeleteAsync(EntityDto<Guid> input)
         {
             var entity = Repository.GetAll().Include(x=>x.Plan).FirstOrDefault(x=>x.Id == input.Id);
-            if (entity.Plan.PlanState == PlanCoreState.Approval)
+            if (entity.Plan.PlanState == (int)PlanState.Approval)
             {
-                TMPublicService.SendMessage(entity.Plan, entity, AgentActionType.Create, "", true);
+                TMPublicService.SendMessage(entity.Plan, entity, (int)PlanNodeMessageState.Create, "", true);
             }
             //重新指派代办，清理其他运输销售节点上的所有代办
             List<PlanNodesAgent> otherAgents = Repository.GetAll().AsNoTracking().Where(x => x.AgentType == 1 && x.NodeSubId == entity.NodeSubId && x.BusinessTypes == entity.BusinessTypes).ToList();

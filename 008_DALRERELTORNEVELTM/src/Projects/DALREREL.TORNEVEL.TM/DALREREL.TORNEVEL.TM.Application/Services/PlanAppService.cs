@@ -12,9 +12,7 @@ using Microsoft.EntityFrameworkCore;
 using Abp.Domain.Repositories;
 
 using DALREREL.TORNEVEL.Core.Application;
-using DALREREL.TORNEVEL.Core.Domain.Base;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
-using DALREREL.TORNEVEL.TM.Application.Utils;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 
 namespace DALREREL.TORNEVEL.TM.Application.Services

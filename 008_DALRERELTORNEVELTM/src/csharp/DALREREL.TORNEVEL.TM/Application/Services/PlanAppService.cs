@@ -4,23 +4,17 @@ using System.Collections.Generic;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using System.Linq;
 using Abp.AutoMapper;
-using DALREREL.TORNEVEL.Pub.Router;
 using Abp.BackgroundJobs;
-using DALREREL.TORNEVEL.TM.Dtos;
 using Abp.Domain.Repositories;
 using Microsoft.EntityFrameworkCore;
 using System.Linq.Expressions;
 using Abp.Application.Services.Dto;
-using DALREREL.TORNEVEL.TM.IServices;
 using Abp.Authorization;
-using DALREREL.TORNEVEL.Pub;
 using System.Transactions;
-using DALREREL.TORNEVEL.TM.Domain.Repositories;
 using Abp.Dapper.Repositories;
 using Dapper;
 using Abp.Domain.Uow;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
-using DALREREL.TORNEVEL.TM.Dtos.Enums;
 
 namespace DALREREL.TORNEVEL.TM.Application.Services
 {
@@ -48,8 +42,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             var WHInfoList = _planNodesWHAreaRepository.GetAll().AsNoTracking().Where(x => x.PlanId == Id).OrderBy(x => x.CreationTime).ToList();
             var WHInfoDtoList = WHInfoList.Count > 0 ? ObjectMapper.Map<List<PlanNodesWHAreasDto>>(WHInfoList) : new List<PlanNodesWHAreasDto>();
             var AgentNodeList = _planNodesAgentRepository.GetAll().AsNoTracking().Include(x => x.PlanNode).Where(x => x.PlanId == Id && x.AgentUserId == UserService.UserId && x.BusinessTypes.Contains("2-")).OrderBy(x => x.CreationTime).ToList();
-            var mainRoute = routeList.Where(x => x.RouteType == (int)PlanRouteStatus.mainRoute).ToList().FirstOrDefault();
-            var sideRoute = routeList.Where(x => x.RouteType == (int)PlanRouteStatus.sideRoute).ToList().FirstOrDefault();
+            var mainRoute = routeList.Where(x => x.RouteType == (int)PlanRouteTypeEnum.mainRoute).ToList().FirstOrDefault();
+            var sideRoute = routeList.Where(x => x.RouteType == (int)PlanRouteTypeEnum.sideRoute).ToList().FirstOrDefault();
             PlanNodeData data;
             List<PlanNodeData> dataList = new List<PlanNodeData>();
             List<PlanNodeData> sideDataList = new List<PlanNodeData>();
@@ -72,7 +66,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 list = nodeSubDtoList.Where(x => x.NodeId == item.Id && editSubIdList.Contains(x.Id)).ToList();
                 if (list.Count > 0)
                 {
-                    data.SubType = item.NodeType == (int)NodeType.Trans ? string.Join<int?>(',', list.Select(x => x.TransType).Distinct().ToArray()) : item.NodeType == (int)NodeType.Warehouse ? list[0].WHType.ToString() : "";
+                    data.SubType = item.NodeType == (int)PlanNodeType.Trans ? string.Join<int?>(',', list.Select(x => x.TransType).Distinct().ToArray()) : item.NodeType == (int)PlanNodeType.Warehouse ? list[0].WHType.ToString() : "";
                     foreach (var subItem in list)
                     {
                         subItem.VVList = VVInfoDtoList.Where(x => x.NodeSubId == subItem.Id).OrderBy(x => x.CreationTime).ToList();
@@ -88,11 +82,11 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             foreach (PlanNodes item in Section)
             {
 
-                if (item.NodeType != (int)NodeType.Trans)
+                if (item.NodeType != (int)PlanNodeType.Trans)
                 {
-                    var endNode = nodeList.Where(x => x.OrderNum > item.OrderNum && x.NodeType != (int)NodeType.Trans && x.PlanRouteId == mainRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
+                    var endNode = nodeList.Where(x => x.OrderNum > item.OrderNum && x.NodeType != (int)PlanNodeType.Trans && x.PlanRouteId == mainRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
                     List<Guid> idlist = new List<Guid>();
-                    var TransInfo = Trans.Where(x => x.OrderNum == item.OrderNum && x.NodeType == (int)NodeType.Trans && x.PlanRouteId == mainRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
+                    var TransInfo = Trans.Where(x => x.OrderNum == item.OrderNum && x.NodeType == (int)PlanNodeType.Trans && x.PlanRouteId == mainRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
                     idlist.Add(item.Id);
                     if (TransInfo != null)
                     {
@@ -104,7 +98,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         Name = string.Format("{0}{1}", item.NodeName, endNode == null ? "" : " --->" + endNode.NodeName),
                         NodeIdList = idlist,
                         OrderNum = item.OrderNum,
-                        RouteType = (int)PlanRouteStatus.mainRoute,
+                        RouteType = (int)PlanRouteTypeEnum.mainRoute,
                         Index = item.NodeIndex,
                         Type = item.NodeType,
                         Id = item.Id
@@ -124,12 +118,12 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 foreach (var item in sideSection)
                 {
 
-                    if (item.NodeType != (int)NodeType.Trans)
+                    if (item.NodeType != (int)PlanNodeType.Trans)
                     {
-                        var endNode = nodeList.Where(x => x.OrderNum > item.OrderNum && x.NodeType != (int)NodeType.Trans && x.PlanRouteId == sideRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
+                        var endNode = nodeList.Where(x => x.OrderNum > item.OrderNum && x.NodeType != (int)PlanNodeType.Trans && x.PlanRouteId == sideRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
                         if (endNode == null)
                             endNode= nodeList.Where(x => x.Id== sideRoute.EndNodeId).FirstOrDefault();
-                        var TransInfo = Trans.Where(x => x.OrderNum == item.OrderNum && x.NodeType == (int)NodeType.Trans && x.PlanRouteId == sideRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
+                        var TransInfo = Trans.Where(x => x.OrderNum == item.OrderNum && x.NodeType == (int)PlanNodeType.Trans && x.PlanRouteId == sideRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
                         List<Guid> idlist = new List<Guid>();
                         idlist.Add(item.Id);
                         if (TransInfo != null)
@@ -154,23 +148,23 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     }
                 }
             }
-            var ListTrans = Trans.Where(x => !transIdList.Contains(x.Id) && x.NodeType == (int)NodeType.Trans).ToList();
+            var ListTrans = Trans.Where(x => !transIdList.Contains(x.Id) && x.NodeType == (int)PlanNodeType.Trans).ToList();
             foreach (PlanNodes item in ListTrans)
             {
                 PlanNodes prev, next;
                 if (sideRoute != null && item.PlanRouteId == sideRoute.Id)
                 {
-                    prev = nodeList.Where(x => x.OrderNum <= item.OrderNum && x.NodeType != (int)NodeType.Trans && x.PlanRouteId == sideRoute.Id).OrderByDescending(x => x.OrderNum).FirstOrDefault();
+                    prev = nodeList.Where(x => x.OrderNum <= item.OrderNum && x.NodeType != (int)PlanNodeType.Trans && x.PlanRouteId == sideRoute.Id).OrderByDescending(x => x.OrderNum).FirstOrDefault();
                     if (prev == null)
                         prev = nodeList.Where(x => x.Id == sideRoute.BeginNodeId).FirstOrDefault();
-                    next = nodeList.Where(x => x.OrderNum > item.OrderNum && x.NodeType != (int)NodeType.Trans && x.PlanRouteId == sideRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
+                    next = nodeList.Where(x => x.OrderNum > item.OrderNum && x.NodeType != (int)PlanNodeType.Trans && x.PlanRouteId == sideRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
                     if (next == null)
                         next = nodeList.Where(x => x.Id == sideRoute.EndNodeId).FirstOrDefault();
                 }
                 else
                 {
-                    prev = nodeList.Where(x => x.OrderNum <= item.OrderNum && x.NodeType != (int)NodeType.Trans && x.PlanRouteId == mainRoute.Id).OrderByDescending(x => x.OrderNum).FirstOrDefault();
-                    next = nodeList.Where(x => x.OrderNum > item.OrderNum && x.NodeType != (int)NodeType.Trans && x.PlanRouteId == mainRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
+                    prev = nodeList.Where(x => x.OrderNum <= item.OrderNum && x.NodeType != (int)PlanNodeType.Trans && x.PlanRouteId == mainRoute.Id).OrderByDescending(x => x.OrderNum).FirstOrDefault();
+                    next = nodeList.Where(x => x.OrderNum > item.OrderNum && x.NodeType != (int)PlanNodeType.Trans && x.PlanRouteId == mainRoute.Id).OrderBy(x => x.OrderNum).FirstOrDefault();
                 }
                 if (sectionDataList.Where(x => x.Id == prev.Id && x.EndId == next.Id).Count() == 0)
                 {

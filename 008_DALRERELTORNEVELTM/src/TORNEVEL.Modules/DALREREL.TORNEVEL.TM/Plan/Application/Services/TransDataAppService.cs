@@ -14,33 +14,20 @@ using System.Linq;
 using System.Linq.Dynamic.Core;
 using System.Threading.Tasks;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
-using DALREREL.TORNEVEL.Core.Domain.Entities;
-using DALREREL.TORNEVEL.Core.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using Abp.Domain.Repositories;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
-using Abp.IdentityFramework;
 using Abp.IO;
 using NPOI.XSSF.UserModel;
 using DALREREL.TORNEVEL.Pub.Domain.Service;
-using DALREREL.TORNEVEL.TM.WebApi;
 using DALREREL.TORNEVEL.Contract.Application.Dtos;
 using DALREREL.TORNEVEL.Contract.Domain.Service;
-using DALREREL.TORNEVEL.Pub.Application.Dtos.OtherBusiness;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 
 using DALREREL.TORNEVEL.TM.Domain.Service;
-using DALREREL.TORNEVEL.TM.Domain.DapperRepositories;
-using DALREREL.TORNEVEL.TM.Application.Dto.Api;
-using DALREREL.TORNEVEL.TM.Domain.Repositories;
-using DALREREL.TORNEVEL.Pub.Domain.DapperRepositories;
-using DALREREL.TORNEVEL.Pub.Domain.Repositories;
 using Abp.Application.Services.Dto;
-using DALREREL.TORNEVEL.TM.Domain.Helpers;
-using DALREREL.TORNEVEL.Pub.Garlador.Inputs;
-using DALREREL.TORNEVEL.Pub.Garlador.Application.Services;
 
 namespace DALREREL.TORNEVEL.TM.Application.Services
 {
@@ -57,7 +44,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
         /// </summary>
         /// <param name="input">添加时的传入数据.</param>
         /// <returns>添加的数据实体.</returns>
-        public async Task<PlanNodesTransDataDto> Create(PlanNodesTransDataDto input)
+        public async Task<PlanNodesTransDataDto> Receive(PlanNodesTransDataDto input)
         {
             var entity = _repository.Get(input.Id);
             var planNodeSub = _nodeSubRepository.GetAll().Include(x => x.PlanNode).Where(x => x.Id == input.RecNodeId).FirstOrDefault(); //获取计划节点子表
@@ -95,7 +82,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             if (input.Attachments != null && input.Attachments.Count > 0)//产生单据
             {
                 var attar = ObjectMapper.Map<List<Attachments>>(input.Attachments);
-                var _attachments = _attachmentManage.BatchInsert((IList<Attachments>)attar, "TM_" + CurrentTableName, entity.Id.ToString());
+                var _attachments = _attachmentManage.BatchInsert((IList<Attachments>)attar, "TM_PlanNodesTransData", entity.Id.ToString());
                 PlanNodesTransBill bill = null;
                 foreach (var item in _attachments)
                 {
@@ -103,7 +90,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     bill.PlanId = entity.PlanId;
                     bill.NodeSubId = input.RecNodeId.Value;
                     bill.TransDataId = entity.Id;
-                    bill.BillType = (int)TransBillTypeEnum.存储单;
+                    bill.BillType = Core.TORNEVELConsts.BillType.RECEIVE;
 
                     bill.AttrId = item.Id;
                     bill.BillUrl = item.Url;
@@ -113,10 +100,10 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             }
             if (input.IsHandover)
             {
-                SyscHandoverTransData(entity, _bills, planNodeSub, (int)HandoverDataTypeEnum.接收, department_amount);
+                SyscHandoverTransData(entity, _bills, planNodeSub, (int)RecOrSend.接收, department_amount);
             }
             var plan1 = _planRepository.GetAll().AsNoTracking().Where(x => x.Id == input.PlanId).FirstOrDefault();
-            CreateOrUpdateStoreData((int)HandoverDataTypeEnum.接收, entity, planNodeSub, plan1, (int)PlanTypeEnum.TransPlan, input.SectionName);//更新库存数据
+            CreateOrUpdateStoreData((int)RecOrSend.接收, entity, planNodeSub, plan1, (int)PlanType.TransPlan, input.SectionName);//更新库存数据
 
 
             //发送运力企业任务通知

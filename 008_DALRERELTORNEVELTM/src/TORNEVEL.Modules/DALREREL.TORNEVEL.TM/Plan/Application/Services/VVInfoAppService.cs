@@ -38,22 +38,9 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
         [DisableAuditing]
         public async Task<PagedResultDto<PlanNodesVVInfoDto>> GetAll(PlanSubSearchDto input)
         {
-            if (input.ShowAll)
-            {
-                input.SkipCount = 0;
-            }
-
-            var query = _repository.GetAll().AsNoTracking();
-
-            if (input.TransTypes != null && input.TransTypes.Count > 0)
-            {
-                query = query.Where(u => input.TransTypes.Contains(u.TransType));
-            }
-
-            if (input.SectionId != null)
-            {
-                query = query.Where(u => u.SectionId == input.SectionId);
-            }
+            var query = _repository.GetAll().AsNoTracking()
+                .Where(x => x.PlanId == input.PlanId)
+                .Where(x => x.NodeSubId == input.NodesSubId);
 
             var total = await query.CountAsync();
             var list = await query.OrderBy(input.Sorting).PageBy(input).ToListAsync();

@@ -122,7 +122,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 var handoverNode = _handoverNodesRepoistory.GetAll().Include(x => x.Handover).Where(x => x.Id == hansoverTransData.HandoverNodesId).FirstOrDefault();//找到交接节点
                 if (agent != null)
                 {
-                    TMPublicService.SendMessage(new Plan() { Id = handoverNode.Handover.Id, PlanCode = handoverNode.Handover.HandoverCode }, null, (int)QueueTypes.BillConfirm, handoverNode.NodesName + "(" + (handoverNode.TransType == 1 ? "汽运" : (handoverNode.TransType == 2 ? "火运" : "船运")) + handoverNode.NodeIndex + ")", true, new long[] { agent.CreatorUserId.Value }, hansoverTransData.VVCode);
+                    TMPublicService.SendMessage(new Plan() { Id = handoverNode.Handover.Id, PlanCode = handoverNode.Handover.HandoverCode }, null, (int)PlanNodeMessageState.BillConfirm, handoverNode.NodesName + "(" + (handoverNode.TransType == 1 ? "汽运" : (handoverNode.TransType == 2 ? "火运" : "船运")) + handoverNode.NodeIndex + ")", true, new long[] { agent.CreatorUserId.Value }, hansoverTransData.VVCode);
                 }
             }
 

@@ -8,24 +8,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DALREREL.TORNEVEL.Core.Extension;
-using DALREREL.TORNEVEL.Core.Result.Paging;
-using DALREREL.TORNEVEL.Core.Result.Response;
-using DALREREL.TORNEVEL.Core.Service.Base.Impl;
-using DALREREL.TORNEVEL.Core.Utils;
-using DALREREL.TORNEVEL.Pub;
 using DALREREL.TORNEVEL.Pub.Domain.Service;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
-using DALREREL.TORNEVEL.TM.Application.Dtos.PlanManage;
-using DALREREL.TORNEVEL.TM.Application.Dtos.PlanManage.PlanDayDto;
-using DALREREL.TORNEVEL.TM.Application.Dtos.PlanManage.PlanPriceStrategyDto;
-using DALREREL.TORNEVEL.TM.Application.Dtos.PlanManage.PlanTransportPriceDto;
-using DALREREL.TORNEVEL.TM.Application.Dtos.ProductPlanDays;
-using DALREREL.TORNEVEL.TM.Application.Dtos.ProductPlanDto;
-using DALREREL.TORNEVEL.TM.Application.Dtos.ProductPlanToCalculationRotesDto;
-using DALREREL.TORNEVEL.TM.Application.Dtos.ProductPlanPriceStrategyDto;
-using DALREREL.TORNEVEL.TM.Application.Dtos.ProductPlanTransportPriceDto;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
-using DALREREL.TORNEVEL.TM.Domain.Entities.PlanManage;
 
 namespace DALREREL.TORNEVEL.TM.Application.Services
 {
@@ -79,7 +64,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             if (branchRoute.Count >= 1)
             {
                 PlanNodes _planNode = null;
-                if (businessType == (int)BusinessTransportTypeEnum.ByLand)//铁路
+                if (businessType == (int)RecOrSend.ByLand)//铁路
                 {
                     if (nodeList.Where(x => x.Id == branchRoute[0].PlanRoute.EndNodeId).Count() > 0)
                     {
@@ -91,7 +76,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         _planNode.PlanRouteId = branchRoute[0].PlanRouteId;
                     }
                 }    
-                else if(businessType == (int)BusinessTransportTypeEnum.BySea)
+                else if(businessType == (int)RecOrSend.BySea)
                 {
                     if (nodeList.Where(x => x.Id == branchRoute[0].PlanRoute.BeginNodeId).Count() > 0)
                     {
@@ -138,19 +123,19 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     PlanNodes upOrLowItem = null;
                     string SectionName = "";
                     PlanNodes transNodes = null;
-                    if (businessType == (int)BusinessTransportTypeEnum.ByLand)//铁路
+                    if (businessType == (int)RecOrSend.ByLand)//铁路
                     {
-                        if (item.NodeType == (int)NodeTypeEnum.BeginNode) continue;
-                        upOrLowItem = pns.Where(x => x.NodeIndex <= item.NodeIndex - 1 && x.NodeType != (int)NodeTypeEnum.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();//上行
+                        if (item.NodeType == (int)PlanNodeType.BeginNode) continue;
+                        upOrLowItem = pns.Where(x => x.NodeIndex <= item.NodeIndex - 1 && x.NodeType != (int)PlanNodeType.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();//上行
                         SectionName = (upOrLowItem != null ? upOrLowItem.NodeName : "") + "--" + item.NodeName;//上行
-                        transNodes = pns.Where(x => x.NodeIndex == upOrLowItem.NodeIndex && x.NodeType == (int)NodeTypeEnum.TransNode).FirstOrDefault();//运输环节的对象
+                        transNodes = pns.Where(x => x.NodeIndex == upOrLowItem.NodeIndex && x.NodeType == (int)PlanNodeType.TransNode).FirstOrDefault();//运输环节的对象
                     }
-                    else if (businessType == (int)BusinessTransportTypeEnum.BySea)//船
+                    else if (businessType == (int)RecOrSend.BySea)//船
                     {
                         //船的业务类型，船是不需要码头的。上一程的下一程，如果endnode是码头就不需要了
-                        if((plan.PlanType == (int)ContractsTypeEnum.One && item.NodeType == (int)NodeTypeEnum.Berthing) ||
+                        if((plan.PlanType == (int)PlanType.One && item.NodeType == (int)PlanNodeType.Berthing) ||
                             (item.IsHandover && !DeliveryTypeManage.IsPortClosure(plan.HandoverType)) ||
-                            (item.NodeType == (int)NodeTypeEnum.Berthing && plan.HandoverType == DeliveryTypeManage.ZhaoShunYi)
+                            (item.NodeType == (int)PlanNodeType.Berthing && plan.HandoverType == DeliveryTypeManage.ZhaoShunYi)
                             )
                         {
                             continue;
@@ -159,12 +144,12 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         {
                             if (item.Id == agentNodes.Key.EndNodeId) continue;//判断改节点是否是分支路由的终节点则跳过
                         }
-                        upOrLowItem = pns.Where(x => x.NodeIndex >= item.NodeIndex + 1 && x.NodeType != (int)NodeTypeEnum.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();//下行
+                        upOrLowItem = pns.Where(x => x.NodeIndex >= item.NodeIndex + 1 && x.NodeType != (int)PlanNodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();//下行
                         SectionName = item.NodeName + "---" + upOrLowItem?.NodeName;//下行
-                        transNodes = pns.Where(x => x.NodeIndex == item.NodeIndex && x.NodeType == (int)NodeTypeEnum.TransNode).FirstOrDefault();//运输环节的对象
+                        transNodes = pns.Where(x => x.NodeIndex == item.NodeIndex && x.NodeType == (int)PlanNodeType.TransNode).FirstOrDefault();//运输环节的对象
                         if(agentNodes.Key.RouteType == 1 && agentNodes.Key.EndNodeId == item.Id && DeliveryTypeManage.IsPortClosure(plan.HandoverType))
                         {
-                            item.PlanNodesSubs[0].TransType = plan.HandoverType == DeliveryTypeManage.LongKouLongShunYi ? (int)TransportSectionEnum.IsRail : (int)TransportSectionEnum.IsSea;
+                            item.PlanNodesSubs[0].TransType = plan.HandoverType == DeliveryTypeManage.LongKouLongShunYi ? (int)PlanTransType.IsRail : (int)PlanTransType.IsSea;
                             item.PlanNodesSubs[0].SubName = plan.HandoverType == DeliveryTypeManage.LongKouLongShunYi ? "火运" : "船运";
                             transNodes = item;
                         }
@@ -191,8 +176,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                             ValueNodeId = item.Id,
                             ValueNodeSubId = item.PlanNodesSubs?[0].Id,
                             IsHandover = item.IsHandover,
-                            BeginNodeName = businessType == (int)BusinessTransportTypeEnum.ByLand ? upOrLowItem?.NodeName : item.NodeName,
-                            EndNodeName = businessType == (int)BusinessTransportTypeEnum.ByLand ? item.NodeName : upOrLowItem?.NodeName,
+                            BeginNodeName = businessType == (int)RecOrSend.ByLand ? upOrLowItem?.NodeName : item.NodeName,
+                            EndNodeName = businessType == (int)RecOrSend.ByLand ? item.NodeName : upOrLowItem?.NodeName,
                             TransNodes = transNodes != null ? ObjectMapper.Map<PlanNodesDto>(transNodes) : null,
                         });
                     }

@@ -5,7 +5,6 @@ using Abp.Extensions;
 using Abp.UI;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
-using DALREREL.TORNEVEL.TM.Domain.Repository;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,8 +16,6 @@ using DALREREL.TORNEVEL.Pub.Domain.Service;
 
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using DALREREL.TORNEVEL.Contract.Domain.Service;
-using DALREREL.TORNEVEL.TM.Application.Validation;
-using DALREREL.TORNEVEL.TM.Application.Validation.Model;
 using Microsoft.EntityFrameworkCore;
 using Abp.AutoMapper;
 
@@ -96,7 +93,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     //托运数据ID
                     transBill.TransDataId = transData.Id;
                     //单据类型 ：据类型：1货物磅码单，2质量单
-                    transBill.BillType = (int)TmBillType.QualityBill;
+                    transBill.BillType = Core.TORNEVELConsts.BillType.SEND;
                     //附件Id
                     transBill.AttrId = attr.Id;
                     //单据URL
@@ -112,7 +109,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             }
             //发送消息
             var plan1 = _planRepository.GetAll().AsNoTracking().Where(x => x.Id == input.PlanId).FirstOrDefault();
-            CreateOrUpdateStoreData((int)StoreHouseType.Out, transData, nodeSub, plan1, 1, input.SectionName);
+            CreateOrUpdateStoreData((int)RecOrSend.Out, transData, nodeSub, plan1, 1, input.SectionName);
             if (plan1 != null)
             {
                 #region 发送消息 20200831(注：在SyscHandover中发送转出消息，此处只发送代理审核消息）
@@ -130,7 +127,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     }
                     if (sendAgentId != 0)
                     {
-                        TMPublicService.SendMessage(plan1, null, (int)VvDataSendType.AgentExamine, nodeSub.SubName, true, new long[] { sendAgentId }, transData.VVCode);
+                        TMPublicService.SendMessage(plan1, null, (int)PlanNodeMessageState.AgentExamine, nodeSub.SubName, true, new long[] { sendAgentId }, transData.VVCode);
                     }
                 }
                 // 接收方代理集合
@@ -142,38 +139,11 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 if (recAgentIdArray.Count() > 0)
                 {
                     var checkedUids = recAgentIdArray.Select(x => x.Value).ToArray();
-                    TMPublicService.SendMessage(plan1, null, (int)VvDataSendType.AgentReceiveCheck, nodeSub.SubName, true, checkedUids, transData.VVCode);
+                    TMPublicService.SendMessage(plan1, null, (int)PlanNodeMessageState.AgentReceiveCheck, nodeSub.SubName, true, checkedUids, transData.VVCode);
                 }
                 #endregion
             }
             return ObjectMapper.Map<PlanNodesTransDataDto>(transData);
-        }
-
-        /// <summary>
-        /// 更新视图仓单
-        /// 修改流通筹划报价交接单托运 TM-4255 托运方调度员操作通知承运方调度员接单
-        /// </summary>
-        /// <param name="input">前端入参对象</param>
-        /// <returns>无</returns>
-        public async Task Update(PlanNodesTransDataDto input)
-        {
-            //要修改的磅码单
-            var transData = _repository.Get(input.Id);
-            decimal? oldSendSuttle = transData.SendSuttle;
-            //映射
-            ObjectMapper.Map(input, transData);
-            var plan = _planRepository.Get(transData.PlanId);
-            //校验计划是否转出
-            if (DeliveryTypeManage.IsPortClosure(plan.HandoverType))
-            {
-                //计划实际数量累加
-                plan.RealAmount = (plan.RealAmount == null ?
-                    input.SendSuttle :
-                    (plan.RealAmount - oldSendSuttle) + input.SendSuttle);
-            }
-            await _repository.UpdateAsync(transData);
-
-            CreateOrUpdateStoreData((int)StoreHouseType.Out, transData, null, plan, 2, input.SectionName);
         }
 
     }
