@@ -142,7 +142,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     nodesSub = await _planNodesSubRepository.InsertAsync(nodesSub);
                     planNode.PlanNodesSubs.Add(nodesSub);
                 }
-                mainPlanNodes.Add(node);
+                mainPlanNodes.Add(planNode);
                 //检验连续的两个运输或计划量的总和大于主计划的计划
                 if (nodeSumAmount > decimal.Zero && nodeSumAmount > entity.PlanAmount)
                 {

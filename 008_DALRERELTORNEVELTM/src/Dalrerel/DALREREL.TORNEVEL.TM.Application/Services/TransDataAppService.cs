@@ -31,7 +31,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                .Select(h => new { AgentUserId=h.user.Id,AgentUserName=h.user.UserName}).ToList();
 
             var list = _repository.GetAll().Join(_planRepository.GetAll(), trans => trans.PlanId, plan => plan.Id, (trans, plan) => new { trans, plan })
-                .Where(h => (h.plan.CreateOrgId == UserService.OrgId && (h.trans.SendTime >= begin && h.trans.SendTime <= end)) || (h.trans.RecTime >= begin && h.trans.RecTime <= end))
+                .Where(h => h.plan.CreateOrgId == UserService.OrgId && ((h.trans.SendTime >= begin && h.trans.SendTime <= end) || (h.trans.RecTime >= begin && h.trans.RecTime <= end)))
                 .Select(h => new {h.trans.Id,h.trans.SendTime,h.trans.SendSuttle,h.trans.SendUserId,h.trans.SendUserName,h.trans.RecTime,h.trans.RecSuttle,h.trans.ReceiveUserId,h.trans.ReceiveUserName }).ToList();//里面有当天发送和当天接收的物料
 
             var personIds = agents.Select(x => x.AgentUserId).ToList();

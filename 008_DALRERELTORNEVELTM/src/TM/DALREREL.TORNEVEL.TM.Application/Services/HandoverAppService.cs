@@ -515,7 +515,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             {
                 int flag = recOrSend == 1 ? 1 : -1;
 
-                var entity = _stockFlowRepository.GetAll().AsNoTracking().Where(x => x.SourceId == handover.Id && x.WHId == handover.WHId.Value && x.Flag == flag && x.SourceType == 2).FirstOrDefault();
+                var entity = _stockFlowRepository.GetAll().AsNoTracking().Where(x => x.SourceId == handover.Id && x.WHId == handover.WHId.Value && x.Flag == flag && x.SourceType == 1).FirstOrDefault();
                 if (entity == null)
                 {
                     entity = new StockFlow();

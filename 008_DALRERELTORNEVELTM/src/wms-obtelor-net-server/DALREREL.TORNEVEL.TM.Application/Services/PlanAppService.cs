@@ -82,7 +82,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             //如果移库或者是海铁联运移库
             if (DeliveryTypeManage.IsPortClosure(entity.HandoverType))
             {
-                if(handoverNodes.Where(x=>x.Id==node.Id).Count() == 0)
+                if(handoverNodes.Where(x=>x.Id==node.PlanNodesSubs[0].Id).Count() == 0)
                 {
                     HandoverNodes handoverNode = new HandoverNodes();
                     if(entity.HandoverType == "0104")
