@@ -14,7 +14,8 @@ using DALREREL.TORNEVEL.Core;
 namespace DALREREL.TORNEVEL.Contract
 {
     [DependsOn(
-        typeof(TORNEVELCoreModule)
+        typeof(TORNEVELCoreModule),
+        typeof(Pub.TORNEVELPubModule)
         )]
     public class TORNEVELContractModule : AbpModule
     {

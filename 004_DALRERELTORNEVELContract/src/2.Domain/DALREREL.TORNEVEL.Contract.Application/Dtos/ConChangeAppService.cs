@@ -38,7 +38,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Dtos
             _contractSubRespository = contractSubRespository;
         }
 
-        public async override Task<ConChangeDto> Create(ConChangeDto input)
+        public async override Task<ConChangeDto> CreateAsync(ConChangeDto input)
         {
             var entity = MapToEntity(input);
             await Repository.InsertAsync(entity);
@@ -55,7 +55,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Dtos
             return input;
         }
         
-        public async override Task<ConChangeDto> Update(ConChangeDto input)
+        public async override Task<ConChangeDto> UpdateAsync(ConChangeDto input)
         {
             
             var pla = base.ObjectMapper.Map<ConChange>(input);
@@ -64,11 +64,11 @@ namespace DALREREL.TORNEVEL.Contract.Application.Dtos
             await CurrentUnitOfWork.SaveChangesAsync();
             return input;
         }
-        public async override Task Delete(EntityDto<Guid> input)
+        public async override Task DeleteAsync(EntityDto<Guid> input)
         {
             ConChange conChange = Repository.GetAllIncluding(x=>x.ContractSubInfo, x=>x.ContractSubInfo.ContractMainInfo).Where(x => x.Id == input.Id).FirstOrDefault();
             conChange.ContractSubInfo.ConChangesState = default(short?);
-            await base.Delete(input);
+            await base.DeleteAsync(input);
         }
         /// <summary>
         /// 获取变更合同信息

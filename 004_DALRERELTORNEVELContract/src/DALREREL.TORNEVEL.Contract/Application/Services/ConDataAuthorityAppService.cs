@@ -8,11 +8,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using DALREREL.TORNEVEL.Contract.Application.Dtos;
 using DALREREL.TORNEVEL.Contract.Domain.Entities;
-using DALREREL.TORNEVEL.Contract.Domain.IRepositories;
 using DALREREL.TORNEVEL.Core.Dto;
-using DALREREL.TORNEVEL.DataAuth;
 using DALREREL.TORNEVEL.Notifications;
-using NUglify.Helpers;
 using Abp.Auditing;
 using DALREREL.TORNEVEL.Core.Application;
 
@@ -55,7 +52,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
                     await Repository.InsertAsync(item);
                     string msgCode = type == 1 ? "0101" : "0201";
                     var data = GetNotifyData(msgCode, item.ConId);
-                    await _notificationService.SendMessageAsync(data, input.FirstOrDefault().UserId);
+                    await _notificationService.SendMessageAsync(data, item.UserId);
                 }
                 await CurrentUnitOfWork.SaveChangesAsync();
                 

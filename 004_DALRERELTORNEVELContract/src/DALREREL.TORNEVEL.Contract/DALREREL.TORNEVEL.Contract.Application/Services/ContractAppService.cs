@@ -27,6 +27,7 @@ using DALREREL.TORNEVEL.Extension;
 using Microsoft.EntityFrameworkCore;
 using Abp.Auditing;
 using Abp.Domain.Uow;
+using Abp.Linq.Extensions;
 
 namespace DALREREL.TORNEVEL.Contract.Application.Services
 {
@@ -97,7 +98,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
-        public override async Task<ContractMainDto> Create(ContractMainDto input)
+        public override async Task<ContractMainDto> CreateAsync(ContractMainDto input)
         {
             try
             {
@@ -113,7 +114,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
                     entity = await Repository.InsertAsync(entity);
 
                     //附件处理
-                    if (input.AttFiles.Count > 0)
+                    if (input.AttFiles?.Count > 0)
                     {
                         var attFiles = ObjectMapper.Map<List<Attachments>>(input.AttFiles);
                         attachmentManage.BatchInsert(attFiles, "Con_ContractMain", entity.Id.ToString());
@@ -158,14 +159,14 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
-        public override async Task<ContractMainDto> Update(ContractMainDto input)
+        public override async Task<ContractMainDto> UpdateAsync(ContractMainDto input)
         {
             var pla = ObjectMapper.Map<ContractMain>(input);
             if (pla.ConPaymentTip != null)
                 pla.ConPaymentTip.OrgId = _userService.OrgId.Value;
 
             //附件处理
-            if (input.AttFiles.Count > 0)
+            if (input.AttFiles?.Count > 0)
             {
                 var attFiles = ObjectMapper.Map<List<Attachments>>(input.AttFiles);
                 attachmentManage.BatchUpdate(attFiles, "Con_ContractMain", input.Id.ToString());
@@ -203,13 +204,13 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
         /// <param name="input"></param>
         /// <returns></returns>
         [DisableAuditing]
-        public override async Task<PagedResultDto<ContractMainDto>> GetAll(ContractInputDto input)
+        public override async Task<PagedResultDto<ContractMainDto>> GetAllAsync(ContractInputDto input)
         {
             var query = Repository.GetAllIncluding(y => y.ContractSubs).Where(x => x.ConState > 1)
                                     .AddQueryWhere(AbpSession, prefix: "");
 
             if (!string.IsNullOrEmpty(input.ProductName))
-                query = query.Where(x => x.ContractSubs.Any(y => y.ProductName.Contains(input.ProductName) || y.ProductCode.Contains(input.ProductName)));
+                query = query.Where(x => x.ContractSubs.Any(y => y.ProductInfo.ProductName.Contains(input.ProductName) || y.ProductInfo.ProductCode.Contains(input.ProductName)));
 
             query = query.WhereIf(!string.IsNullOrEmpty(input.ConName), x => x.ConName.Contains(input.ConName));
 
@@ -234,7 +235,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
                 inner join Pub_DictData d on a.WAODTypeId=d.Id
                 left join Pub_Warehouse e on a.WAODStationId=e.Id
                 where a.IsDeleted=0 and  a.ConState=2 and {(input.Type == 1 ? $" DemanderDeptId='{_userService.OrgId}'" : (input.Type == 2 ? $" SuppDeptId='{_userService.OrgId}'" : $"CreateOrgId='{_userService.OrgId}'"))} {(!string.IsNullOrEmpty(input.ConNo) ? " and ConNo like @ConNo " : "")} {(AbpSession.DataRange == 2 ? $@" and CreateDeptId in('" + string.Join("','", AbpSession.MangerDeptIds) + "')" : (AbpSession.DataRange == 3 ? $" and CreateDeptId='{AbpSession.DeptId.Value}' and a.CreatorUserId={AbpSession.UserId.Value} " : ""))} 
-                order by CreationTime desc ";
+                order by a.CreationTime desc ";
             var list = _dapperRepository.Query<object>(sql, new { ConNo = "%" + input.ConNo + "%" });
             return new { data = list.ToList() };
         }
@@ -423,7 +424,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
                             conMain.ConState = 1;
                             conMain.ConfirmedDeptId = GetConfirmedDeptId(conMain.DemanderDeptId, conMain.SuppDeptId);
                             var confirmedData = (conMain.ConfirmedDeptId == conMain.DemanderDeptId) ? conMain.DemanderConfirmed : conMain.SuppDeptConfirmed;
-                            if (conMain.ConfirmedDeptId == null || !confirmedData.Contains("Con"))
+                            if (conMain.ConfirmedDeptId == null || string.IsNullOrEmpty(confirmedData) || !confirmedData.Contains("Con"))
                             {
                                 conMain.ConState = 2;
                             }
@@ -666,7 +667,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
             var query = Repository.GetAllIncluding(y => y.ContractSubs);
 
             if (!string.IsNullOrEmpty(input.ProductName))
-                query = query.Where(x => x.ContractSubs.Any(y => y.ProductName.Contains(input.ProductName) || y.ProductCode.Contains(input.ProductName)));
+                query = query.Where(x => x.ContractSubs.Any(y => y.ProductInfo.ProductName.Contains(input.ProductName) || y.ProductInfo.ProductCode.Contains(input.ProductName)));
 
             query = query.WhereIf(!string.IsNullOrEmpty(input.ConNo), x => x.ConNo.Contains(input.ConNo));
 

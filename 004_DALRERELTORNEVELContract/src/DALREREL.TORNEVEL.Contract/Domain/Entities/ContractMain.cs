@@ -172,6 +172,12 @@ namespace DALREREL.TORNEVEL.Contract.Domain.Entities
         public virtual string WAODStationAddr { get; set; }
 
         /// <summary>
+        /// 付款条件描述
+        /// </summary>
+        [Column(TypeName = "nvarchar(200)")]
+        public virtual string PayConDesc { get; set; }
+
+        /// <summary>
         /// 我方财务联接信息
         /// </summary>
         [Column(TypeName = "nvarchar(100)")]

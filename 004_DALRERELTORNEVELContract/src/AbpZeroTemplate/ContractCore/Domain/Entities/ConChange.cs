@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Auditing;
-using Abp.Organizations;
 using DALREREL.TORNEVEL.Entities;
 
 namespace DALREREL.TORNEVEL.Contract.Domain.Entities

@@ -1,6 +1,5 @@
 using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
-using ContractCore.Domain.Enumbers;
 using System;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;

@@ -3,7 +3,6 @@ using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
-using ContractCore.Domain.Enumbers;
 
 namespace DALREREL.TORNEVEL.Contract.Domain.Entities
 {

@@ -38,7 +38,8 @@ namespace DALREREL.TORNEVEL.Contract.Domain.Service
         /// <returns></returns>
         public bool IsValidConfirmed(Guid contractId,Guid currentOrgId, string modelName)
         {
-            return false;
+            var contract = _ContractRepository.GetAll().AsNoTracking().Where(x => x.Id == contractId).FirstOrDefault();
+            return IsValidConfirmed(contract, currentOrgId, modelName);
         }
 
         /// <summary>

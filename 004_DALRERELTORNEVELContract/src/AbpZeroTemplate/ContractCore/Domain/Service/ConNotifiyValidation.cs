@@ -38,13 +38,13 @@ namespace DALREREL.TORNEVEL.Contract.Domain.Service
             {
                 case "0101":
                 case "0201":
-                    var entity = _contractMainRepository.Get(id);
+                    var entity = _contractMainRepository.FirstOrDefault(id);
                     if (entity == null) return false;
                     state = entity.ConState;
                     break;
                 case "0102":
                 case "0202":
-                    var changeentity = _conChangeRepository.Get(id);
+                    var changeentity = _conChangeRepository.FirstOrDefault(id);
                     if (changeentity == null) return false;
                     state = changeentity.ConState;
                     break;

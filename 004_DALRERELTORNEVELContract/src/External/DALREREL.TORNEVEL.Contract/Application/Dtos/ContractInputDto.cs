@@ -14,6 +14,16 @@ namespace DALREREL.TORNEVEL.Contract.Application.Dtos
         public string ConNo { get; set; }
 
         /// <summary>
+        /// 合同名称
+        /// </summary>
+        public string ConName { get; set; }
+
+        /// <summary>
+        /// 商品名称或编码
+        /// </summary>
+        public string ProductName { get; set; }
+
+        /// <summary>
         /// 供方单位Id
         /// </summary>
         public string SuppDeptId { get; set; }

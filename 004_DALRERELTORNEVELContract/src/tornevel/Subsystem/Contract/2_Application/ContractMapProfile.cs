@@ -12,6 +12,7 @@ namespace DALREREL.TORNEVEL.Contract.Application
         public ContractMapProfile()
         {
             CreateMap<ContractMainDto, ContractMain>()
+             .ForMember(x => x.WAODTypeId, m => m.MapFrom(src => string.IsNullOrEmpty(src.WAODTypeId) ? (System.Guid?)null : System.Guid.Parse(src.WAODTypeId)))
              .ForMember(x => x.ConPaymentTip, m => m.MapFrom(src => src.ConPaymentTip))
              .ForMember(x => x.ContractSubs, m => m.MapFrom(src => src.ContractSubs));
 
@@ -57,11 +58,13 @@ namespace DALREREL.TORNEVEL.Contract.Application
                 .ForMember(x => x.NumTypeHTML, m => m.MapFrom(src => src.NumType == 1 ? "数值" : "百分比"));
 
             CreateMap<Con_ProductStandard, ConProductStandardDto>()
-                .ForMember(x => x.StandardNum, m => m.MapFrom(src => src.StandardNum == null ? "" : src.StandardNum.Value.ToString("0.##")))
+                .ForMember(x => x.StandardNum, m => m.MapFrom(src => src.StandardNum == null ? (decimal?)null : decimal.Parse(src.StandardNum.Value.ToString("0.##"))))
                 .ForMember(x => x.StandardText, m => m.MapFrom(src => string.Format("{0}{1}", src.Symbol, src.StandardNum == null ? "" : (src.StandardNum.Value.ToString("0.##") + "%"))));
 
             CreateMap<ContractMain, ContractMainDto>();
             CreateMap<ConDataAuthority, ConDataAuthorityDto>();
+            CreateMap<ConDataAuthorityDto, ConDataAuthority>()
+                .ForMember(x => x.ContractMainInfo, m => m.Ignore());
             CreateMap<ConPaymentTip, ConPaymentTipDto>();
 
         }
