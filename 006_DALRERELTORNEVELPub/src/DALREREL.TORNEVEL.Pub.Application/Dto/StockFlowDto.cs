@@ -2,7 +2,6 @@ using Abp.Application.Services.Dto;
 using Abp.AutoMapper;
 using System;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
-using DALREREL.TORNEVEL.Pub.Enumeration;
 
 namespace DALREREL.TORNEVEL.Pub.Application.Dtos
 {

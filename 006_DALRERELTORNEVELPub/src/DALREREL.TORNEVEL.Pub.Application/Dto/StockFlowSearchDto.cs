@@ -1,6 +1,5 @@
 using System;
 using DALREREL.TORNEVEL.Core.Dto;
-using DALREREL.TORNEVEL.Pub.Enumeration;
 
 namespace DALREREL.TORNEVEL.Pub.Application.Dtos
 {

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DALREREL.TORNEVEL.Core.Application;
-using DALREREL.TORNEVEL.Extensions;
+using Abp.Linq.Extensions;
 using DALREREL.TORNEVEL.Organizations;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
@@ -50,7 +50,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
-        public override async Task<WarehouseDto> Create(WarehouseDto input)
+        public override async Task<WarehouseDto> CreateAsync(WarehouseDto input)
         {
             var entity = MapToEntity(input);
 
@@ -77,7 +77,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
-        public override async Task<WarehouseDto> Update(WarehouseDto input)
+        public override async Task<WarehouseDto> UpdateAsync(WarehouseDto input)
         {
             var entity = await GetEntityByIdAsync(input.Id);
             MapToEntity(input, entity);
@@ -97,7 +97,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         /// 根据仓库id查询
         /// </summary>
         [DisableAuditing]
-        public override async Task<WarehouseDto> Get(EntityDto<Guid> input)
+        public override async Task<WarehouseDto> GetAsync(EntityDto<Guid> input)
         {
             var entity = Repository.GetAll().Where(x => x.Id == input.Id).FirstOrDefault();
 
@@ -109,7 +109,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         /// </summary>
         /// <returns></returns>
         [DisableAuditing]
-        public async override Task<PagedResultDto<WarehouseDto>> GetAll(WarehouseSearchDto input)
+        public async override Task<PagedResultDto<WarehouseDto>> GetAllAsync(WarehouseSearchDto input)
         {
             int totalCount = 0;
             // 查人事权限
@@ -131,9 +131,9 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
-        public override async Task Delete(EntityDto<Guid> input)
+        public override async Task DeleteAsync(EntityDto<Guid> input)
         {
-            await base.Delete(input);
+            await base.DeleteAsync(input);
         }
         [Abp.Auditing.DisableAuditing]
         public object GetListWarhouseDto(int type, string keyWord)

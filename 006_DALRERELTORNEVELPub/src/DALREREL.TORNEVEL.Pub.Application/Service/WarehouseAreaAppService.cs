@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DALREREL.TORNEVEL.Core.Application;
-using DALREREL.TORNEVEL.Extensions;
+using Abp.Linq.Extensions;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 
@@ -35,7 +35,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         /// </summary>
         /// <returns></returns>
         [DisableAuditing]
-        public override async Task<PagedResultDto<WarehouseAreaDto>> GetAll(WarehouseSearchDto input)
+        public override async Task<PagedResultDto<WarehouseAreaDto>> GetAllAsync(WarehouseSearchDto input)
         {
             int totalCount = 0;
 
@@ -46,19 +46,19 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
                 query = query.Where(x => x.WHId == input.Id);
             }
             totalCount = await query.CountAsync();
-            var posts = await query.OrderBy(x => x.Name).PageBy(input).ToListAsync();
+            var posts = await query.OrderBy(x => x.AreaName).PageBy(input).ToListAsync();
             return new PagedResultDto<WarehouseAreaDto>(totalCount, ObjectMapper
                 .Map<List<WarehouseAreaDto>>(posts));
 
         }
-        public override Task<WarehouseAreaDto> Create(WarehouseAreaDto input)
+        public override Task<WarehouseAreaDto> CreateAsync(WarehouseAreaDto input)
         {
-            return base.Create(input);
+            return base.CreateAsync(input);
         }
 
-        public override Task<WarehouseAreaDto> Update(WarehouseAreaDto input)
+        public override Task<WarehouseAreaDto> UpdateAsync(WarehouseAreaDto input)
         {
-            return base.Update(input);
+            return base.UpdateAsync(input);
         }
         #endregion
     }

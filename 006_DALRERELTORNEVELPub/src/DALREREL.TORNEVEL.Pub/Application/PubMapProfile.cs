@@ -3,10 +3,7 @@ using AutoMapper;
 using DALREREL.TORNEVEL.Core;
 using DALREREL.TORNEVEL.Organizations;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
-using DALREREL.TORNEVEL.Pub.Application.Output;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
-using DALREREL.TORNEVEL.Sys.Application.Dtos;
-using DALREREL.TORNEVEL.Sys.Domain.Entities;
 
 namespace DALREREL.TORNEVEL.Pub.Application
 {

@@ -7,7 +7,6 @@ using Abp.Domain.Repositories;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using AutoMapper.Configuration;
 using Abp.Auditing;
-using DALREREL.TORNEVEL.Core.Shared;
 using Microsoft.EntityFrameworkCore;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using Abp.Application.Services;

@@ -11,7 +11,7 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
     [DependsOn(
         typeof(TORNEVELCoreModule)
 
-        //, typeof(DALREREL.TORNEVEL.Pub.TORNEVELPubModule)
+        , typeof(DALREREL.TORNEVEL.Pub.TORNEVELPubModule)
 
         //, typeof(DALREREL.TORNEVEL.Admin.TORNEVELAdminModule)
 

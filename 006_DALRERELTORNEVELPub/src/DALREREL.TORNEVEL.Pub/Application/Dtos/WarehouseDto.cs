@@ -199,5 +199,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Dtos
         public String KeyWord { get; set; }
         public Boolean IsSys { get; set; }
         public Boolean IsAll { get; set; }
+        public String Title { get; set; }
+        public Guid Id { get; set; }
     }
 }

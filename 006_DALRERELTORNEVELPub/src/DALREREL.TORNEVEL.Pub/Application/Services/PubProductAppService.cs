@@ -27,7 +27,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         }
 
         [DisableAuditing]
-        public async override Task<PubProductDto> Get(EntityDto<Guid> input)
+        public async override Task<PubProductDto> GetAsync(EntityDto<Guid> input)
         {
 
             var entity = this.Repository.GetAllIncluding(x=>x.ProductUnit).AsNoTracking().Where(x => x.Id == input.Id && x.OrgId == this._userService.OrgId).FirstOrDefault();
@@ -46,13 +46,13 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             return base.ObjectMapper.Map<PubProductDto>(product);
         }
         [DisableAuditing]
-        public async override Task<PagedResultDto<PubProductDto>> GetAll(RequestQueryBaseDto input)
+        public async override Task<PagedResultDto<PubProductDto>> GetAllAsync(RequestQueryBaseDto input)
         {
             var query = this.Repository.GetAll().Include(x => x.ProductUnit).AsNoTracking().Where(x => x.Enabled && !x.IsDeleted && x.OrgId== this._userService.OrgId);
-            if (!string.IsNullOrEmpty(input.keyWord))
-                query = query.Where(x => x.ProductCode.Contains(input.keyWord) || x.ProductName.Contains(input.keyWord) || x.Spell.Contains(input.keyWord));
+            if (!string.IsNullOrEmpty(input.KeyWord))
+                query = query.Where(x => x.ProductCode.Contains(input.KeyWord) || x.ProductName.Contains(input.KeyWord) || x.Spell.Contains(input.KeyWord));
             var count = await query.CountAsync();
-            var entities = await query.OrderBy(x=>x.ProductCode).Skip(input.skipCount).Take(input.maxResultCount).ToListAsync();
+            var entities = await query.OrderBy(x=>x.ProductCode).Skip(input.SkipCount).Take(input.MaxResultCount).ToListAsync();
             return new PagedResultDto<PubProductDto>(
                 count,
                 ObjectMapper.Map<List<PubProductDto>>(entities));
@@ -71,7 +71,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             return new ListResultDto<PubProductDto>(
     ObjectMapper.Map<List<PubProductDto>>(entities));
         }
-        public async override Task<PubProductDto> Create(PubProductDto input)
+        public async override Task<PubProductDto> CreateAsync(PubProductDto input)
         {
             var entity = base.ObjectMapper.Map<PubProduct>(input);
             entity.OrgId = this._userService.OrgId;
@@ -79,7 +79,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             return base.ObjectMapper.Map<PubProductDto>(entity);
         }
 
-        public async override Task<PubProductDto> Update(PubProductDto input)
+        public async override Task<PubProductDto> UpdateAsync(PubProductDto input)
         {
             var entity = Repository.GetAllIncluding(x => x.ProductStandards).Where(x => x.Id == (Guid)input.Id && x.OrgId == this._userService.OrgId).SingleOrDefault();
             base.ObjectMapper.Map(input, entity);

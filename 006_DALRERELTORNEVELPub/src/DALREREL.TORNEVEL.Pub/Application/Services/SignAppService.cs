@@ -35,7 +35,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
-        public async override Task<SignDto> Create(SignDto input) 
+        public async override Task<SignDto> CreateAsync(SignDto input) 
         {
             var entity = MapToEntity(input);
 
@@ -258,9 +258,9 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
-        public override Task<SignDto> Get(EntityDto<Guid> input)
+        public override Task<SignDto> GetAsync(EntityDto<Guid> input)
         {
-            var entity = base.Get(input);
+            var entity = base.GetAsync(input);
             entity.Result.AttFiles = ObjectMapper.Map<IList<AttachmentsDto>>(attachmentManage.GetList("Pub_Sign", input.Id.ToString()));
             return entity;
         }

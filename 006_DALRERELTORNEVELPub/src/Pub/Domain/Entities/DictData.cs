@@ -4,7 +4,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Auditing;
 using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
-using DALREREL.TORNEVEL.Core.Domain;
 
 
 

@@ -5,7 +5,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using Abp.Auditing;
 using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
-using DALREREL.TORNEVEL.Core.Domain;
 using DALREREL.TORNEVEL.Organizations;
 
 namespace DALREREL.TORNEVEL.Pub.Domain.Entities

@@ -2,7 +2,6 @@ using Abp.Domain.Repositories;
 using Abp.Domain.Services;
 using System;
 using DALREREL.TORNEVEL.Core.Application;
-using DALREREL.TORNEVEL.Core.Event;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 
 namespace DALREREL.TORNEVEL.Pub.Domain.Service

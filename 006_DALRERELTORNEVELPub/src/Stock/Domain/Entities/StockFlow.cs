@@ -5,7 +5,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 using DALREREL.TORNEVEL.Organizations;
 using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
-using DALREREL.TORNEVEL.Core.Domain;
 
 namespace DALREREL.TORNEVEL.Pub.Domain.Entities
 {

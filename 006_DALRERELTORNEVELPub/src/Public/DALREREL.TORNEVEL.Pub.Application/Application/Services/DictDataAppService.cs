@@ -21,13 +21,13 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         }
 
         [DisableAuditing]
-        public override Task<DictDataDto> Get(EntityDto<Guid> input)
+        public override Task<DictDataDto> GetAsync(EntityDto<Guid> input)
         {
             var entity = this.Repository.GetAllIncluding(m => m.DictType).Where(x => x.Id == input.Id).FirstOrDefault();
-            return base.Get(input);
+            return base.GetAsync(input);
         }
 
-        public override async Task<DictDataDto> Create(DictDataDto input)
+        public override async Task<DictDataDto> CreateAsync(DictDataDto input)
         {
             var entity = MapToEntity(input);
             await Repository.InsertAsync(entity);
@@ -35,7 +35,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             return MapToEntityDto(entity);
         }
 
-        public override async Task<DictDataDto> Update(DictDataDto input)
+        public override async Task<DictDataDto> UpdateAsync(DictDataDto input)
         {
             var entity = await GetEntityByIdAsync(input.Id);
             MapToEntity(input, entity);
@@ -44,7 +44,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         }
 
         [DisableAuditing]
-        public override async Task<PagedResultDto<DictDataDto>> GetAll(DictDataDtoGetAllInput input)
+        public override async Task<PagedResultDto<DictDataDto>> GetAllAsync(DictDataDtoGetAllInput input)
         {
             var query = Repository.GetAll().Where(m => m.DictId == Guid.Parse(input.DictId));
             int totalCount = await query.CountAsync();

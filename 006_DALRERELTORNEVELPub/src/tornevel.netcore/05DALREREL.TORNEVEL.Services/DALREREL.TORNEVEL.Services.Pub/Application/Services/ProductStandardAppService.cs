@@ -37,7 +37,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         }
 
         [DisableAuditing]
-        public override async Task<ProductStandardDto> Get(EntityDto<Guid> input)
+        public override async Task<ProductStandardDto> GetAsync(EntityDto<Guid> input)
         {
             var query = Repository.GetAll().Include(x => x.Standard);
             var entity = query.Where(x => x.Id == input.Id).FirstOrDefault();
@@ -53,7 +53,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             return ObjectMapper.Map<ProductStandardDto>(noAuditEntity);
         }
 
-        public override async Task<ProductStandardDto> Update(ProductStandardDto input)
+        public override async Task<ProductStandardDto> UpdateAsync(ProductStandardDto input)
         {
             var query = Repository.GetAllIncluding(x => x.StandardDeductions);
             var entity = query.Where(x => x.Id == input.Id).SingleOrDefault();
@@ -71,7 +71,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             return ObjectMapper.Map<ProductStandardDto>(entity);
         }
 
-        public override async Task<ProductStandardDto> Create(ProductStandardDto input)
+        public override async Task<ProductStandardDto> CreateAsync(ProductStandardDto input)
         {
             var entity = ObjectMapper.Map<ProductStandard>(input);
             entity = await Repository.InsertAsync(entity);
