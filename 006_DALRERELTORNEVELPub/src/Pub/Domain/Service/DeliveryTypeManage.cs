@@ -14,6 +14,16 @@ namespace DALREREL.TORNEVEL.Pub.Domain.Service
         public UserService UserService { get; set; }
 
         /// <summary>
+        /// 直接发货（移库）类型编码
+        /// </summary>
+        public const string ZhaoShunYi = "0104";
+
+        /// <summary>
+        /// 公司间调库（海铁联运移库）类型编码
+        /// </summary>
+        public const string LongKouLongShunYi = "0106";
+
+        /// <summary>
         /// 判断发运类型 是否为入港关闭
         /// </summary>
         /// <param name="typeCode">类型编码</param>
