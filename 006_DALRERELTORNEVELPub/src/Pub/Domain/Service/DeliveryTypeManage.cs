@@ -2,7 +2,6 @@ using Abp.Domain.Repositories;
 using Abp.Domain.Services;
 using System;
 using DALREREL.TORNEVEL.Core.Application;
-using DALREREL.TORNEVEL.Core.Event;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 
 namespace DALREREL.TORNEVEL.Pub.Domain.Service
@@ -13,6 +12,16 @@ namespace DALREREL.TORNEVEL.Pub.Domain.Service
     public class DeliveryTypeManage : DomainService
     {
         public UserService UserService { get; set; }
+
+        /// <summary>
+        /// 直接发货（移库）类型编码
+        /// </summary>
+        public const string ZhaoShunYi = "0104";
+
+        /// <summary>
+        /// 公司间调库（海铁联运移库）类型编码
+        /// </summary>
+        public const string LongKouLongShunYi = "0106";
 
         /// <summary>
         /// 判断发运类型 是否为入港关闭
