@@ -17,7 +17,7 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
 
         //, typeof(DALREREL.TORNEVEL.Contract.TORNEVELContractModule)
 
-        //, typeof(DALREREL.TORNEVEL.TM.CERPTMModule)
+        , typeof(DALREREL.TORNEVEL.TM.CERPTMModule)
 
         //, typeof(DALREREL.TORNEVEL.SI.CERPSIModule)
 

@@ -14,7 +14,7 @@ using DALREREL.TORNEVEL.TM.Application;
 
 namespace DALREREL.TORNEVEL.TM
 {
-    [DependsOn(typeof(TORNEVELCoreModule))]
+    [DependsOn(typeof(TORNEVELCoreModule), typeof(Contract.TORNEVELContractModule))]
     public class CERPTMModule : AbpModule
     {
         private readonly IHostingEnvironment _env;
