@@ -1,0 +1,145 @@
+using Abp.Application.Services.Dto;
+using Abp.Domain.Repositories;
+using DALREREL.TORNEVEL.TM.Application.Dtos;
+using DALREREL.TORNEVEL.TM.Application.Services;
+using DALREREL.TORNEVEL.TM.Controllers;
+using DALREREL.TORNEVEL.TM.Domain.Entities;
+using Microsoft.AspNetCore.Mvc;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace DALREREL.TORNEVEL.Tests.TM
+{
+    public class TMTests : TORNEVELTestBase
+    {
+        private static readonly Guid ProductId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-0000000000AA");
+
+        //始发地 -> 运输1（汽运）-> 目的地
+        private async Task<PlanDto> CreatePlan(int planState = 0)
+        {
+            return await Uow(() => Resolve<PlanAppService>().Create(new PlanDataDto
+            {
+                Plan = new PlanDto { PlanType = 1, PlanCode = "P001", PlanState = planState, ProductId = ProductId, ProductName = "矿石", PlanAmount = 100, Unit = "吨", HandoverType = "0102", HandoverPlaceAddr = "甲港码头" },
+                NodeList = new List<PlanNodeData>
+                {
+                    new PlanNodeData { Type = 1, Index = 1, Name = "始发地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { SendAddress = "甲港", Unit = "吨" } } },
+                    new PlanNodeData { Type = 2, Index = 1, Name = "运输1", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { TransType = 1, PlanSendAmount = 50, Unit = "吨" } } },
+                    new PlanNodeData { Type = 4, Index = 2, Name = "目的地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { RecAddress = "乙库", Unit = "吨" } } }
+                }
+            }));
+        }
+
+        private PlanNodesSub Sub(Guid planId, int nodeType) => WithUnitOfWork(() =>
+            Resolve<IRepository<PlanNodesSub, Guid>>().GetAllIncluding(x => x.PlanNode).First(x => x.PlanId == planId && x.PlanNode.NodeType == nodeType));
+
+        //服务调用与程序中一样在工作单元内进行
+        private T WithUnitOfWork<T>(Func<T> func)
+        {
+            T result = default;
+            WithUnitOfWork(() => { result = func(); });
+            return result;
+        }
+
+        private async Task<T> Uow<T>(Func<Task<T>> func)
+        {
+            T result = default;
+            await WithUnitOfWorkAsync(async () => { result = await func(); });
+            return result;
+        }
+
+        private Task Uow(Func<Task> func) => WithUnitOfWorkAsync(func);
+
+        [Fact]
+        public async Task A_plan_is_created_with_routes_nodes_and_subs_listed_viewed_and_deleted()
+        {
+            var plans = Resolve<PlanAppService>();
+            var created = await CreatePlan();
+
+            var list = await Uow(() => plans.GetAll(new PlanSearchDto { MaxResultCount = 10, Sorting = "PlanCode" }));
+            Assert.Equal("P001", list.Items.Single().PlanCode);
+            var view = WithUnitOfWork(() => plans.Get(created.Id));
+            Assert.Equal(new[] { 1, 2, 4 }, view.NodeList.Select(x => x.Type).ToArray());
+            Assert.Equal("汽运1", view.NodeList[1].Data.Single().SubName);
+            Assert.Equal("运输1", Sub(created.Id, 2).PlanNode.NodeName);
+            Assert.NotNull(WithUnitOfWork(() => plans.GetAgentPlanInfo(created.Id)));
+
+            //节点未全部完成时计划不能关闭
+            Assert.Equal(0, await Uow(() => plans.UpdatePlanState(new EntityDto<Guid>(created.Id))));
+
+            await Uow(() => plans.Delete(new EntityDto<Guid>(created.Id)));
+            Assert.Equal(0, (await Uow(() => plans.GetAll(new PlanSearchDto { MaxResultCount = 10, Sorting = "PlanCode" }))).TotalCount);
+        }
+
+        [Fact]
+        public async Task Dispatch_and_receipt_are_recorded_summed_listed_and_exported()
+        {
+            var plan = await CreatePlan();
+            var trans = Sub(plan.Id, 2);
+            var end = Sub(plan.Id, 4);
+            var service = Resolve<TransDataAppService>();
+
+            var sent = await Uow(() => service.Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, RecNodeId = end.Id, VVCode = "鲁A001", UnitName = "运输公司", SendTime = DateTime.Now, SendSuttle = 30 }));
+            Assert.Equal(30, Sub(plan.Id, 2).RealSendAmount);
+
+            sent.RecNodeId = end.Id; sent.RecTime = DateTime.Now; sent.RecSuttle = 29;
+            await Uow(() => service.Receive(sent));
+            var saved = WithUnitOfWork(() => Resolve<IRepository<PlanNodesTransData, Guid>>().Get(sent.Id));
+            Assert.Equal(1, saved.DataState);
+            Assert.Equal(-1, saved.Profit);
+            Assert.Equal(29, Sub(plan.Id, 4).RealRecAmount);
+
+            Assert.Equal(30, WithUnitOfWork(() => service.GetTransDataSumSuttle(new PlanSubSearchDto { PlanId = plan.Id, NodesSubId = trans.Id, NodeId = trans.Id })));
+            var all = await Uow(() => service.GetAll(new PlanSubSearchDto { PlanId = plan.Id, NodesSubId = trans.Id, NodeId = trans.Id, MaxResultCount = 10 }));
+            Assert.Equal("鲁A001", all.Items.Single().VVCode);
+
+            var file = (FileStreamResult)WithUnitOfWork(() => Resolve<TransDataExportController>().ExportToExcel(new TransDataExportSearchDto { PlanId = plan.Id, NodesSubId = trans.Id, NodesSubType = 2, SectionName = "运输1" }));
+            Assert.True(file.FileStream.Length > 0);
+
+            //已接收的数据不能删除
+            Assert.Equal(0, await Uow(() => service.Delete(new EntityDto<Guid>(sent.Id))));
+        }
+
+        [Fact]
+        public async Task A_delegation_is_created_listed_shown_in_the_agents_inbox_received_and_deleted()
+        {
+            var plan = await CreatePlan(1);
+            var trans = Sub(plan.Id, 2);
+            var agents = Resolve<AgentAppService>();
+
+            Assert.Equal(1, await Uow(() => agents.Create(new PlanNodesAgentDto { PlanId = plan.Id, NodeId = trans.NodeId, NodeSubId = trans.Id, AgentType = 3, BusinessTypes = "1-2", BusinessContent = "发货", AgentUserIds = "1", AgentUserName = "Admin", AgentUserTel = "13800000000" })));
+            var agent = WithUnitOfWork(() => agents.GetPlanAgentList(new AgentPlanSearchDto { PlanId = plan.Id, NodeSubId = trans.Id })).Items.Single();
+            Assert.Equal("Admin", agent.AgentUserName);
+            Assert.Equal(1, WithUnitOfWork(() => agents.GetAgentPlanList(new AgentPlanSearchDto { MaxResultCount = 10, Sorting = "Id" })).TotalCount);
+
+            await Uow(() => agents.AgentReceive(new EntityDto<Guid>(plan.Id)));
+            Assert.Equal(1, WithUnitOfWork(() => agents.GetAgentInfo(new EntityDto<Guid>(agent.Id))).AgentState);
+
+            await Uow(() => agents.Delete(new EntityDto<Guid>(agent.Id)));
+            Assert.Empty(WithUnitOfWork(() => agents.GetPlanAgentList(new AgentPlanSearchDto { PlanId = plan.Id, NodeSubId = trans.Id })).Items);
+        }
+
+        [Fact]
+        public async Task Storage_areas_and_vehicles_are_kept_per_node_and_agent_tasks_bookmarked()
+        {
+            var plan = await CreatePlan();
+            var end = Sub(plan.Id, 4);
+            var search = new PlanSubSearchDto { PlanId = plan.Id, NodesSubId = end.Id, MaxResultCount = 10, Sorting = "Id" };
+
+            var areas = Resolve<WHAreasAppService>();
+            await Uow(() => areas.Create(new PlanNodesWHAreasDto { PlanId = plan.Id, NodeSubId = end.Id, WHAreaName = "一号垛位", StoreAmount = 10, BeginTime = DateTime.Today, EndTime = DateTime.Today.AddDays(1) }));
+            Assert.Equal("一号垛位", (await Uow(() => areas.GetAll(search))).Items.Single().WHAreaName);
+
+            var vv = Resolve<VVInfoAppService>();
+            await Uow(() => vv.Create(new PlanNodesVVInfoDto { PlanId = plan.Id, NodeSubId = end.Id, VVCode = "鲁A001", UnitName = "运输公司", Driver = "张三", DriverTel = "13800000000", LoadWeight = 30 }));
+            Assert.Equal("鲁A001", (await Uow(() => vv.GetAll(search))).Items.Single().VVCode);
+            Assert.Equal(0, (await Uow(() => vv.GetAll(new PlanSubSearchDto { PlanId = Guid.NewGuid(), NodesSubId = end.Id, MaxResultCount = 10, Sorting = "Id" }))).TotalCount);
+
+            var marks = Resolve<MarkingTaskAppService>();
+            var mark = await Uow(() => marks.Create(new MarkingTaskDto { PlanId = plan.Id, NodeId = end.NodeId, NodeSubId = end.Id }));
+            Assert.True(await Uow(() => marks.CancelTask(new EntityDto<Guid>(mark.Id))));
+        }
+    }
+}
