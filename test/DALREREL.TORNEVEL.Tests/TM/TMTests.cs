@@ -141,5 +141,27 @@ namespace DALREREL.TORNEVEL.Tests.TM
             var mark = await Uow(() => marks.Create(new MarkingTaskDto { PlanId = plan.Id, NodeId = end.NodeId, NodeSubId = end.Id }));
             Assert.True(await Uow(() => marks.CancelTask(new EntityDto<Guid>(mark.Id))));
         }
+
+        [Fact]
+        public async Task A_handover_order_is_created_with_its_plan_listed_viewed_and_deleted_with_it()
+        {
+            var handovers = Resolve<HandoverAppService>();
+            var created = await Uow(() => handovers.Create(new HandoverDto
+            {
+                HandoverCode = "JH001", ProductId = ProductId, ProductName = "矿石", PlanAmount = 80, Unit = "吨", HandoverType = "0104", HandoverPlaceAddr = "甲港码头",
+                SuppCustomerId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-000000000002"), SuppDeptName = "甲公司", DemanderCustomerId = Guid.NewGuid(), DemanderDeptName = "乙公司", SubName = "一号库", HandoverState = 0,
+                HandoverNodes = new List<HandoverNodesDto> { new HandoverNodesDto { HandoverNodesTransDatas = new List<HandoverNodesTransDataDto>() } }
+            }));
+
+            Assert.Equal("JH001", (await Uow(() => handovers.GetAll(new PlanSearchDto { MaxResultCount = 10 }))).Items.Single().HandoverCode);
+            Assert.Equal("一号库", (await Uow(() => handovers.Get(new EntityDto<Guid>(created.Id)))).SubName);
+            var plan = WithUnitOfWork(() => Resolve<IRepository<Plan, Guid>>().Get(created.PlanId.Value));
+            Assert.True(plan.IsHandoverUpdata);
+            Assert.Equal("一号库", Sub(plan.Id, 1).SubName);
+
+            await Uow(() => handovers.Delete(new EntityDto<Guid>(created.Id)));
+            Assert.Equal(0, (await Uow(() => handovers.GetAll(new PlanSearchDto { MaxResultCount = 10 }))).TotalCount);
+            Assert.Null(WithUnitOfWork(() => Resolve<IRepository<Plan, Guid>>().FirstOrDefault(plan.Id)));
+        }
     }
 }

@@ -1078,8 +1078,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     ContractNo = item.ContractNo,
                     CreateOrgId = item.CreateOrgId,
                     HandoverState = item.HandoverState,
-                    BusinessTypeStr = item.SuppDeptId == loginCustomerId ? "销售业务" : "采购业务",
-                    RelaUnit = item.SuppDeptId == loginCustomerId ? item.DemanderDeptName : item.SuppDeptName,
+                    BusinessTypeStr = item.SuppCustomerId == loginCustomerId ? "销售业务" : "采购业务",
+                    RelaUnit = item.SuppCustomerId == loginCustomerId ? item.DemanderDeptName : item.SuppDeptName,
                     CreationTimeStr = item.CreationTime.ToString("yyyy-MM-dd"),
                 });
             }

@@ -27,6 +27,7 @@ namespace DALREREL.TORNEVEL.TM
 
         public TMDbContext(DbContextOptions<TMDbContext> options) : base(options)
         {
+            ChangeTracker.CascadeDeleteTiming = Microsoft.EntityFrameworkCore.ChangeTracking.CascadeTiming.OnSaveChanges; //软删除在保存时处理（同 EF Core 2.x）
         }
 
         #region 重新|新建表映射关系 TMDataRules
