@@ -15,7 +15,7 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
 
         //, typeof(DALREREL.TORNEVEL.Admin.TORNEVELAdminModule)
 
-        //, typeof(DALREREL.TORNEVEL.Contract.TORNEVELContractModule)
+        , typeof(DALREREL.TORNEVEL.Contract.TORNEVELContractModule)
 
         //, typeof(DALREREL.TORNEVEL.TM.CERPTMModule)
 
