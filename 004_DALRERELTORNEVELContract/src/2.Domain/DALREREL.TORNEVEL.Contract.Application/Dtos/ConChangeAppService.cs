@@ -146,8 +146,8 @@ namespace DALREREL.TORNEVEL.Contract.Application.Dtos
                 ConState =changeModel != null ? changeModel.ConState : -1,//变更合同状态(0:未提交;1:已提交;2:已生效) ,
                 ConfirmedDeptId =changeModel != null ? changeModel.ConfirmedDeptId : default(Guid?),//已确认合同的公司Id ,
                 CreatorUserId = changeModel != null ? changeModel.CreatorUserId : default(long?),
-                acceptancePrice = acceptancePrice,//验收单价合计 ,
-                spotPrice = spotPrice,//供应单价合计 ,
+                acceptancePriceTotal = acceptancePrice,//验收单价合计 ,
+                spotPriceTotal = spotPrice,//供应单价合计 ,
                 IsOwnChange = changeModel != null ? changeModel.CreatorUserId == _userService.UserId : false
 
             };

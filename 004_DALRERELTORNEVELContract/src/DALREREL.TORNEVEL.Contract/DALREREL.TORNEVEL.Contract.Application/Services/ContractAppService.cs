@@ -194,6 +194,8 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
                 context.Entry(pla.ConPaymentTip).State = EntityState.Modified;
             }
             base.Repository.Update(pla);
+            foreach (var item in pla.ContractSubs.Where(x => Repository.GetDbContext().Entry(x).State == EntityState.Unchanged))
+                Repository.GetDbContext().Entry(item).State = EntityState.Modified;
             CurrentUnitOfWork.SaveChanges();
             return input;
         }
@@ -618,7 +620,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
                 {
                     return false;
                 }
-                conSub.AssayCount = conSub.AssayCount + count;
+                conSub.AssayCount = (conSub.AssayCount ?? 0) + count;
                 return (await Repository.GetDbContext().SaveChangesAsync()) > 0;
             }
             catch (Exception)

@@ -62,7 +62,8 @@ namespace DALREREL.TORNEVEL.Contract.Application
                 .ForMember(x => x.StandardText, m => m.MapFrom(src => string.Format("{0}{1}", src.Symbol, src.StandardNum == null ? "" : (src.StandardNum.Value.ToString("0.##") + "%"))));
 
             CreateMap<ContractMain, ContractMainDto>();
-            CreateMap<ConDataAuthority, ConDataAuthorityDto>();
+            CreateMap<ConDataAuthority, ConDataAuthorityDto>()
+                .ForMember(x => x.ContractMainInfo, m => m.Ignore());
             CreateMap<ConDataAuthorityDto, ConDataAuthority>()
                 .ForMember(x => x.ContractMainInfo, m => m.Ignore());
             CreateMap<ConPaymentTip, ConPaymentTipDto>();
