@@ -101,7 +101,9 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         {
             var entity = Repository.GetAll().Where(x => x.Id == input.Id).FirstOrDefault();
 
-            return MapToEntityDto(entity);
+            var dto = MapToEntityDto(entity);
+            dto.Attachments = ObjectMapper.Map<IList<AttachmentsDto>>(attachmentManage.GetList("Pub_Warehouse", input.Id.ToString()));
+            return dto;
         }
 
         /// <summary>
