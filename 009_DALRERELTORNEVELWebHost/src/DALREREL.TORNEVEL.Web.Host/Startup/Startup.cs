@@ -1,5 +1,7 @@
 using Abp.AspNetCore;
+using Abp.AspNetCore.SignalR.Hubs;
 using Abp.Castle.Logging.Log4Net;
+using Abp.Runtime.Security;
 using Castle.Facilities.Logging;
 using Abp.Extensions;
 using DALREREL.TORNEVEL.Controllers;
@@ -14,6 +16,7 @@ using Microsoft.OpenApi;
 using System;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 
 namespace DALREREL.TORNEVEL.Web.Host.Startup
 {
@@ -53,7 +56,24 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
                     ValidateLifetime = true,
                     ClockSkew = TimeSpan.Zero
                 };
+                //SignalR 客户端在查询串中传递令牌（enc_auth_token 为 TokenAuthController 加密的令牌）
+                options.Events = new JwtBearerEvents
+                {
+                    OnMessageReceived = context =>
+                    {
+                        if (context.HttpContext.Request.Path.StartsWithSegments("/signalr"))
+                        {
+                            var encrypted = context.Request.Query["enc_auth_token"].FirstOrDefault();
+                            context.Token = encrypted != null
+                                ? SimpleStringCipher.Instance.Decrypt(encrypted, "<ENCRYPTION_PASS_PHRASE>")
+                                : context.Request.Query["access_token"].FirstOrDefault();
+                        }
+                        return Task.CompletedTask;
+                    }
+                };
             });
+
+            services.AddSignalR();
 
             services.AddCors(options => options.AddPolicy(DefaultCorsPolicyName, builder => builder
                 .WithOrigins(_appConfiguration["App:CorsOrigins"].Split(",", StringSplitOptions.RemoveEmptyEntries).Select(o => o.RemovePostFix("/")).ToArray())
@@ -81,6 +101,7 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
             app.UseAuthorization();
             app.UseEndpoints(endpoints =>
             {
+                endpoints.MapHub<AbpCommonHub>("/signalr");
                 endpoints.MapControllers();
             });
             app.UseSwagger();

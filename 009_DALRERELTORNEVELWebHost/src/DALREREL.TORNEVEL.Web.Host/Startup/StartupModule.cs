@@ -9,6 +9,8 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
     /// 启动模块：依赖已能编译的业务模块（全部模块加入后由 TORNEVELWebHostModule 代替）
     /// </summary>
     [DependsOn(
+        typeof(Abp.AspNetCore.SignalR.AbpAspNetCoreSignalRModule),
+        typeof(DALREREL.TORNEVEL.MobilePush.MobilePushModule),
         typeof(TORNEVELCoreModule)
 
         //, typeof(DALREREL.TORNEVEL.Pub.TORNEVELPubModule)
