@@ -285,6 +285,9 @@ namespace DALREREL.TORNEVEL.Tests.Contract
 
             Assert.True(await Uow(() => service.Remove(new List<ConDataAuthority> { new ConDataAuthority { ConId = first } })));
             Assert.Equal(second, Assert.Single(await Uow(() => service.GetConDataAuthByUserId(1))));
+
+            await Uow(() => service.CreateAsync(new ConDataAuthorityDto { ConId = first, UserId = 2, OrgId = orgId, HasACAuth = true }));
+            Assert.Equal(first, Assert.Single(await Uow(() => service.GetConDataAuthByUserId(2))));
         }
     }
 }
