@@ -9,13 +9,15 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
     /// 启动模块：依赖已能编译的业务模块（全部模块加入后由 TORNEVELWebHostModule 代替）
     /// </summary>
     [DependsOn(
+        typeof(Abp.AspNetCore.SignalR.AbpAspNetCoreSignalRModule),
+        typeof(DALREREL.TORNEVEL.MobilePush.MobilePushModule),
         typeof(TORNEVELCoreModule)
 
         , typeof(DALREREL.TORNEVEL.Pub.TORNEVELPubModule)
 
         //, typeof(DALREREL.TORNEVEL.Admin.TORNEVELAdminModule)
 
-        //, typeof(DALREREL.TORNEVEL.Contract.TORNEVELContractModule)
+        , typeof(DALREREL.TORNEVEL.Contract.TORNEVELContractModule)
 
         , typeof(DALREREL.TORNEVEL.TM.CERPTMModule)
 
