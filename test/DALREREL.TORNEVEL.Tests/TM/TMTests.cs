@@ -163,5 +163,24 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal(0, (await Uow(() => handovers.GetAll(new PlanSearchDto { MaxResultCount = 10 }))).TotalCount);
             Assert.Null(WithUnitOfWork(() => Resolve<IRepository<Plan, Guid>>().FirstOrDefault(plan.Id)));
         }
+
+        [Fact]
+        public async Task A_transport_completion_is_applied_for_only_once_every_dispatch_is_received_and_logged()
+        {
+            var plan = await CreatePlan(1);
+            var trans = Sub(plan.Id, 2);
+            var end = Sub(plan.Id, 4);
+            var sent = await Uow(() => Resolve<TransDataAppService>().Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, RecNodeId = end.Id, VVCode = "鲁A001", UnitName = "运输公司", SendTime = DateTime.Now, SendSuttle = 30 }));
+            var nodes = Resolve<PlanNodeAppService>();
+            var apply = new NodeSubTemp { Id = trans.Id, NodeId = end.Id, RecOrSend = 1, State = 1, Remark = "运输完成" };
+
+            Assert.Equal(0, await Uow(() => nodes.UpdateNodeSubState(apply)));
+
+            sent.RecTime = DateTime.Now; sent.RecSuttle = 30;
+            await Uow(() => Resolve<TransDataAppService>().Receive(sent));
+            Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
+            Assert.Equal(1, Sub(plan.Id, 2).RecState);
+            Assert.Equal("申请完成", WithUnitOfWork(() => Resolve<IRepository<PlanLog, Guid>>().Single(x => x.PlanId == plan.Id).LogType));
+        }
     }
 }
