@@ -74,7 +74,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task Dispatch_and_receipt_are_recorded_summed_listed_and_exported()
+        public async Task Dispatch_and_receipt_are_recorded_summed_listed_exported_and_shown_on_the_dashboard()
         {
             var plan = await CreatePlan();
             var trans = Sub(plan.Id, 2);
@@ -97,6 +97,13 @@ namespace DALREREL.TORNEVEL.Tests.TM
 
             var file = (FileStreamResult)WithUnitOfWork(() => Resolve<TransDataExportController>().ExportToExcel(new TransDataExportSearchDto { PlanId = plan.Id, NodesSubId = trans.Id, NodesSubType = 2, SectionName = "运输1" }));
             Assert.True(file.FileStream.Length > 0);
+
+            //核对日（前天）的过磅合计附在今日发货人后
+            await Uow(() => service.Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, VVCode = "鲁A002", UnitName = "运输公司", SendTime = DateTime.Today.AddDays(-2).AddHours(9), SendSuttle = 20 }));
+            var today = WithUnitOfWork(() => service.GetTodayTransData());
+            Assert.Equal(30m, today["SendSuttle"]);
+            Assert.Equal(29m, today["RecSuttle"]);
+            Assert.Contains("昨日累计：1 20", Newtonsoft.Json.JsonConvert.SerializeObject(today["GroupSend"]));
 
             //已接收的数据不能删除
             Assert.Equal(0, await Uow(() => service.Delete(new EntityDto<Guid>(sent.Id))));

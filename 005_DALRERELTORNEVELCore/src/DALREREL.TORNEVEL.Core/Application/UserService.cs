@@ -15,7 +15,7 @@ using System.Threading.Tasks;
 
 namespace DALREREL.TORNEVEL.Core.Application
 {
-    public class UserService : DomainService
+    public partial class UserService : DomainService
     {
         public AbpSessionExtension AbpSession { get; set; }
         private readonly IRepository<SysUser, long> _repoistory;

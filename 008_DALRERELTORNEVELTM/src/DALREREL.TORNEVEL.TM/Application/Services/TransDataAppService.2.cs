@@ -15,16 +15,12 @@ using System.Linq.Dynamic.Core;
 using Abp.Authorization;
 using DALREREL.TORNEVEL.Core.Application;
 using DALREREL.TORNEVEL.TM.Application;
-using DALREREL.TORNEVEL.TM.Application.Dto;
 
 namespace DALREREL.TORNEVEL.TM.Application.Services
 {
     [AbpAuthorize()]
-    public class TransDataAppService : ApplicationService
+    public partial class TransDataAppService : ApplicationService
     {
-        public UserService UserService { get; set; }
-        private readonly IRepository<PlanNodesTransData, Guid> _repository;
-        private readonly IRepository<Plan, Guid> _planRepository;
 
         [DisableAuditing]
         public Dictionary<string, object> GetTodayTransData()
