@@ -53,7 +53,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         private Task Uow(Func<Task> func) => WithUnitOfWorkAsync(func);
 
         [Fact]
-        public async Task A_plan_is_created_with_routes_nodes_and_subs_listed_viewed_and_deleted()
+        public async Task A_plan_is_created_with_routes_nodes_and_subs_listed_viewed_edited_and_deleted()
         {
             var plans = Resolve<PlanAppService>();
             var created = await CreatePlan();
@@ -65,6 +65,18 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal("汽运1", view.NodeList[1].Data.Single().SubName);
             Assert.Equal("运输1", Sub(created.Id, 2).PlanNode.NodeName);
             Assert.NotNull(WithUnitOfWork(() => plans.GetAgentPlanInfo(created.Id)));
+
+            //编辑并审核：计划量、运输量，删除一个运输节点
+            view.Plan.PlanAmount = 120;
+            view.Plan.PlanState = 1;
+            view.NodeList[1].Data[0].PlanSendAmount = 60;
+            await Uow(() => plans.Update(view));
+            Assert.Equal(60, Sub(created.Id, 2).PlanSendAmount);
+            view = WithUnitOfWork(() => plans.Get(created.Id));
+            Assert.Equal(120, view.Plan.PlanAmount);
+            view.NodeList.RemoveAt(1);
+            await Uow(() => plans.Update(view));
+            Assert.Equal(new[] { 1, 4 }, WithUnitOfWork(() => plans.Get(created.Id)).NodeList.Select(x => x.Type).ToArray());
 
             //节点未全部完成时计划不能关闭
             Assert.Equal(0, await Uow(() => plans.UpdatePlanState(new EntityDto<Guid>(created.Id))));
@@ -188,6 +200,22 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
             Assert.Equal(1, Sub(plan.Id, 2).RecState);
             Assert.Equal("申请完成", WithUnitOfWork(() => Resolve<IRepository<PlanLog, Guid>>().Single(x => x.PlanId == plan.Id).LogType));
+        }
+
+        [Fact]
+        public async Task A_platform_delegation_is_assigned_to_a_user_and_released_on_delete()
+        {
+            var plan = await CreatePlan(1);
+            var trans = Sub(plan.Id, 2);
+            await Uow(() => Resolve<AgentAppService>().Create(new PlanNodesAgentDto { PlanId = plan.Id, NodeId = trans.NodeId, NodeSubId = trans.Id, AgentType = 1, BusinessTypes = "1-2", BusinessContent = "发货" }));
+            var assign = Resolve<AgentAssignAppService>();
+            var open = (await Uow(() => assign.GetAgentList(new AgentPlanSearchDto { SearchType = 0, MaxResultCount = 10 }))).Items.Single();
+
+            Assert.True(await Uow(() => assign.Save(new List<PlanNodesAgentDto> { new PlanNodesAgentDto { Id = open.Id, AgentUserIds = "1", AgentUserName = "Admin", AgentUserTel = "13800000000" } })));
+            Assert.Equal(1, (await Uow(() => assign.GetAgentList(new AgentPlanSearchDto { SearchType = 1, MaxResultCount = 10 }))).Items.Single().AgentUserId);
+
+            await Uow(() => assign.DeleteAsync(new EntityDto<Guid>(open.Id)));
+            Assert.Null((await Uow(() => assign.GetAgentList(new AgentPlanSearchDto { SearchType = 0, MaxResultCount = 10 }))).Items.Single().AgentUserId);
         }
     }
 }
