@@ -1,5 +1,6 @@
 using Abp.Application.Services.Dto;
 using Abp.Domain.Repositories;
+using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Application.Services;
 using DALREREL.TORNEVEL.TM.Controllers;
@@ -216,6 +217,28 @@ namespace DALREREL.TORNEVEL.Tests.TM
 
             await Uow(() => assign.DeleteAsync(new EntityDto<Guid>(open.Id)));
             Assert.Null((await Uow(() => assign.GetAgentList(new AgentPlanSearchDto { SearchType = 0, MaxResultCount = 10 }))).Items.Single().AgentUserId);
+        }
+
+        [Fact]
+        public async Task A_weighing_record_is_changed_with_history_given_a_train_bill_and_area_and_confirmed()
+        {
+            var plan = await CreatePlan();
+            var trans = Sub(plan.Id, 2);
+            var service = Resolve<TransDataAppService>();
+            var sent = await Uow(() => service.Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, VVCode = "鲁A001", UnitName = "运输公司", Driver = "张三", DriverTel = "13800000000", LoadWeight = 30, SendTime = DateTime.Now, SendSuttle = 30 }));
+
+            sent.VVCode = "鲁A009"; sent.Remark = "换车";
+            await Uow(() => service.Change(sent));
+            Assert.Equal("鲁A001", WithUnitOfWork(() => service.GetTransDataChangeList(sent.Id)).Items.Single().VVCode);
+
+            await Uow(() => service.UploadTrainBill(new TrainBill { PlanId = plan.Id, NodeSubId = trans.Id, BillType = 2, TransDataIds = new List<string> { sent.Id.ToString() },
+                Attachments = new List<AttachmentsDto> { new AttachmentsDto { OldName = "票.jpg", NewName = "a.jpg", Suffix = ".jpg", Size = 1, Url = "/upload/a.jpg" } } }));
+            Assert.Equal("/upload/a.jpg", WithUnitOfWork(() => service.GetTransDataBillList(sent.Id, 2)).Single().BillUrl);
+
+            await Uow(() => service.AllotWHArea(new Allot { IdList = new List<Guid> { sent.Id }, RecOrSend = 2, WHAreaName = "一号垛位" }));
+            await Uow(() => service.DataAllConfirm(new ConfirmData { PlanId = plan.Id, PlanNodeSubId = trans.Id }));
+            var saved = WithUnitOfWork(() => Resolve<IRepository<PlanNodesTransData, Guid>>().Get(sent.Id));
+            Assert.Equal(("鲁A009", true, "一号垛位", 1), (saved.VVCode, saved.IsChange, saved.WHAreaName, saved.ConfirmState));
         }
     }
 }
