@@ -163,7 +163,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task A_handover_order_is_created_with_its_plan_listed_viewed_and_deleted_with_it()
+        public async Task A_handover_order_is_created_with_its_plan_given_weighing_data_and_deleted_with_it()
         {
             var handovers = Resolve<HandoverAppService>();
             var created = await Uow(() => handovers.Create(new HandoverDto
@@ -178,6 +178,14 @@ namespace DALREREL.TORNEVEL.Tests.TM
             var plan = WithUnitOfWork(() => Resolve<IRepository<Plan, Guid>>().Get(created.PlanId.Value));
             Assert.True(plan.IsHandoverUpdata);
             Assert.Equal("一号库", Sub(plan.Id, 1).SubName);
+
+            //交货数据：新增、修改后累计已发运量
+            var data = new HandoverNodesTransDataDto { HandoverId = created.Id, HandoverNodesId = created.HandoverNodes[0].Id, VVCode = "鲁A001", UnitName = "运输公司", SendTime = DateTime.Now, SendSuttle = 20 };
+            data = await Uow(() => handovers.CreateTransData(data));
+            Assert.Equal(20, data.PlanSendAmount);
+            data.SendSuttle = 25;
+            Assert.Equal(25, (await Uow(() => handovers.UpdateTransData(data))).PlanSendAmount);
+            Assert.Equal(25, WithUnitOfWork(() => handovers.GetTransData(new EntityDto<Guid>(data.Id))).SendSuttle);
 
             await Uow(() => handovers.Delete(new EntityDto<Guid>(created.Id)));
             Assert.Equal(0, (await Uow(() => handovers.GetAll(new PlanSearchDto { MaxResultCount = 10 }))).TotalCount);

@@ -59,11 +59,11 @@ namespace DALREREL.TORNEVEL.TM.Controllers
                 new Tuple<string, string>("发货皮重","SendTare"),
                 new Tuple<string, string>("发货毛重","SendGross"),
                 new Tuple<string, string>("发货净重","SendSuttle"),
-                new Tuple<string, string>("发货人","Driver"),
+                new Tuple<string, string>("发货人","SendUserName"),
                 new Tuple<string, string>("收货皮重","RecTare"),
                 new Tuple<string, string>("收货毛重","RecGross"),
                 new Tuple<string, string>("收货净重","RecSuttle"),
-                new Tuple<string, string>("涨亏吨","RecTare"),
+                new Tuple<string, string>("涨亏吨","Profit"),
                 new Tuple<string, string>("收货时间","RecTime"),
                 new Tuple<string, string>("收货人","ReceiveUserName"),
              
