@@ -193,7 +193,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task A_transport_completion_is_applied_for_only_once_every_dispatch_is_received_and_logged()
+        public async Task A_transport_completion_is_applied_for_once_every_dispatch_is_received_then_confirmed_and_revoked_with_logs()
         {
             var plan = await CreatePlan(1);
             var trans = Sub(plan.Id, 2);
@@ -209,6 +209,15 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
             Assert.Equal(1, Sub(plan.Id, 2).RecState);
             Assert.Equal("申请完成", WithUnitOfWork(() => Resolve<IRepository<PlanLog, Guid>>().Single(x => x.PlanId == plan.Id).LogType));
+
+            //确认完成：目的地节点完成；撤销：节点回到执行中并记录日志
+            apply.State = 2;
+            Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
+            Assert.Equal(2, Sub(plan.Id, 4).PlanNode.NodeState);
+            apply.State = 4;
+            Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
+            Assert.Equal(1, Sub(plan.Id, 4).PlanNode.NodeState);
+            Assert.Contains("撤销完成", WithUnitOfWork(() => Resolve<IRepository<PlanLog, Guid>>().GetAllList(x => x.PlanId == plan.Id)).Select(x => x.LogType));
         }
 
         [Fact]

@@ -205,7 +205,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             else if (input.State == 4)
             {
                 //撤销
-                PlanNodes planNodeTrans = input.Id != input.NodeId ? _planNodesRepository.Get(transNode.NodeId) : storeNodeSub.PlanNode;
+                PlanNodes planNodeTrans = input.Id != input.NodeId ? _planNodesRepository.GetAll().AsNoTracking().First(x => x.Id == transNode.NodeId) : storeNodeSub.PlanNode;
                 transNode.PlanNode.NodeState = 1;
                 if (transNode.Id != storeNodeSub.Id)
                 {
