@@ -10,7 +10,7 @@ using Microsoft.EntityFrameworkCore;
 
 namespace Abp.EntityFrameworkCore.Repositories
 {
-    public class EfCoreRepositoryBase<TDbContext, TEntity, TPrimaryKey> : AbpRepositoryBase<TEntity, TPrimaryKey>, IRepositoryWithDbContext
+    public class EfCoreRepositoryBase<TDbContext, TEntity, TPrimaryKey> : AbpRepositoryBase<TEntity, TPrimaryKey>, IRepositoryWithDbContext, ISupportsExplicitLoading<TEntity, TPrimaryKey>
         where TDbContext : DbContext
         where TEntity : class, IEntity<TPrimaryKey>
     {
@@ -34,6 +34,19 @@ namespace Abp.EntityFrameworkCore.Repositories
         }
 
         public override TEntity Insert(TEntity entity) => Table.Add(entity).Entity;
+
+        /// <summary>Loads a navigation of a tracked entity (ABP's EnsureCollectionLoaded / EnsurePropertyLoaded).</summary>
+        public Task EnsureCollectionLoadedAsync<TProperty>(TEntity entity, Expression<Func<TEntity, System.Collections.Generic.IEnumerable<TProperty>>> collectionExpression, System.Threading.CancellationToken cancellationToken) where TProperty : class
+            => Context.Entry(entity).Collection(collectionExpression).LoadAsync(cancellationToken);
+
+        public void EnsureCollectionLoaded<TProperty>(TEntity entity, Expression<Func<TEntity, System.Collections.Generic.IEnumerable<TProperty>>> collectionExpression, System.Threading.CancellationToken cancellationToken) where TProperty : class
+            => Context.Entry(entity).Collection(collectionExpression).Load();
+
+        public Task EnsurePropertyLoadedAsync<TProperty>(TEntity entity, Expression<Func<TEntity, TProperty>> propertyExpression, System.Threading.CancellationToken cancellationToken) where TProperty : class
+            => Context.Entry(entity).Reference(propertyExpression).LoadAsync(cancellationToken);
+
+        public void EnsurePropertyLoaded<TProperty>(TEntity entity, Expression<Func<TEntity, TProperty>> propertyExpression, System.Threading.CancellationToken cancellationToken) where TProperty : class
+            => Context.Entry(entity).Reference(propertyExpression).Load();
 
         /// <summary>Saves first when the key is made by the database (int keys), so the id is known.</summary>
         public override TPrimaryKey InsertAndGetId(TEntity entity)
