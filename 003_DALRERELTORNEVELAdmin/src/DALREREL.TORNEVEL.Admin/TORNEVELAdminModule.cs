@@ -2,7 +2,6 @@ using Abp.AspNetCore;
 using Abp.Dependency;
 using Abp.Modules;
 using Abp.Reflection.Extensions;
-using Abp.Web.Extensions;
 using AutoMapper;
 using DALREREL.TORNEVEL.Navigation;
 using Microsoft.AspNetCore.Hosting;
@@ -12,11 +11,13 @@ using Abp.AutoMapper;
 using Abp.EntityFrameworkCore.Configuration;
 using Microsoft.EntityFrameworkCore;
 using DALREREL.TORNEVEL.Admin.Localization;
+using DALREREL.TORNEVEL.Pub;
 
 namespace DALREREL.TORNEVEL.Admin
 {
     [DependsOn(
-        typeof(TORNEVELCoreModule)
+        typeof(TORNEVELCoreModule),
+        typeof(TORNEVELPubModule)
     )]
     public class TORNEVELAdminModule : AbpModule
     {
@@ -54,7 +55,7 @@ namespace DALREREL.TORNEVEL.Admin
             var thisAssembly = typeof(TORNEVELAdminModule).GetAssembly();
             IocManager.RegisterAssemblyByConvention(thisAssembly);
 
-            Configuration.Modules.AbpAutoMapper().Configurators.Add(cfg => cfg.AddProfiles(thisAssembly));
+            Configuration.Modules.AbpAutoMapper().Configurators.Add(cfg => cfg.AddMaps(thisAssembly));
         }
     }
 }

@@ -15,7 +15,7 @@ namespace DALREREL.TORNEVEL.Admin
             var builder = new DbContextOptionsBuilder<AdminDbContext>();
             var configuration = AppConfigurations.Get(path);
 
-            DbContextOptionsConfigurer<AdminDbContext>.Configure(builder, configuration.GetConnectionString("ZKJCNEWTest"));
+            DbContextOptionsConfigurer<AdminDbContext>.Configure(builder, configuration.GetConnectionString("Default"));
 
             return new AdminDbContext(builder.Options);
         }

@@ -18,7 +18,7 @@ using DALREREL.TORNEVEL.Admin.Application.Dtos;
 using DALREREL.TORNEVEL.Core.Application;
 using DALREREL.TORNEVEL.Core;
 using DALREREL.TORNEVEL.Authorization.Users;
-using DALREREL.TORNEVEL.Core.Email;
+using Abp.Net.Mail;
 using DALREREL.TORNEVEL.Core.Message;
 using Abp.Auditing;
 using DALREREL.TORNEVEL.Notifications;
@@ -89,6 +89,10 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
 
             return 0;
         }
+        [RemoteService(false)]
+        public override CustomerDto Create(CustomerDto input) => base.Create(input);
+        [RemoteService(false)]
+        public override CustomerDto Update(CustomerDto input) => base.Update(input);
 
         /// <summary>
         /// 关闭/启用客户

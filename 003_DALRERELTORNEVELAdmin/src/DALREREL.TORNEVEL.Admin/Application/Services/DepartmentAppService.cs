@@ -13,7 +13,6 @@ using DALREREL.TORNEVEL.Admin.Dtos;
 using DALREREL.TORNEVEL.Authorization.Users;
 using DALREREL.TORNEVEL.Core;
 using DALREREL.TORNEVEL.Core.Application;
-using DALREREL.TORNEVEL.DingTalks.ClientApis;
 using DALREREL.TORNEVEL.Departments;
 
 namespace DALREREL.TORNEVEL.Admin.Application.Services

@@ -88,7 +88,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
         }
 
 
-        public override async Task<RoleDto> Create(RoleDto input)
+        public override async Task<RoleDto> CreateAsync(RoleDto input)
         {
             var role = ObjectMapper.Map<SysRole>(input);
             role.RoleCode = billNumberManage.GetNewBillNumber(nameof(role.RoleCode), true);
@@ -99,7 +99,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
             return MapToEntityDto(role);
         }
 
-        public override async Task<RoleDto> Update(RoleDto input)
+        public override async Task<RoleDto> UpdateAsync(RoleDto input)
         {
             var role = Repository.FirstOrDefaultAsync(x => x.Id == input.Id).Result;
             ObjectMapper.Map(input, role);
@@ -107,7 +107,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
             return MapToEntityDto(role);
         }
 
-        public override async Task<RoleDto> Get(EntityDto<string> input)
+        public override async Task<RoleDto> GetAsync(EntityDto<string> input)
         {
             var role = await Repository.FirstOrDefaultAsync(x => x.Id == input.Id);
             return MapToEntityDto(role);

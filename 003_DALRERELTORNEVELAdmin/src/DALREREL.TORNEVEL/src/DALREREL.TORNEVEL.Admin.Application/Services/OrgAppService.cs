@@ -9,17 +9,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DALREREL.TORNEVEL.Admin.Authorization;
 using DALREREL.TORNEVEL.Admin.Application.Dtos;
-using DALREREL.TORNEVEL.Admin.Application.Infrastructure;
 using DALREREL.TORNEVEL.Admin.Dtos;
 using DALREREL.TORNEVEL.Authorization.Roles;
 using DALREREL.TORNEVEL.Authorization.Users;
 using DALREREL.TORNEVEL.Core;
 using DALREREL.TORNEVEL.Core.Application;
 using DALREREL.TORNEVEL.Core.DbConfig;
-using DALREREL.TORNEVEL.Edm.Application.Dtos;
-using DALREREL.TORNEVEL.Edm.Domain.Service;
 using DALREREL.TORNEVEL.Organizations;
 using DALREREL.TORNEVEL.Pub.Domain.Service;
 using Abp.Domain.Entities;
@@ -112,6 +108,10 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
             _associated.Insert(customerAssociated);
             CurrentUnitOfWork.SaveChanges();
         }
+        [RemoteService(false)]
+        public override OrgInfoDto Create(OrgInfoDto input) => base.Create(input);
+        [RemoteService(false)]
+        public override OrgInfoDto Update(OrgInfoDto input) => base.Update(input);
         public override void Delete(EntityDto<Guid> input)
         {
             _customerInfo.Delete(input.Id);
