@@ -91,7 +91,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
                 return await _userManager.CreateAsync(user);
             });
             if (!string.IsNullOrEmpty(input.DeptId))
-                _userDepartmentRepository.Insert(new UserDepartment { DepartmentId = Guid.Parse(input.DeptId), IsMain = true });
+                _userDepartmentRepository.Insert(new UserDepartment { UserId = userObj.Id, OrgId = userService.OrgId.Value, DepartmentId = Guid.Parse(input.DeptId), IsMain = true });
             CurrentUnitOfWork.SaveChanges();
 
             return MapToEntityDto(userObj);
@@ -139,7 +139,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
                         userDept.IsMain = false;
                         _userDepartmentRepository.Update(userDept);
                     }
-                    _userDepartmentRepository.Insert(new UserDepartment { UserId = input.Id, DepartmentId = tempDeptId, IsMain = true });
+                    _userDepartmentRepository.Insert(new UserDepartment { UserId = input.Id, OrgId = userService.OrgId.Value, DepartmentId = tempDeptId, IsMain = true });
                 }
                 else
                 {
@@ -177,7 +177,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
         public override CreateUserDto Get(EntityDto<long> input)
         {
             var userId = input.Id == 0 ? userService.UserId : input.Id;
-            var entity = Repository.GetAll().Include(x => x.Roles).Where(x => x.Id == userId).AsNoTracking().FirstOrDefault();
+            var entity = Repository.GetAll().Include(x => x.Roles).Include(x => x.Orgs).ThenInclude(o => o.Org).Where(x => x.Id == userId).AsNoTracking().FirstOrDefault();
             var dto = ObjectMapper.Map<CreateUserDto>(entity);
             List<string> roleIds = new List<string>();
             foreach (var role in entity.Roles)

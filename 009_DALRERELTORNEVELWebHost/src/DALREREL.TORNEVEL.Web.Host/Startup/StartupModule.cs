@@ -13,7 +13,7 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
 
         , typeof(DALREREL.TORNEVEL.Pub.TORNEVELPubModule)
 
-        //, typeof(DALREREL.TORNEVEL.Admin.TORNEVELAdminModule)
+        , typeof(DALREREL.TORNEVEL.Admin.TORNEVELAdminModule)
 
         //, typeof(DALREREL.TORNEVEL.Contract.TORNEVELContractModule)
 

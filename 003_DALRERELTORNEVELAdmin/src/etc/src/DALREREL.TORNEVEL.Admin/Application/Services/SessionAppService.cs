@@ -4,6 +4,7 @@ using Abp.Collections.Extensions;
 using Abp.Dependency;
 using Abp.Domain.Repositories;
 using Abp.Runtime.Caching;
+using Abp.Threading;
 using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
@@ -50,6 +51,9 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
         [DisableAuditing]
         public async Task<List<ViewMenus>> GetMenus()
         {
+            //当前用户菜单缓存（DeleteCache 清除）
+            return (List<ViewMenus>)await cacheManager.GetCache("MenuCache").GetAsync("MenuCache@" + AbpSession.UserId, async _ =>
+            {
             //菜单
             var all = _repository.GetAllIncluding(x => x.Children)
                 .Where(x => x.IsEnabled == true && x.IsVisible == true)
@@ -58,6 +62,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
             var viewMenus = new List<ViewMenus>();
             await FillMenus(null, all, viewMenus);
             return viewMenus;
+            });
         }
 
         private async Task FillMenus(string parentId, ICollection<SysMenus> sysMenus, IList<ViewMenus> viewMenus)
@@ -82,7 +87,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
                     viewMenus.Add(showMenus);
                     if (item.Children != null && item.Children.Count > 0)
                     {
-                        await FillMenus(item.Id, item.Children, showMenus.Child);
+                        await FillMenus(item.Id, sysMenus, showMenus.Child);
                     }
                 }
             }
@@ -145,6 +150,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
             }
             var user = userService.GetUserByIdAsync(AbpSession.UserId.Value);
             user.DeviceId = deviceId;
+            AsyncHelper.RunSync(() => userService.sysUserManager.UpdateAsync(user));
             CurrentUnitOfWork.SaveChanges();
             return deviceId;
         }
