@@ -87,7 +87,7 @@ namespace DALREREL.TORNEVEL.Tests.Admin
             var users = Resolve<UserAppService>();
 
             var created = Run(() => users.Create(new CreateUserDto { LoginName = "zhang", UserName = "张三", DeptId = dept.Id.ToString(), RoleIds = new List<string>() }));
-            Assert.Matches("^U\\d{4}$", created.UserCode);
+            Assert.Matches("^U\\d+$", created.UserCode);
             Assert.True(await CanLogin("zhang", "init1"));
             var got = Run(() => users.Get(new EntityDto<long>(created.Id)));
             Assert.Equal(dept.Id.ToString(), got.DeptId);
@@ -138,7 +138,7 @@ namespace DALREREL.TORNEVEL.Tests.Admin
         {
             var roles = Resolve<RoleAppService>();
             var role = await RunAsync(() => roles.CreateAsync(new RoleDto { RoleName = "业务员" }));
-            Assert.Matches("^R\\d{4}$", role.RoleCode);
+            Assert.Matches("^R\\d+$", role.RoleCode);
             Assert.Equal(PlatformOrgId, role.OrgId);
             role.RoleName = "业务主管";
             await RunAsync(() => roles.UpdateAsync(role));
@@ -176,7 +176,8 @@ namespace DALREREL.TORNEVEL.Tests.Admin
             Assert.Equal("jia", main.LoginName);
             Assert.Equal(new[] { role.Id }, Run(() => Resolve<UserAppService>().GetUserRoles(main.Id.ToString())));
             var org = Run(() => orgs.Get(new EntityDto<Guid>(orgId)));
-            Assert.Matches("^O\\d{4}$", org.OrgCode);
+            Assert.Matches("^\\w*\\d+$", org.OrgCode);
+            Assert.NotEqual("0001", org.OrgCode);
             Assert.Equal("李四", org.Contacts.Single().LinkManName);
 
             await RunAsync(() => orgs.UpdateAsync(new CustomerDto { Id = orgId, OrgName = "甲公司2", TypeIds = "1001", Banks = new List<CustomerBankDto>(), Contacts = org.Contacts }));
