@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using DALREREL.TORNEVEL.Core.Application;
 using DALREREL.TORNEVEL.SI.Application.Dtos;
 using DALREREL.TORNEVEL.SI.Domain.Entities;
-using DALREREL.TORNEVEL.SI.Domain.Repositories;
 
 namespace DALREREL.TORNEVEL.SI.Application.Services
 {

@@ -17,7 +17,6 @@ using System.Threading.Tasks;
 using DALREREL.TORNEVEL.Contract.Domain.Entities;
 using DALREREL.TORNEVEL.Core.Application;
 using DALREREL.TORNEVEL.Notifications;
-using DALREREL.TORNEVEL.Notifications.Dtos;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using DALREREL.TORNEVEL.Pub.Domain.Service;
 using DALREREL.TORNEVEL.SI.Application.Dtos;
@@ -100,14 +99,14 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
         public async Task<PagedResultDto<dynamic>> GetAssayRangeList(AssayRangesInputDto input)
         {
             var query = _assayRangeRespository.GetAll()
-                .WhereIf(input.ContractId.HasValue, x => x.ContractId.Equals(input.ContractId))
-                .WhereIf(input.PlanId.HasValue, x => x.PlanId.Equals(input.PlanId))
-                .WhereIf(input.HandoverId.HasValue, x => x.HandoverId.Equals(input.HandoverId))
-                .WhereIf(input.AssayId.HasValue, x => x.AssayId.Equals(input.AssayId))
-                .WhereIf(input.NodeId.HasValue, x => x.NodeId.Equals(input.NodeId))
-                .WhereIf(input.NodeSubId.HasValue, x => x.NodeSubId.Equals(input.NodeSubId));
+                .WhereIf(input.ContractId.HasValue, x => x.AssayMain.ConId == input.ContractId)
+                .WhereIf(input.PlanId.HasValue, x => x.AssayMain.PlanId == input.PlanId)
+                .WhereIf(input.HandoverId.HasValue, x => x.AssayMain.HandoverId == input.HandoverId)
+                .WhereIf(input.AssayId.HasValue, x => x.AssayMainId == input.AssayId)
+                .WhereIf(input.NodeId.HasValue, x => x.AssayMain.TransNodeId == input.NodeId)
+                .WhereIf(input.NodeSubId.HasValue, x => x.AssayMain.PlanNodeSubId == input.NodeSubId);
             var count = await query.CountAsync();
-            dynamic list = (await query.ToListAsync()).Select(x => new { x.Id, x.Name }).ToList();
+            dynamic list = (await query.ToListAsync()).Select(x => new { x.Id, Name = x.VVCode }).ToList();
             return new PagedResultDto<dynamic>(count, list);
         }
         /// <summary>
@@ -213,12 +212,12 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
         public async Task<PagedResultDto<AssayRejectDto>> GetRejectList(AssayRejectInputDto input, int rejectMode)
         {
             var query = _assayRejectRespository.GetAll().WhereIf(rejectMode > 0, x => x.RejectMode == rejectMode)
-                .WhereIf(input.ContractId.HasValue, x => x.ContractId.Equals(input.ContractId))
-                .WhereIf(input.PlanId.HasValue, x => x.PlanId.Equals(input.PlanId))
-                .WhereIf(input.HandoverId.HasValue, x => x.HandoverId.Equals(input.HandoverId))
-                .WhereIf(input.AssayId.HasValue, x => x.AssayId.Equals(input.AssayId))
-                .WhereIf(input.NodeId.HasValue, x => x.NodeId.Equals(input.NodeId))
-                .WhereIf(input.NodeSubId.HasValue, x => x.NodeSubId.Equals(input.NodeSubId));
+                .WhereIf(input.ContractId.HasValue, x => x.AssaySub.AssayMain.ConId == input.ContractId)
+                .WhereIf(input.PlanId.HasValue, x => x.AssaySub.AssayMain.PlanId == input.PlanId)
+                .WhereIf(input.HandoverId.HasValue, x => x.AssaySub.AssayMain.HandoverId == input.HandoverId)
+                .WhereIf(input.AssayId.HasValue, x => x.AssaySubId == input.AssayId)
+                .WhereIf(input.NodeId.HasValue, x => x.AssaySub.AssayMain.TransNodeId == input.NodeId)
+                .WhereIf(input.NodeSubId.HasValue, x => x.AssaySub.AssayMain.PlanNodeSubId == input.NodeSubId);
             var count = await query.CountAsync();
             List<AssayReject> resultList = await query.OrderByDescending(x => x.CreationTime).PageBy(input).ToListAsync();
             var result = new PagedResultDto<AssayRejectDto>(count, ObjectMapper.Map<List<AssayRejectDto>>(resultList));

@@ -34,5 +34,26 @@ namespace DALREREL.TORNEVEL.SI.Application.Dtos
         /// 数据操作类型   表格录入类型OptType=InputGrid  抽屉录入类型 OptType=Drawer
         /// </summary>
         public virtual string OptType { get; set; }
+
+        /// <summary>
+        /// 仅取含不合格检测报告的化验单
+        /// </summary>
+        public virtual bool WithReportInfo { get; set; }
+        /// <summary>
+        /// 委托合同id
+        /// </summary>
+        public virtual Guid conId { get; set; }
+        /// <summary>
+        /// 检测(确认)单位id
+        /// </summary>
+        public virtual Guid orgId { get; set; }
+        /// <summary>
+        /// 创建来源(1、web 2、小程序)
+        /// </summary>
+        public virtual int CreationPlatform { get; set; }
+        /// <summary>
+        /// 委托模式(AssayMain.AssayMode)
+        /// </summary>
+        public virtual string AssayType { get; set; }
     }
 }

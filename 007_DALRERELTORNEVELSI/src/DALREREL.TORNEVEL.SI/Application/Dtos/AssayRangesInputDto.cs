@@ -9,5 +9,11 @@ namespace DALREREL.TORNEVEL.SI.Application.Dtos
     public class AssayRangesInputDto : RequestQueryBaseDto
     {
         public Guid Id { get; set; }
+        public Guid? AssayId { get; set; }
+        public Guid? ContractId { get; set; }
+        public Guid? PlanId { get; set; }
+        public Guid? HandoverId { get; set; }
+        public Guid? NodeId { get; set; }
+        public Guid? NodeSubId { get; set; }
     }
 }

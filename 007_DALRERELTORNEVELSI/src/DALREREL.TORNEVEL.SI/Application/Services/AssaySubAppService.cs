@@ -1,6 +1,7 @@
 using Abp.Application.Services;
 using Abp.Application.Services.Dto;
 using Abp.Authorization;
+using Abp.Linq.Extensions;
 using Abp.Domain.Repositories;
 using Abp.EntityFrameworkCore;
 using Abp.UI;
@@ -18,13 +19,10 @@ using DALREREL.TORNEVEL.Core.Dto;
 using DALREREL.TORNEVEL.Core.Enums;
 using DALREREL.TORNEVEL.Pub;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
-using DALREREL.TORNEVEL.Pub.Domain.Services;
-using DALREREL.TORNEVEL.Pub.Extensions;
 using DALREREL.TORNEVEL.SI.Application.Dtos;
 using DALREREL.TORNEVEL.SI.Domain;
 using DALREREL.TORNEVEL.SI.Domain.Entities;
 using DALREREL.TORNEVEL.SI.Domain.Enums;
-using DALREREL.TORNEVEL.SI.Domain.Services;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 
@@ -35,12 +33,12 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
     /// </summary>
     public partial class AssaySubAppService : AsyncCrudAppService<AssaySub, AssaySubDto, Guid, AssayInputDto>, IAssaySubAppService
     {
-        public virtual async Task<PagedResultDto<AssaySubDto>> GetPageByAssaySampleAsync(EntityDto<Guid> input)
+        public virtual async Task<PagedResultDto<AssaySubDto>> GetPageByAssaySampleAsync(AssayInputDto input)
         {
             var q = Repository.GetAll()
                 .Include(r => r.AssayMain)
                 .Include(r => r.AssayLabReports)
-                .Where(r => r.AssayMain.State == (int)AssayStateEnum.TakeEffect && (r.State == (int)AssaySubStateEnum.Tested || r.State == (int)AssaySubStateEnum.Reject));
+                .Where(r => (r.State == (int)AssaySubStateEnum.Tested || r.State == (int)AssaySubStateEnum.Reject));
 
             if (input is AssayInputDto)
             {
@@ -76,7 +74,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
 
                 q = q.Where(r => r.State == (int)AssaySubStateEnum.Tested);
 
-                var qList = await q.OrderByDescending("Id").ToListAsync();
+                var qList = await q.OrderBy("Id desc").ToListAsync();
 
                 var result = qList.Select(r => new AssaySubDto()
                 {
@@ -101,9 +99,9 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                 var inputDto = input as AssayInputDto;
 
                 //如果传入的进样方信息为 SI.Assay.SampleNo、SI.Assay.SampleName、SI.Assay.Sampler
-                if (String.Equals(inputDto.Keyword, "SI.Assay.SampleNo", StringComparison.OrdinalIgnoreCase)
-                    || String.Equals(inputDto.Keyword, "SI.Assay.SampleName", StringComparison.OrdinalIgnoreCase)
-                    || String.Equals(inputDto.Keyword, "SI.Assay.Sampler", StringComparison.OrdinalIgnoreCase))
+                if (String.Equals(inputDto.KeyWord, "SI.Assay.SampleNo", StringComparison.OrdinalIgnoreCase)
+                    || String.Equals(inputDto.KeyWord, "SI.Assay.SampleName", StringComparison.OrdinalIgnoreCase)
+                    || String.Equals(inputDto.KeyWord, "SI.Assay.Sampler", StringComparison.OrdinalIgnoreCase))
                 {
                     //查当前合同当前平台登陆人录入的样品信息
                     q = q.WhereIf(!String.IsNullOrWhiteSpace(inputDto.ConNo), r => r.AssayMain.ConNo == inputDto.ConNo)
@@ -117,7 +115,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                     //如果大于0进行排重(排重) 
                     if (count > 0)
                     {
-                        if (String.Equals(inputDto.Keyword, "SI.Assay.SampleName", StringComparison.OrdinalIgnoreCase))
+                        if (String.Equals(inputDto.KeyWord, "SI.Assay.SampleName", StringComparison.OrdinalIgnoreCase))
                         {
                             q = q.Select(r => new AssaySub()
                             {
@@ -125,7 +123,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                                 SampleName = r.SampleName
                             }).Distinct();
                         }
-                        else if (String.Equals(inputDto.Keyword, "SI.Assay.SampleNo", StringComparison.OrdinalIgnoreCase))
+                        else if (String.Equals(inputDto.KeyWord, "SI.Assay.SampleNo", StringComparison.OrdinalIgnoreCase))
                         {
                             q = q.Select(r => new AssaySub()
                             {
@@ -133,7 +131,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                                 SampleNo = r.SampleNo
                             }).Distinct();
                         }
-                        else if (String.Equals(inputDto.Keyword, "SI.Assay.Sampler", StringComparison.OrdinalIgnoreCase))
+                        else if (String.Equals(inputDto.KeyWord, "SI.Assay.Sampler", StringComparison.OrdinalIgnoreCase))
                         {
                             q = q.Select(r => new AssaySub()
                             {
@@ -142,7 +140,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                             }).Distinct();
                         }
 
-                        var qList = await q.OrderByDescending("Id").ToListAsync();
+                        var qList = await q.OrderBy("Id desc").ToListAsync();
 
                         var result = qList.Select(r => new AssaySubDto()
                         {
@@ -167,8 +165,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                         q = Repository.GetAll()
                             .Include(r => r.AssayMain)
                             .Include(r => r.AssayLabReports)
-                            .Where(r => r.AssayMain.State == (int)AssayStateEnum.TakeEffect
-                                && (r.State == (int)AssaySubStateEnum.Tested || r.State == (int)AssaySubStateEnum.Reject));
+                            .Where(r => (r.State == (int)AssaySubStateEnum.Tested || r.State == (int)AssaySubStateEnum.Reject));
 
                         if (input is AssayInputDto)
                         {
@@ -186,7 +183,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
 
             }
 
-            var list = await q.OrderByDescending("Id").ToListAsync();
+            var list = await q.OrderBy("Id desc").ToListAsync();
 
             var dtoList = new List<AssaySub>();
 

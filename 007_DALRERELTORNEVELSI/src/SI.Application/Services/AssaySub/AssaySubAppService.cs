@@ -37,13 +37,13 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
             {
                 var entity = await Repository.GetAllIncluding(x => x.AssayMain, x => x.AssaySampleRanges, x => x.AssayLabReports).Where(x => x.AssayMain.ConId == input.Id).OrderByDescending(x => x.CreationTime).FirstOrDefaultAsync();
                 var assaySubDtoList = new List<AssaySubDto>();
-                if (entity.CreationTime != null)
+                if (entity != null)
                 {
-                    assaySubDtoList = ObjectMapper.Map<List<AssaySubDto>>(entity);
+                    assaySubDtoList = ObjectMapper.Map<List<AssaySubDto>>(new List<AssaySub> { entity });
                 }
                 return new
                 {
-                    AssayMain = entity.AssayMain,
+                    AssayMain = entity?.AssayMain,
                     AssaySubs = assaySubDtoList
                 };
             });
@@ -150,7 +150,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                             if (confirmOrgMainUser != null)
                             {
                                 var notifyData = GetNotifyData(input.Id, assay.AssayNo, "0401", optType);
-                                await _notificationService.SendMessageAsync(notifyData, _userService.GetSendUsersId());
+                                await _notificationService.SendMessageAsync(notifyData, confirmOrgMainUser.Id);
                             }
                         }
                     }

@@ -10,12 +10,8 @@ using Abp.AutoMapper;
 using Abp.Linq.Extensions;
 using Microsoft.EntityFrameworkCore;
 using DALREREL.TORNEVEL.SI.Application.Dtos;
-using DALREREL.TORNEVEL.SI.Authorization.Permissions;
 using DALREREL.TORNEVEL.SI.Domain.Entities;
-using DALREREL.TORNEVEL.SI.EntityFrameworkCore.Repositories;
 using DALREREL.TORNEVEL.Pub.Application.Services;
-using DALREREL.TORNEVEL.Pub.Domain.Repositories;
-using DALREREL.TORNEVEL.TM.Domain.Repositories;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 
 namespace DALREREL.TORNEVEL.SI.Application.Services
@@ -35,7 +31,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
             try
             {
                 //子表数据集
-                var query = QueryableExtensions.WhereIf(Repository.GetAll(), !string.IsNullOrWhiteSpace(input.AssayType), size => size.AssayMain.AssayType == 1);
+                var query = QueryableExtensions.WhereIf(Repository.GetAll(), !string.IsNullOrWhiteSpace(input.AssayType), size => size.AssayMain.AssayMode == short.Parse(input.AssayType));
                 var totalCount = await AsyncQueryableExecuter.CountAsync(query);
                 if (input.Sorting != null)
                 {

@@ -24,7 +24,6 @@ using DALREREL.TORNEVEL.Core.DbConfig;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using DALREREL.TORNEVEL.Core.Application;
 using Microsoft.EntityFrameworkCore;
-using DALREREL.TORNEVEL.CAS.Application.Dtos;
 using Abp.EntityFrameworkCore;
 using Abp.Linq.Extensions;
 
@@ -61,6 +60,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
             _assayRangeRespository = assayRangeRespository;
             _planRepository = planRepository;
         }
+#if OLD_SCHEMA //旧表结构的化验列表(AssayDate、AssayPlace、JoinWorkName等字段已不存在)，不编译
         /// <summary>
         /// 获取化验集合列表
         /// </summary>
@@ -239,6 +239,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                 throw re;
             }
         }
+#endif
 
 
 
@@ -300,6 +301,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
             }
             return stateName;
         }
+#if OLD_SCHEMA //旧表结构的化验列表，当前列表见 GetAll(AssayInputDto)
 
         /// <summary>
         /// 获取化验单列表
@@ -540,6 +542,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
 
             return new PagedResultDto<object>(0, query);
         }
+#endif
 
 
 
@@ -549,7 +552,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
         /// </summary>
         /// <param name="input"></param>
         /// <returns></returns>
-        public override async Task<AssaySubDto> Update(AssaySubDto input)
+        public override async Task<AssaySubDto> UpdateAsync(AssaySubDto input)
         {
             //将dto转换为对象
             var pla = ObjectMapper.Map<AssaySub>(input);
@@ -572,14 +575,14 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
             }
             if (pla.State == 7 )
             {
-                pla.ConfirmOrgId = GetAgentOrgId(input.AssayMain.PlanId.Value);
+                pla.ConfirmOrgId = GetAgentOrgId(assayMain.PlanId.Value);
             }
 
             if (pla.State == 6 && assayMain.AssayMode == 3)
             {
                 UpdateAssayInfo(pla.AssayMainId, assayMain.ConSubId, assayMain.AssayMode);
             }
-            if (pla.AssayMain.AssayMode == 3)
+            if (assayMain.AssayMode == 3)
             {
                 pla.State = 6;
             }
@@ -591,7 +594,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
             List<AssayLabReport> assayLabReports = _assayLabReportRespository.GetAll().Where(x => x.AssaySubId == input.Id).ToList();
             List<AssaySampleRange> assaySampleRanges = _assaySampleRangeRespository.GetAll().Where(x => x.AssaySubId == input.Id).ToList();
 
-            if (input.AttFiles.Count > 0)
+            if (input.AttFiles?.Count > 0)
             {
                 //上传附件
                 var pubAtts = ObjectMapper.Map<List<Attachments>>(input.AttFiles);
@@ -665,7 +668,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                     assaySubList[i].BatchNo = (i + 1);
                     Repository.Update(assaySubList[i]);
                 }
-                var task = base.Delete(input);
+                var task = base.DeleteAsync(input);
                 uow.Complete();
                 return task;
 

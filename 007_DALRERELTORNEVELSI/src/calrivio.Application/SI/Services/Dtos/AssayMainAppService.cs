@@ -17,7 +17,6 @@ using DALREREL.TORNEVEL.Contract.Domain.Entities;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using DALREREL.TORNEVEL.Core.Domain.Entities;
-using DALREREL.TORNEVEL.StockNode.Domain.Entities;
 using Abp.Domain.Uow;
 using Abp.Authorization;
 using Abp.Auditing;
@@ -73,7 +72,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
         /// <summary>
         /// 新增化验主表(化验通知单),重写
         /// </summary>
-        public override async Task<AssayMainDto> Create(AssayMainDto input)
+        public override async Task<AssayMainDto> CreateAsync(AssayMainDto input)
         {
             var entity = MapToEntity(input);
             entity.CreationOrgName = _userService.OrgInfo != null ? _userService.OrgInfo.OrgName :"";
@@ -110,9 +109,10 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
 					}
 
 					sub.BatchNo = batchNo;
+                sub.AssayNo = billNumberManage.GetNewBillNumber("AssayNo", true);
 					sub.EntrustDatetime = DateTime.Now;
                     sub.CreationOrgName = _userService.OrgInfo.OrgName;
-                    if (sub.AttFiles.Count > 0)
+                    if (sub.AttFiles?.Count > 0)
                     {
                         var file = ObjectMapper.Map<List<Attachments>>(sub.AttFiles);
                         attachmentManage.BatchInsert(file, "SI_AssaySub", sub.Id.ToString());
@@ -125,7 +125,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                 var notify = new NotifyData
                 {
                     MsgCode = "0402",
-                    SendUserId = (Guid)AbpSession.UserId,
+                    SendUserId = AbpSession.UserId.Value,
                     UserName = _userService.UserName
                 };
                 var notifyData = notify;
@@ -186,9 +186,10 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
 					}
 
 					sub.BatchNo = ++batchNo;
+                sub.AssayNo = billNumberManage.GetNewBillNumber("AssayNo", true);
 					sub.EntrustDatetime = DateTime.Now;
                     sub.CreationOrgName = _userService.OrgInfo.OrgName;
-                    if (sub.AttFiles.Count > 0)
+                    if (sub.AttFiles?.Count > 0)
                     {
                         var file = ObjectMapper.Map<List<Attachments>>(sub.AttFiles);
                         attachmentManage.BatchInsert(file, "SI_AssaySub", sub.Id.ToString());
