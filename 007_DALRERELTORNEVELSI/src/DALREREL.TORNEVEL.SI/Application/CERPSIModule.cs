@@ -11,7 +11,7 @@ using DALREREL.TORNEVEL.SI.Application;
 
 namespace DALREREL.TORNEVEL.SI
 {
-    [DependsOn(typeof(TORNEVELCoreModule))]
+    [DependsOn(typeof(TM.CERPTMModule))]
     public class CERPSIModule : AbpModule
     {
         private readonly IHostingEnvironment _env;

@@ -1,11 +1,8 @@
-using Abp.Zero.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore;
 using DALREREL.TORNEVEL.Authorization.Roles;
 using DALREREL.TORNEVEL.Authorization.Users;
-using DALREREL.TORNEVEL.MultiTenancy;
 using DALREREL.TORNEVEL.SI.Domain.Entities;
 using DALREREL.TORNEVEL.Core;
-using DALREREL.TORNEVEL.Core.Domain;
 using DALREREL.TORNEVEL.Contract.Domain.Entities;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using DALREREL.TORNEVEL.TM.Domain.Entities;

@@ -1,5 +1,4 @@
 using AutoMapper;
-using DALREREL.TORNEVEL.Core.Helper;
 using DALREREL.TORNEVEL.SI.Application.Dtos;
 using DALREREL.TORNEVEL.SI.Domain.Entities;
 

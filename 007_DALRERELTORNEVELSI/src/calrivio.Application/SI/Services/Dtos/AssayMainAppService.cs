@@ -16,7 +16,6 @@ using static DALREREL.TORNEVEL.BaseArchives.ModelCode;
 using DALREREL.TORNEVEL.Contract.Domain.Entities;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
-using DALREREL.TORNEVEL.Core.Domain.Entities;
 using Abp.Domain.Uow;
 using Abp.Authorization;
 using Abp.Auditing;
