@@ -1,0 +1,204 @@
+using Abp.Application.Services.Dto;
+using Abp.Domain.Repositories;
+using Abp.Notifications;
+using DALREREL.TORNEVEL.Authorization.Users;
+using DALREREL.TORNEVEL.Contract.Domain.Entities;
+using DALREREL.TORNEVEL.SI.Application;
+using DALREREL.TORNEVEL.SI.Application.Dtos;
+using DALREREL.TORNEVEL.SI.Application.Services;
+using DALREREL.TORNEVEL.SI.Domain.Entities;
+using DALREREL.TORNEVEL.TM.Domain.Entities;
+using Microsoft.EntityFrameworkCore;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace DALREREL.TORNEVEL.Tests.SI
+{
+    public class SITests : TORNEVELTestBase
+    {
+        private readonly Guid _orgB = Guid.NewGuid();
+        private Guid _conId, _conSubId;
+
+        /// <summary>a contract between the admin's organization (seller) and organization B (buyer, confirms SI)</summary>
+        private void SeedContract()
+        {
+            _conId = Guid.NewGuid();
+            _conSubId = Guid.NewGuid();
+            WithUnitOfWork(() =>
+            {
+                Resolve<IRepository<ContractMain, Guid>>().Insert(new ContractMain
+                {
+                    Id = _conId, ConNo = "HT001", SuppDeptId = Session.OrgId, SuppDeptName = "平台", DemanderDeptId = _orgB,
+                    DemanderDeptName = "B公司", DemanderHeadName = "张三", DemanderTelphone = "123", SuppDeptConfirmed = "SI", DemanderConfirmed = "SI"
+                });
+                Resolve<IRepository<ContractSub, Guid>>().Insert(new ContractSub { Id = _conSubId, ConId = _conId });
+            });
+        }
+
+        private AssaySubDto NewSub(short state = 0) => new AssaySubDto
+        {
+            EntrustOrgId = Session.OrgId, State = state, SampleNo = "S1", SampleName = "煤样", AssayCustomerName = "检测中心",
+            AssayLabReports = new List<AssayLabReportDto> { new AssayLabReportDto { StandardId = Guid.NewGuid(), Name = "水分", Value = 8, IsCon = true } },
+            AssaySampleRanges = new List<AssaySampleRangeDto> { new AssaySampleRangeDto { VVCode = "V1" }, new AssaySampleRangeDto { VVCode = "V2" } }
+        };
+
+        private Task<AssayMainDto> CreateMain(short assayMode, params AssaySubDto[] subs) =>
+            WithUnitOfWorkAsync(() => Resolve<AssayMainAppService>().CreateAsync(new AssayMainDto
+            {
+                ConId = _conId, ConNo = "HT001", ConSubId = _conSubId, PlanCode = "P001", AssayMode = assayMode, AssaySubs = subs.ToList()
+            }));
+
+        private List<AssaySub> Subs(Guid mainId) => WithUnitOfWork(() => Resolve<IRepository<AssaySub, Guid>>().GetAll().AsNoTracking()
+            .Where(x => x.AssayMainId == mainId).OrderBy(x => x.BatchNo).ToList());
+
+        [Fact]
+        public async Task Assay_order_create_numbers_batches_fills_the_counterparty_and_extend_adds_batches()
+        {
+            SeedContract();
+            var main = await CreateMain(3, NewSub(3), NewSub(3));
+
+            var subs = Subs(main.Id);
+            Assert.Equal(new[] { 1, 2 }, subs.Select(x => x.BatchNo));
+            Assert.All(subs, x => Assert.StartsWith("HY", x.AssayNo));
+            Assert.NotEqual(subs[0].AssayNo, subs[1].AssayNo);
+            Assert.All(subs, x => { Assert.Equal(_orgB, x.EntrustOrgId2); Assert.Equal("B公司", x.EntrustCustomerName2); Assert.Equal(7, x.State); });
+
+            await WithUnitOfWorkAsync(() => Resolve<AssayMainAppService>().Add(new AssayMainDto
+            {
+                Id = main.Id, ConId = _conId, ConNo = "HT001", ConSubId = _conSubId, PlanCode = "P001", AssayMode = 3, AssaySubs = new List<AssaySubDto> { NewSub() }
+            }));
+            Assert.Equal(new[] { 1, 2, 3 }, Subs(main.Id).Select(x => x.BatchNo));
+
+            var model = WithUnitOfWork(() => Resolve<AssayMainAppService>().GetModel(new EntityDto<Guid>(main.Id)));
+            Assert.Equal("HT001", model.ConNo);
+            var secTest = (AssayMainDto)await WithUnitOfWorkAsync(() => Resolve<AssayMainAppService>().GetSecTestModel(new EntityDto<Guid>(main.Id)));
+            Assert.Equal(main.Id, secTest.Id);
+            var crud = await WithUnitOfWorkAsync(() => Resolve<IAssayAppService>().GetAsync(new EntityDto<Guid>(main.Id)));
+            Assert.Equal("P001", crud.PlanCode);
+        }
+
+        [Fact]
+        public async Task Assay_sheets_are_listed_read_edited_and_deleted_with_batches_renumbered()
+        {
+            SeedContract();
+            var main = await CreateMain(0, NewSub(), NewSub());
+            var service = Resolve<AssaySubAppService>();
+
+            var page = await WithUnitOfWorkAsync(() => service.GetAll(new AssayInputDto { orgType = 2, Sorting = "BatchNo", MaxResultCount = 10 }));
+            Assert.Equal(2, page.TotalCount);
+            Assert.Equal("待化验", (string)page.Items[0].StateName);
+            Assert.Equal(0, (await WithUnitOfWorkAsync(() => service.GetAll(new AssayInputDto { orgType = 2, State = 6, Sorting = "BatchNo", MaxResultCount = 10 }))).TotalCount);
+
+            var first = Subs(main.Id)[0];
+            dynamic model = await WithUnitOfWorkAsync(() => service.GetModel(new EntityDto<Guid>(first.Id)));
+            AssaySubDto dto = model.AssaySub;
+            Assert.Single(dto.AssayLabReports);
+            Assert.Equal(2, dto.AssaySampleRanges.Count);
+            Assert.True(dto.CanEdit);
+
+            dto.AssayLabReports[0].Value = 9.5;
+            dto.AssaySampleRanges.RemoveAt(1);
+            dto.AttFiles = null;
+            dto.AssayMain = null;
+            await WithUnitOfWorkAsync(() => service.UpdateAsync(dto));
+            WithUnitOfWork(() =>
+            {
+                Assert.Equal(9.5, Resolve<IRepository<AssayLabReport, Guid>>().GetAll().Single(x => x.AssaySubId == first.Id).Value);
+                Assert.Equal("V1", Resolve<IRepository<AssaySampleRange, Guid>>().GetAll().Single(x => x.AssaySubId == first.Id).VVCode);
+            });
+
+            await WithUnitOfWorkAsync(() => service.DeleteAssaySub(new EntityDto<Guid>(first.Id), main.Id));
+            var left = Subs(main.Id);
+            Assert.Equal(1, Assert.Single(left).BatchNo);
+            await WithUnitOfWorkAsync(() => service.DeleteAssaySub(new EntityDto<Guid>(left[0].Id), main.Id));
+            Assert.False(WithUnitOfWork(() => Resolve<IRepository<AssayMain, Guid>>().GetAll().Any(x => x.Id == main.Id)));
+        }
+
+        [Fact]
+        public async Task Workflow_steps_set_the_states_keep_reject_history_notify_the_counterparty_and_confirm_adds_the_assayed_quantity()
+        {
+            SeedContract();
+            long userB = 0;
+            Guid transDataId = Guid.NewGuid();
+            WithUnitOfWork(() =>
+            {
+                userB = Resolve<IRepository<SysUser, long>>().InsertAndGetId(new SysUser { LoginName = "b", UserName = "B主账号", IsMainAccount = true });
+                Resolve<IRepository<UserOrganizationUnit, Guid>>().Insert(new UserOrganizationUnit { UserId = userB, OrgId = _orgB });
+                Resolve<IRepository<HandoverNodesTransData, Guid>>().Insert(new HandoverNodesTransData { Id = transDataId, VVCode = "V1", UnitName = "吨", SendSuttle = 30.5m });
+            });
+            var main = await CreateMain(3, NewSub(2));
+            WithUnitOfWork(() => Resolve<IRepository<AssayRange, Guid>>().Insert(new AssayRange { AssayMainId = main.Id, VVCode = "V1", HandoverTransDataId = transDataId }));
+            var id = Subs(main.Id)[0].Id;
+            var service = Resolve<AssaySubAppService>();
+            Task<bool> Step(string optType, string reason = null) => WithUnitOfWorkAsync(() => service.ChangeState(new EntityDto<Guid>(id), optType, reason));
+            short State() => Subs(main.Id)[0].State;
+
+            Assert.True(await Step("commit"));
+            Assert.Equal(3, State());
+            Assert.Equal(_orgB, Subs(main.Id)[0].ConfirmOrgId);
+            Assert.NotEmpty(WithUnitOfWork(() => Resolve<IRepository<UserNotificationInfo, Guid>>().GetAll().Where(x => x.UserId == userB).ToList()));
+
+            Assert.True(await Step("reject", "水分超标"));
+            Assert.Equal(4, State());
+            Assert.True(await Step("rejecttoassay", "重新化验"));
+            Assert.Equal(0, State());
+            var history = await WithUnitOfWorkAsync(() => Resolve<IAssayAppService>().GetEnRejectList(new AssayRejectInputDto { AssayId = id, MaxResultCount = 10 }));
+            Assert.Equal("水分超标", Assert.Single(history.Items).RejectCon);
+            Assert.Single((await WithUnitOfWorkAsync(() => Resolve<IAssayAppService>().GetAssayRejectList(new AssayRejectInputDto { AssayId = id, MaxResultCount = 10 }))).Items);
+
+            Assert.True(await Step("bind"));
+            Assert.Equal(2, State());
+            Assert.True(await Step("confirm"));
+            Assert.Equal(6, State());
+            Assert.Equal(30.5m, WithUnitOfWork(() => Resolve<IRepository<ContractSub, Guid>>().Get(_conSubId).AssayCount));
+            Assert.True(await Step("cancellation"));
+            Assert.Equal(5, State());
+
+            Assert.False(await WithUnitOfWorkAsync(() => service.ChangeState(new EntityDto<Guid>(Guid.NewGuid()), "commit", null)));
+        }
+
+        [Fact]
+        public async Task Lookups_find_assays_of_a_contract_sample_ranges_pickers_and_the_tm_plans_and_nodes()
+        {
+            SeedContract();
+            var main = await CreateMain(0, NewSub(2), NewSub(4));
+            var service = Resolve<AssaySubAppService>();
+            var subs = Subs(main.Id);
+
+            Assert.Equal(2, (await WithUnitOfWorkAsync(() => service.GetAssayListByConId(new EntityDto<Guid>(_conId)))).TotalCount);
+            dynamic byCon = await WithUnitOfWorkAsync(() => service.GetAllAssayByConId(new EntityDto<Guid>(_conId)));
+            Assert.Single((List<AssaySubDto>)byCon.AssaySubs);
+            Assert.Equal(2, (await WithUnitOfWorkAsync(() => service.GetAssaySampleRangesView(new AssayRangeInputDto { AssaySubId = subs[0].Id, MaxResultCount = 10 }))).TotalCount);
+            var tested = await WithUnitOfWorkAsync(() => service.GetPageByAssaySampleAsync(new AssayInputDto { MaxResultCount = 10 }));
+            Assert.Equal(2, tested.TotalCount);
+            var names = await WithUnitOfWorkAsync(() => service.GetPageByAssaySampleAsync(new AssayInputDto { KeyWord = "SI.Assay.SampleName", ConNo = "HT001", MaxResultCount = 10 }));
+            Assert.Equal("煤样", Assert.Single(names.Items).SampleName);
+            var report = await WithUnitOfWorkAsync(() => service.GetPageByAssaySampleAsync(new AssayInputDto { OptType = "ReportWriter", conId = _conId, AssayMode = 0, MaxResultCount = 10 }));
+            Assert.Equal(subs[0].Id, Assert.Single(report.Items).Id);
+            Assert.Equal(2, (await WithUnitOfWorkAsync(() => service.GetPagedSubInfoList(new AssayInputDto { AssayType = "0", MaxResultCount = 10 }))).TotalCount);
+            Assert.Equal(0, (await WithUnitOfWorkAsync(() => service.GetPagedSubInfoList(new AssayInputDto { AssayType = "3", MaxResultCount = 10 }))).TotalCount);
+
+            var planId = Guid.NewGuid();
+            WithUnitOfWork(() =>
+            {
+                Resolve<IRepository<Plan, Guid>>().Insert(new Plan
+                {
+                    Id = planId, ContractId = _conId, ContractNo = "HT001", PlanCode = "JH001", ProductName = "煤", Unit = "吨", HandoverType = "0103",
+                    HandoverPlaceAddr = "港口", Origin = "A", Destination = "B"
+                });
+                var nodes = Resolve<IRepository<PlanNodes, Guid>>();
+                nodes.Insert(new PlanNodes { PlanId = planId, NodeType = 1, NodeName = "工厂", OrderNum = 1 });
+                nodes.Insert(new PlanNodes { PlanId = planId, NodeType = 2, NodeName = "运输", OrderNum = 2 });
+                nodes.Insert(new PlanNodes { PlanId = planId, NodeType = 4, NodeName = "码头", OrderNum = 3 });
+            });
+            var assay = Resolve<AssayAppService>();
+            Assert.Single(WithUnitOfWork(() => assay.GetPlanListDto("JH", _conId)).Items);
+            var planNodes = WithUnitOfWork(() => assay.GetPlanNodesListDto(null, planId)).Items.Cast<PlanNodeDto>().ToList();
+            Assert.Equal(new[] { "工厂(收货/发货)", "码头(收货)" }, planNodes.Select(x => x.NodeName));
+            Assert.Equal(1, planNodes[0].TransmitType);
+        }
+    }
+}
