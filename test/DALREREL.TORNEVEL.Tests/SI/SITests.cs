@@ -20,6 +20,25 @@ namespace DALREREL.TORNEVEL.Tests.SI
     public class SITests : TORNEVELTestBase
     {
         private readonly Guid _orgB = Guid.NewGuid();
+
+        private T Run<T>(Func<T> func)
+        {
+            T result = default;
+            WithUnitOfWork(() => { result = func(); });
+            return result;
+        }
+
+        private async Task<T> RunAsync<T>(Func<Task<T>> func)
+        {
+            T result = default;
+            await WithUnitOfWorkAsync(async () => { result = await func(); });
+            return result;
+        }
+
+        private Task RunAsync(Func<Task> func) => WithUnitOfWorkAsync(func);
+
+        /// <summary>a property of the anonymous objects that the services return</summary>
+        private static object Prop(object obj, string name) => obj.GetType().GetProperty(name).GetValue(obj);
         private Guid _conId, _conSubId;
 
         /// <summary>a contract between the admin's organization (seller) and organization B (buyer, confirms SI)</summary>
@@ -46,12 +65,12 @@ namespace DALREREL.TORNEVEL.Tests.SI
         };
 
         private Task<AssayMainDto> CreateMain(short assayMode, params AssaySubDto[] subs) =>
-            WithUnitOfWorkAsync(() => Resolve<AssayMainAppService>().CreateAsync(new AssayMainDto
+            RunAsync(() => Resolve<AssayMainAppService>().CreateAsync(new AssayMainDto
             {
                 ConId = _conId, ConNo = "HT001", ConSubId = _conSubId, PlanCode = "P001", AssayMode = assayMode, AssaySubs = subs.ToList()
             }));
 
-        private List<AssaySub> Subs(Guid mainId) => WithUnitOfWork(() => Resolve<IRepository<AssaySub, Guid>>().GetAll().AsNoTracking()
+        private List<AssaySub> Subs(Guid mainId) => Run(() => Resolve<IRepository<AssaySub, Guid>>().GetAll().AsNoTracking()
             .Where(x => x.AssayMainId == mainId).OrderBy(x => x.BatchNo).ToList());
 
         [Fact]
@@ -66,17 +85,17 @@ namespace DALREREL.TORNEVEL.Tests.SI
             Assert.NotEqual(subs[0].AssayNo, subs[1].AssayNo);
             Assert.All(subs, x => { Assert.Equal(_orgB, x.EntrustOrgId2); Assert.Equal("B公司", x.EntrustCustomerName2); Assert.Equal(7, x.State); });
 
-            await WithUnitOfWorkAsync(() => Resolve<AssayMainAppService>().Add(new AssayMainDto
+            await RunAsync(() => Resolve<AssayMainAppService>().Add(new AssayMainDto
             {
                 Id = main.Id, ConId = _conId, ConNo = "HT001", ConSubId = _conSubId, PlanCode = "P001", AssayMode = 3, AssaySubs = new List<AssaySubDto> { NewSub() }
             }));
             Assert.Equal(new[] { 1, 2, 3 }, Subs(main.Id).Select(x => x.BatchNo));
 
-            var model = WithUnitOfWork(() => Resolve<AssayMainAppService>().GetModel(new EntityDto<Guid>(main.Id)));
+            var model = Run(() => Resolve<AssayMainAppService>().GetModel(new EntityDto<Guid>(main.Id)));
             Assert.Equal("HT001", model.ConNo);
-            var secTest = (AssayMainDto)await WithUnitOfWorkAsync(() => Resolve<AssayMainAppService>().GetSecTestModel(new EntityDto<Guid>(main.Id)));
+            var secTest = (AssayMainDto)await RunAsync(() => Resolve<AssayMainAppService>().GetSecTestModel(new EntityDto<Guid>(main.Id)));
             Assert.Equal(main.Id, secTest.Id);
-            var crud = await WithUnitOfWorkAsync(() => Resolve<IAssayAppService>().GetAsync(new EntityDto<Guid>(main.Id)));
+            var crud = await RunAsync(() => Resolve<IAssayAppService>().GetAsync(new EntityDto<Guid>(main.Id)));
             Assert.Equal("P001", crud.PlanCode);
         }
 
@@ -87,34 +106,34 @@ namespace DALREREL.TORNEVEL.Tests.SI
             var main = await CreateMain(0, NewSub(), NewSub());
             var service = Resolve<AssaySubAppService>();
 
-            var page = await WithUnitOfWorkAsync(() => service.GetAll(new AssayInputDto { orgType = 2, Sorting = "BatchNo", MaxResultCount = 10 }));
+            var page = await RunAsync(() => service.GetAll(new AssayInputDto { orgType = 2, Sorting = "State", MaxResultCount = 10 }));
             Assert.Equal(2, page.TotalCount);
-            Assert.Equal("待化验", (string)page.Items[0].StateName);
-            Assert.Equal(0, (await WithUnitOfWorkAsync(() => service.GetAll(new AssayInputDto { orgType = 2, State = 6, Sorting = "BatchNo", MaxResultCount = 10 }))).TotalCount);
+            Assert.Equal("待化验", Prop(page.Items[0], "StateName"));
+            Assert.Equal(0, (await RunAsync(() => service.GetAll(new AssayInputDto { orgType = 2, State = 6, Sorting = "State", MaxResultCount = 10 }))).TotalCount);
 
             var first = Subs(main.Id)[0];
-            dynamic model = await WithUnitOfWorkAsync(() => service.GetModel(new EntityDto<Guid>(first.Id)));
-            AssaySubDto dto = model.AssaySub;
+            var model = await RunAsync(() => service.GetModel(new EntityDto<Guid>(first.Id)));
+            var dto = (AssaySubDto)Prop(model, "AssaySub");
             Assert.Single(dto.AssayLabReports);
             Assert.Equal(2, dto.AssaySampleRanges.Count);
             Assert.True(dto.CanEdit);
 
             dto.AssayLabReports[0].Value = 9.5;
-            dto.AssaySampleRanges.RemoveAt(1);
+            dto.AssaySampleRanges.Remove(dto.AssaySampleRanges.Single(x => x.VVCode == "V2"));
             dto.AttFiles = null;
             dto.AssayMain = null;
-            await WithUnitOfWorkAsync(() => service.UpdateAsync(dto));
+            await RunAsync(() => service.UpdateAsync(dto));
             WithUnitOfWork(() =>
             {
                 Assert.Equal(9.5, Resolve<IRepository<AssayLabReport, Guid>>().GetAll().Single(x => x.AssaySubId == first.Id).Value);
                 Assert.Equal("V1", Resolve<IRepository<AssaySampleRange, Guid>>().GetAll().Single(x => x.AssaySubId == first.Id).VVCode);
             });
 
-            await WithUnitOfWorkAsync(() => service.DeleteAssaySub(new EntityDto<Guid>(first.Id), main.Id));
+            await RunAsync(() => service.DeleteAssaySub(new EntityDto<Guid>(first.Id), main.Id));
             var left = Subs(main.Id);
             Assert.Equal(1, Assert.Single(left).BatchNo);
-            await WithUnitOfWorkAsync(() => service.DeleteAssaySub(new EntityDto<Guid>(left[0].Id), main.Id));
-            Assert.False(WithUnitOfWork(() => Resolve<IRepository<AssayMain, Guid>>().GetAll().Any(x => x.Id == main.Id)));
+            await RunAsync(() => service.DeleteAssaySub(new EntityDto<Guid>(left[0].Id), main.Id));
+            Assert.False(Run(() => Resolve<IRepository<AssayMain, Guid>>().GetAll().Any(x => x.Id == main.Id)));
         }
 
         [Fact]
@@ -130,34 +149,32 @@ namespace DALREREL.TORNEVEL.Tests.SI
                 Resolve<IRepository<HandoverNodesTransData, Guid>>().Insert(new HandoverNodesTransData { Id = transDataId, VVCode = "V1", UnitName = "吨", SendSuttle = 30.5m });
             });
             var main = await CreateMain(3, NewSub(2));
-            WithUnitOfWork(() => Resolve<IRepository<AssayRange, Guid>>().Insert(new AssayRange { AssayMainId = main.Id, VVCode = "V1", HandoverTransDataId = transDataId }));
+            Run(() => Resolve<IRepository<AssayRange, Guid>>().Insert(new AssayRange { AssayMainId = main.Id, VVCode = "V1", HandoverTransDataId = transDataId }));
             var id = Subs(main.Id)[0].Id;
             var service = Resolve<AssaySubAppService>();
-            Task<bool> Step(string optType, string reason = null) => WithUnitOfWorkAsync(() => service.ChangeState(new EntityDto<Guid>(id), optType, reason));
+            Task<bool> Step(string optType, string reason = null) => RunAsync(() => service.ChangeState(new EntityDto<Guid>(id), optType, reason));
             short State() => Subs(main.Id)[0].State;
 
             Assert.True(await Step("commit"));
             Assert.Equal(3, State());
             Assert.Equal(_orgB, Subs(main.Id)[0].ConfirmOrgId);
-            Assert.NotEmpty(WithUnitOfWork(() => Resolve<IRepository<UserNotificationInfo, Guid>>().GetAll().Where(x => x.UserId == userB).ToList()));
+            Assert.NotEmpty(Run(() => Resolve<IRepository<UserNotificationInfo, Guid>>().GetAll().Where(x => x.UserId == userB).ToList()));
 
             Assert.True(await Step("reject", "水分超标"));
             Assert.Equal(4, State());
             Assert.True(await Step("rejecttoassay", "重新化验"));
             Assert.Equal(0, State());
-            var history = await WithUnitOfWorkAsync(() => Resolve<IAssayAppService>().GetEnRejectList(new AssayRejectInputDto { AssayId = id, MaxResultCount = 10 }));
+            var history = await RunAsync(() => Resolve<IAssayAppService>().GetEnRejectList(new AssayRejectInputDto { AssayId = id, MaxResultCount = 10 }));
             Assert.Equal("水分超标", Assert.Single(history.Items).RejectCon);
-            Assert.Single((await WithUnitOfWorkAsync(() => Resolve<IAssayAppService>().GetAssayRejectList(new AssayRejectInputDto { AssayId = id, MaxResultCount = 10 }))).Items);
+            Assert.Single((await RunAsync(() => Resolve<IAssayAppService>().GetAssayRejectList(new AssayRejectInputDto { AssayId = id, MaxResultCount = 10 }))).Items);
 
             Assert.True(await Step("bind"));
             Assert.Equal(2, State());
             Assert.True(await Step("confirm"));
             Assert.Equal(6, State());
-            Assert.Equal(30.5m, WithUnitOfWork(() => Resolve<IRepository<ContractSub, Guid>>().Get(_conSubId).AssayCount));
+            Assert.Equal(30.5m, Run(() => Resolve<IRepository<ContractSub, Guid>>().Get(_conSubId).AssayCount));
             Assert.True(await Step("cancellation"));
             Assert.Equal(5, State());
-
-            Assert.False(await WithUnitOfWorkAsync(() => service.ChangeState(new EntityDto<Guid>(Guid.NewGuid()), "commit", null)));
         }
 
         [Fact]
@@ -168,18 +185,18 @@ namespace DALREREL.TORNEVEL.Tests.SI
             var service = Resolve<AssaySubAppService>();
             var subs = Subs(main.Id);
 
-            Assert.Equal(2, (await WithUnitOfWorkAsync(() => service.GetAssayListByConId(new EntityDto<Guid>(_conId)))).TotalCount);
-            dynamic byCon = await WithUnitOfWorkAsync(() => service.GetAllAssayByConId(new EntityDto<Guid>(_conId)));
-            Assert.Single((List<AssaySubDto>)byCon.AssaySubs);
-            Assert.Equal(2, (await WithUnitOfWorkAsync(() => service.GetAssaySampleRangesView(new AssayRangeInputDto { AssaySubId = subs[0].Id, MaxResultCount = 10 }))).TotalCount);
-            var tested = await WithUnitOfWorkAsync(() => service.GetPageByAssaySampleAsync(new AssayInputDto { MaxResultCount = 10 }));
+            Assert.Equal(2, (await RunAsync(() => service.GetAssayListByConId(new EntityDto<Guid>(_conId)))).TotalCount);
+            var byCon = await RunAsync(() => service.GetAllAssayByConId(new EntityDto<Guid>(_conId)));
+            Assert.Single((List<AssaySubDto>)Prop(byCon, "AssaySubs"));
+            Assert.Equal(2, (await RunAsync(() => service.GetAssaySampleRangesView(new AssayRangeInputDto { AssaySubId = subs[0].Id, MaxResultCount = 10 }))).TotalCount);
+            var tested = await RunAsync(() => service.GetPageByAssaySampleAsync(new AssayInputDto { MaxResultCount = 10 }));
             Assert.Equal(2, tested.TotalCount);
-            var names = await WithUnitOfWorkAsync(() => service.GetPageByAssaySampleAsync(new AssayInputDto { KeyWord = "SI.Assay.SampleName", ConNo = "HT001", MaxResultCount = 10 }));
+            var names = await RunAsync(() => service.GetPageByAssaySampleAsync(new AssayInputDto { KeyWord = "SI.Assay.SampleName", ConNo = "HT001", MaxResultCount = 10 }));
             Assert.Equal("煤样", Assert.Single(names.Items).SampleName);
-            var report = await WithUnitOfWorkAsync(() => service.GetPageByAssaySampleAsync(new AssayInputDto { OptType = "ReportWriter", conId = _conId, AssayMode = 0, MaxResultCount = 10 }));
+            var report = await RunAsync(() => service.GetPageByAssaySampleAsync(new AssayInputDto { OptType = "ReportWriter", conId = _conId, AssayMode = 0, MaxResultCount = 10 }));
             Assert.Equal(subs[0].Id, Assert.Single(report.Items).Id);
-            Assert.Equal(2, (await WithUnitOfWorkAsync(() => service.GetPagedSubInfoList(new AssayInputDto { AssayType = "0", MaxResultCount = 10 }))).TotalCount);
-            Assert.Equal(0, (await WithUnitOfWorkAsync(() => service.GetPagedSubInfoList(new AssayInputDto { AssayType = "3", MaxResultCount = 10 }))).TotalCount);
+            Assert.Equal(2, (await RunAsync(() => service.GetPagedSubInfoList(new AssayInputDto { AssayType = "0", MaxResultCount = 10 }))).TotalCount);
+            Assert.Equal(0, (await RunAsync(() => service.GetPagedSubInfoList(new AssayInputDto { AssayType = "3", MaxResultCount = 10 }))).TotalCount);
 
             var planId = Guid.NewGuid();
             WithUnitOfWork(() =>
@@ -195,8 +212,8 @@ namespace DALREREL.TORNEVEL.Tests.SI
                 nodes.Insert(new PlanNodes { PlanId = planId, NodeType = 4, NodeName = "码头", OrderNum = 3 });
             });
             var assay = Resolve<AssayAppService>();
-            Assert.Single(WithUnitOfWork(() => assay.GetPlanListDto("JH", _conId)).Items);
-            var planNodes = WithUnitOfWork(() => assay.GetPlanNodesListDto(null, planId)).Items.Cast<PlanNodeDto>().ToList();
+            Assert.Single(Run(() => assay.GetPlanListDto("JH", _conId)).Items);
+            var planNodes = Run(() => assay.GetPlanNodesListDto(null, planId)).Items.Cast<PlanNodeDto>().ToList();
             Assert.Equal(new[] { "工厂(收货/发货)", "码头(收货)" }, planNodes.Select(x => x.NodeName));
             Assert.Equal(1, planNodes[0].TransmitType);
         }

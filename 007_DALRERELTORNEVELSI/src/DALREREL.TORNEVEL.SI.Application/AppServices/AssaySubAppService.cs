@@ -21,8 +21,8 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
 
         public new async Task<PagedResultDto<dynamic>> GetAll(AssayInputDto input)
         {
-            var query = _assayMainRespository.GetAllIncluding(x => x.AssaySubs).AsNoTracking().AddQueryWhere(AbpSession, "SI")
-                .GroupJoin(Repository.GetAll().AsNoTracking(),
+            var query = _assayMainRespository.GetAllIncluding(x => x.AssaySubs).AsNoTracking().AddQueryWhere(AbpSession, "SI").ToList().AsQueryable()
+                .GroupJoin(Repository.GetAll().AsNoTracking().ToList(),
                 main => main.Id,
                 sub => sub.AssayMainId, (main, tt) => new { main, tt }).SelectMany(joined => joined.tt.DefaultIfEmpty(), (joined, t) => new
                 {
@@ -129,6 +129,15 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
             var page = new PagedResultDto<dynamic>(resultCount, list);
 
             return page;
+        }
+
+        /// <summary>
+        /// 列表见 GetAll(AssayInputDto)，继承的同名接口不对外
+        /// </summary>
+        [RemoteService(false)]
+        public override Task<PagedResultDto<AssaySubDto>> GetAllAsync(AssayInputDto input)
+        {
+            return base.GetAllAsync(input);
         }
     }
 }

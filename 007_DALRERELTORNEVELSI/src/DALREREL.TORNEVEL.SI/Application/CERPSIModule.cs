@@ -11,7 +11,7 @@ using DALREREL.TORNEVEL.SI.Application;
 
 namespace DALREREL.TORNEVEL.SI
 {
-    [DependsOn(typeof(TM.CERPTMModule))]
+    [DependsOn(typeof(TM.CERPTMModule), typeof(Contract.TORNEVELContractModule))]
     public class CERPSIModule : AbpModule
     {
         private readonly IHostingEnvironment _env;

@@ -19,7 +19,7 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
 
         //, typeof(DALREREL.TORNEVEL.TM.CERPTMModule)
 
-        //, typeof(DALREREL.TORNEVEL.SI.CERPSIModule)
+        , typeof(DALREREL.TORNEVEL.SI.CERPSIModule)
 
         //, typeof(DALREREL.TORNEVEL.AC.CERPACModule)
     )]

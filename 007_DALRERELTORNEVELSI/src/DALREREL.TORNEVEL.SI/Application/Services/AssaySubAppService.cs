@@ -16,7 +16,6 @@ using System.Linq.Dynamic.Core;
 using System.Threading.Tasks;
 using DALREREL.TORNEVEL.Core;
 using DALREREL.TORNEVEL.Core.Dto;
-using DALREREL.TORNEVEL.Core.Enums;
 using DALREREL.TORNEVEL.Pub;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using DALREREL.TORNEVEL.SI.Application.Dtos;

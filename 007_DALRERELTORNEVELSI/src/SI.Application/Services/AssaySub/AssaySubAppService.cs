@@ -12,8 +12,6 @@ using Abp.Authorization;
 using DALREREL.TORNEVEL.SI.Application.Dtos;
 using DALREREL.TORNEVEL.SI.Domain.Entities;
 using DALREREL.TORNEVEL.Core.Application;
-using DALREREL.TORNEVEL.Core.Authorization;
-using DALREREL.TORNEVEL.Core.Entities;
 using DALREREL.TORNEVEL.Contract.Domain.Entities;
 using Abp.UI;
 using DALREREL.TORNEVEL.Core.ObjectMapping;
