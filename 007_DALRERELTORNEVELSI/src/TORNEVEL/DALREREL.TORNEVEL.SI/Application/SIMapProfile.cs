@@ -24,6 +24,7 @@ namespace DALREREL.TORNEVEL.SI.Application
             .ForMember(x => x.OptType, m => m.Ignore())
             .ForMember(x => x.StateName, m => m.Ignore())
             .ForMember(x => x.CanEdit, m => m.Ignore())
+            .ForMember(x => x.AssayMain, m => m.Ignore())
             .ForMember(x => x.AttFiles, m => m.Ignore());
 
             CreateMap<AssaySubDto, AssaySub>()
