@@ -14,9 +14,7 @@ using System.Linq.Expressions;
 using Abp.EntityFrameworkCore.Repositories;
 using Abp.Authorization;
 using Abp.UI;
-using Abp.Authorization.Users;
 using Abp.Runtime.Session;
-using DALREREL.TORNEVEL.Core.Dtos;
 using DALREREL.TORNEVEL.Core.Extension;
 using DALREREL.TORNEVEL.Core.DbConfig;
 using DALREREL.TORNEVEL.Pub.Domain.Service;
@@ -25,6 +23,7 @@ using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using DALREREL.TORNEVEL.Core.Application;
 using DALREREL.TORNEVEL.Contract.Domain.Service;
 using Abp.Auditing;
+using Abp.Linq.Extensions;
 
 namespace DALREREL.TORNEVEL.AC.Application.Services
 {
@@ -52,6 +51,23 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             _piRespository = piRespository;
             _auditRepository = auditRepository;
         }
+        /// <summary>
+        /// 列表查询条件（Flag 1:供方单据 2:需方单据，对方单据不含草稿）
+        /// </summary>
+        protected override IQueryable<Invoice> CreateFilteredQuery(ACQueryDto input)
+        {
+            return Repository.GetAllIncluding(x => x.Contract)
+                .WhereIf(input.Flag == 1, x => x.SuppDeptId == userService.OrgId && (x.Flag == 1 || x.InvoiceState != 0))
+                .WhereIf(input.Flag == 2, x => x.DemanderDeptId == userService.OrgId && (x.Flag == 2 || x.InvoiceState != 0))
+                .WhereIf(input.ContractId.HasValue, x => x.ContractId == input.ContractId)
+                .WhereIf(!string.IsNullOrEmpty(input.ContractNo), x => x.ContractNo.Contains(input.ContractNo))
+                .WhereIf(input.BillState.HasValue, x => x.InvoiceState == input.BillState)
+                .WhereIf(input.StartDate.HasValue, x => x.InvoiceDate >= input.StartDate)
+                .WhereIf(input.EndDate.HasValue, x => x.InvoiceDate < input.EndDate.Value.AddDays(1))
+                .WhereIf(input.SuppDeptId.HasValue, x => x.SuppDeptId == input.SuppDeptId)
+                .WhereIf(input.DemanderDeptId.HasValue, x => x.DemanderDeptId == input.DemanderDeptId);
+        }
+
         public override InvoiceDto Create(InvoiceDto input)
         {
             Invoice model = ObjectMapper.Map<Invoice>(input);
@@ -88,7 +104,7 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             entity.InvoiceSubs = _subRespository.GetAll().Where(x => x.InvoiceId == input.Id).ToList();
             entity.PaymentInvoices = _piRespository.GetAll().Where(x => x.InvoiceId == input.Id).ToList();
             ObjectMapper.Map(input, entity);
-            entity.InvoiceMoney = entity.InvoiceSubs.Sum(x => x.InvoiceMoney);
+            entity.InvoiceMoney = input.InvoiceSubs.Sum(x => x.InvoiceMoney);
             entity.SeeTime = null;
             entity.SeeUserId = null;
             _subRespository.UpdateState(input.InvoiceSubs.Select(x => x.Id).ToList(), entity.InvoiceSubs.ToList());

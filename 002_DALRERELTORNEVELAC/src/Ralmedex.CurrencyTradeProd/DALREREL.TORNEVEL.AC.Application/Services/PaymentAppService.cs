@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DALREREL.TORNEVEL.AC.Application.Dtos;
-using DALREREL.TORNEVEL.AC.ExportManages;
 using DALREREL.TORNEVEL.AC.Domain.Entities;
 using DALREREL.TORNEVEL.Contract.Domain.Service;
 using DALREREL.TORNEVEL.Contract.Application.Dtos;
@@ -25,9 +24,8 @@ using DALREREL.TORNEVEL.AC.Domain.Service;
 using DALREREL.TORNEVEL.Pub.Domain.Service;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
-using DALREREL.TORNEVEL.Core.CommonConfig;
-using DALREREL.TORNEVEL.Core.AttributeManage;
 using DALREREL.TORNEVEL.Core.DbConfig;
+using Abp.Linq.Extensions;
 
 namespace DALREREL.TORNEVEL.AC.Application.Services
 {
@@ -57,6 +55,25 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             this._pubProductRespository = pubProductRespository;
         }
         #region 基础方法重写
+        /// <summary>
+        /// 列表查询条件（Flag 1:供方单据 2:需方单据，对方单据不含草稿）
+        /// </summary>
+        protected override IQueryable<Payment> CreateFilteredQuery(ACQueryDto input)
+        {
+            return Repository.GetAll().Include(x => x.Contract).ThenInclude(m => m.ContractSubs)
+                .WhereIf(input.Flag == 1, x => x.SuppDeptId == userService.OrgId && (x.Flag == 1 || x.PaymentState != 0))
+                .WhereIf(input.Flag == 2, x => x.DemanderDeptId == userService.OrgId && (x.Flag == 2 || x.PaymentState != 0))
+                .WhereIf(input.ContractId.HasValue, x => x.ContractId == input.ContractId)
+                .WhereIf(!string.IsNullOrEmpty(input.ContractNo), x => x.ContractNo.Contains(input.ContractNo))
+                .WhereIf(input.BillState.HasValue, x => x.PaymentState == input.BillState)
+                .WhereIf(input.PaymentType.HasValue, x => x.PaymentType == input.PaymentType)
+                .WhereIf(input.PaymentMode.HasValue, x => x.PaymentMode == input.PaymentMode)
+                .WhereIf(input.StartDate.HasValue, x => x.PaymentDate >= input.StartDate)
+                .WhereIf(input.EndDate.HasValue, x => x.PaymentDate < input.EndDate.Value.AddDays(1))
+                .WhereIf(input.SuppDeptId.HasValue, x => x.SuppDeptId == input.SuppDeptId)
+                .WhereIf(input.DemanderDeptId.HasValue, x => x.DemanderDeptId == input.DemanderDeptId);
+        }
+
         public override PaymentDto Create(PaymentDto input)
         {
             string tableName = "AC_Payment";
@@ -267,7 +284,7 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             else if (flag == 2) query = query.Where(x => x.DemanderDeptId == userService.OrgId);
 
             var query2 = query.Include(x => x.Contract).ThenInclude(m => m.ContractSubs)
-                .Where(x => x.PaymentDate.ToString("yyyy-MM") == DateTime.Now.ToString("yyyy-MM")).ToList();
+                .Where(x => x.PaymentDate.Year == DateTime.Now.Year && x.PaymentDate.Month == DateTime.Now.Month).ToList();
             decimal? monthMoney = getCumulativeMoney(query2);
 
             var plist = _pubProductRespository.GetAll().ToList();
@@ -338,7 +355,7 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             var temp = Repository.GetAll().Include(x => x.Contract).ThenInclude(m => m.ContractSubs)
                 .Where(
                x => x.PaymentState == 2
-                     && x.PaymentDate.ToString("yyyy-MM-dd") == DateTime.Now.ToString("yyyy-MM-dd")
+                     && x.PaymentDate.Date == DateTime.Today
                )
                 .ToList();
             var dlist1 = temp.Where(x => x.SuppDeptId == userService.OrgId).ToList();

@@ -13,7 +13,6 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Query;
 using DALREREL.TORNEVEL.AC.Application.Dtos;
 using DALREREL.TORNEVEL.AC.Domain.Entities;
-using DALREREL.TORNEVEL.AC.Domain.Repositories;
 using DALREREL.TORNEVEL.AC.Domain.Service;
 using DALREREL.TORNEVEL.Contract.Domain.Entities;
 using DALREREL.TORNEVEL.Contract.Domain.Service;
@@ -27,6 +26,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Abp.Dapper.Repositories;
 using DALREREL.TORNEVEL.SI.Domain.Entities;
+using Abp.Linq.Extensions;
 
 namespace DALREREL.TORNEVEL.AC.Application.Services
 {
@@ -68,6 +68,23 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             _assaySubRespository = assaySubRespository;
             _conPSRespository = conPSRespository;
             _dapperRepository = dapperRepository;
+        }
+
+        /// <summary>
+        /// 列表查询条件（Flag 1:供方单据 2:需方单据，对方单据不含草稿）
+        /// </summary>
+        protected override IQueryable<Settle> CreateFilteredQuery(ACQueryDto input)
+        {
+            return Repository.GetAll().Include(x => x.Contract).ThenInclude(m => m.ContractSubs)
+                .WhereIf(input.Flag == 1, x => x.SuppDeptId == userService.OrgId && (x.Flag == 1 || x.SettleState != 0))
+                .WhereIf(input.Flag == 2, x => x.DemanderDeptId == userService.OrgId && (x.Flag == 2 || x.SettleState != 0))
+                .WhereIf(input.ContractId.HasValue, x => x.ContractId == input.ContractId)
+                .WhereIf(!string.IsNullOrEmpty(input.ContractNo), x => x.ContractNo.Contains(input.ContractNo))
+                .WhereIf(input.BillState.HasValue, x => x.SettleState == input.BillState)
+                .WhereIf(input.StartDate.HasValue, x => x.SettleDate >= input.StartDate)
+                .WhereIf(input.EndDate.HasValue, x => x.SettleDate < input.EndDate.Value.AddDays(1))
+                .WhereIf(input.SuppDeptId.HasValue, x => x.SuppDeptId == input.SuppDeptId)
+                .WhereIf(input.DemanderDeptId.HasValue, x => x.DemanderDeptId == input.DemanderDeptId);
         }
 
         public override SettleDto Create(SettleDto input)

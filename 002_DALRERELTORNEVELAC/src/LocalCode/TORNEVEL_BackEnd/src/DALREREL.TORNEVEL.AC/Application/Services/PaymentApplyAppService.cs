@@ -18,6 +18,7 @@ using DALREREL.TORNEVEL.Core.DbConfig;
 using DALREREL.TORNEVEL.Core.Extension;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using DALREREL.TORNEVEL.Pub.Domain.Service;
+using Abp.Linq.Extensions;
 
 namespace DALREREL.TORNEVEL.AC.Application.Services
 {
@@ -43,6 +44,25 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             _piRespository = piRespository;
             _ptRespository = ptRespository;
             _pRespository = pRespository;
+        }
+
+        /// <summary>
+        /// 列表查询条件（Flag 1:供方单据 2:需方单据，对方单据不含草稿）
+        /// </summary>
+        protected override IQueryable<PaymentApply> CreateFilteredQuery(ACQueryDto input)
+        {
+            return Repository.GetAll().Include(x => x.Contract).ThenInclude(m => m.ContractSubs)
+                .WhereIf(input.Flag == 1, x => x.SuppDeptId == userService.OrgId)
+                .WhereIf(input.Flag == 2, x => x.DemanderDeptId == userService.OrgId && x.PaymentState != 0)
+                .WhereIf(input.ContractId.HasValue, x => x.ContractId == input.ContractId)
+                .WhereIf(!string.IsNullOrEmpty(input.ContractNo), x => x.ContractNo.Contains(input.ContractNo))
+                .WhereIf(input.BillState.HasValue, x => x.PaymentState == input.BillState)
+                .WhereIf(input.PaymentType.HasValue, x => x.PaymentType == input.PaymentType)
+                .WhereIf(input.PaymentMode.HasValue, x => x.PaymentMode == input.PaymentMode)
+                .WhereIf(input.StartDate.HasValue, x => x.PaymentDate >= input.StartDate)
+                .WhereIf(input.EndDate.HasValue, x => x.PaymentDate < input.EndDate.Value.AddDays(1))
+                .WhereIf(input.SuppDeptId.HasValue, x => x.SuppDeptId == input.SuppDeptId)
+                .WhereIf(input.DemanderDeptId.HasValue, x => x.DemanderDeptId == input.DemanderDeptId);
         }
 
         public override PaymentApplyDto Create(PaymentApplyDto input)
