@@ -1,3 +1,4 @@
+using System;
 using AutoMapper;
 using DALREREL.TORNEVEL.AC.Application.Dtos;
 using DALREREL.TORNEVEL.AC.Domain.Entities;

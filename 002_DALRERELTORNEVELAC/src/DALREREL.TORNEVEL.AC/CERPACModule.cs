@@ -19,7 +19,7 @@ using Microsoft.EntityFrameworkCore;
 
 namespace DALREREL.TORNEVEL.AC
 {
-    [DependsOn(typeof(TORNEVELCoreModule))]
+    [DependsOn(typeof(TORNEVELCoreModule), typeof(SI.CERPSIModule))]
     public class CERPACModule : AbpModule
     {
         private readonly IHostingEnvironment _env;
