@@ -23,7 +23,7 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
 
         , typeof(DALREREL.TORNEVEL.SI.CERPSIModule)
 
-        //, typeof(DALREREL.TORNEVEL.AC.CERPACModule)
+        , typeof(DALREREL.TORNEVEL.AC.CERPACModule)
     )]
     public class StartupModule : AbpModule
     {
