@@ -21,9 +21,9 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
 
         , typeof(DALREREL.TORNEVEL.TM.CERPTMModule)
 
-        //, typeof(DALREREL.TORNEVEL.SI.CERPSIModule)
+        , typeof(DALREREL.TORNEVEL.SI.CERPSIModule)
 
-        //, typeof(DALREREL.TORNEVEL.AC.CERPACModule)
+        , typeof(DALREREL.TORNEVEL.AC.CERPACModule)
     )]
     public class StartupModule : AbpModule
     {
