@@ -40,8 +40,10 @@ namespace DALREREL.TORNEVEL.Tests
             services.AddLogging();
             services.AddHttpContextAccessor();
             services.AddControllersWithViews().AddNewtonsoftJson();
+            services.AddSignalR();
             WindsorRegistrationHelper.CreateServiceProvider(LocalIocManager.IocContainer, services);
-            LocalIocManager.IocContainer.Register(Component.For<TestPrincipalAccessor>().Instance(new TestPrincipalAccessor()));
+            LocalIocManager.IocContainer.Register(Component.For<TestPrincipalAccessor>().Instance(new TestPrincipalAccessor()),
+                Component.For<Castle.Core.Logging.ILogger>().Instance(Castle.Core.Logging.NullLogger.Instance));
             base.PreInitialize();
         }
 

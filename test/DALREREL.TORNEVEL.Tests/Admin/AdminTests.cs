@@ -23,13 +23,6 @@ namespace DALREREL.TORNEVEL.Tests.Admin
     {
         private static readonly Guid PlatformOrgId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-000000000001");
 
-        public AdminTests()
-        {
-            //SysRoleStore takes Castle's ILogger, which the host's logging facility gives and the test base does not
-            if (!LocalIocManager.IsRegistered<ILogger>())
-                LocalIocManager.IocContainer.Register(Component.For<ILogger>().Instance(NullLogger.Instance));
-        }
-
         //each call in its own unit of work, as each request of the program
         private T Run<T>(Func<T> func) { var result = default(T); WithUnitOfWork(() => result = func()); return result; }
         private void Run(Action action) => WithUnitOfWork(action);

@@ -13,6 +13,7 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.IdentityModel.Tokens;
 using Microsoft.OpenApi;
+using Newtonsoft.Json;
 using System;
 using System.Linq;
 using System.Text;
@@ -35,7 +36,7 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
             services.AddControllersWithViews(options =>
             {
                 options.OutputFormatters.Insert(0, new HttpResponseMessageOutputFormatter());
-            }).AddNewtonsoftJson();
+            }).AddNewtonsoftJson(options => options.SerializerSettings.ReferenceLoopHandling = ReferenceLoopHandling.Ignore);
 
             //JWT 认证
             services.AddAuthentication(options =>

@@ -71,6 +71,7 @@ public class HostRoleAndUserCreator
                 AliasName = "admin",
                 EmailAddress = "admin@mail.example",
                 IsEmailConfirmed = true,
+                IsAdmin = true,
                 IsActive = true
             };
             adminsys.LoginPassword = new PasswordHasher<SysUser>(new OptionsWrapper<PasswordHasherOptions>(new PasswordHasherOptions())).HashPassword(adminsys, "123qwe");
