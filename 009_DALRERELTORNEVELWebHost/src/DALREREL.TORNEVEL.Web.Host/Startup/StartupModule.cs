@@ -15,15 +15,15 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
 
         , typeof(DALREREL.TORNEVEL.Pub.TORNEVELPubModule)
 
-        //, typeof(DALREREL.TORNEVEL.Admin.TORNEVELAdminModule)
+        , typeof(DALREREL.TORNEVEL.Admin.TORNEVELAdminModule)
 
         , typeof(DALREREL.TORNEVEL.Contract.TORNEVELContractModule)
 
         , typeof(DALREREL.TORNEVEL.TM.CERPTMModule)
 
-        //, typeof(DALREREL.TORNEVEL.SI.CERPSIModule)
+        , typeof(DALREREL.TORNEVEL.SI.CERPSIModule)
 
-        //, typeof(DALREREL.TORNEVEL.AC.CERPACModule)
+        , typeof(DALREREL.TORNEVEL.AC.CERPACModule)
     )]
     public class StartupModule : AbpModule
     {
