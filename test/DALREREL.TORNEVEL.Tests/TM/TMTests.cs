@@ -19,11 +19,11 @@ namespace DALREREL.TORNEVEL.Tests.TM
         private static readonly Guid ProductId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-0000000000AA");
 
         //始发地 -> 运输1（汽运）-> 目的地
-        private async Task<PlanDto> CreatePlan(int planState = 0)
+        private async Task<PlanDto> CreatePlan(int planState = 0, Guid? contractId = null)
         {
             return await Uow(() => Resolve<PlanAppService>().Create(new PlanDataDto
             {
-                Plan = new PlanDto { PlanType = 1, PlanCode = "P001", PlanState = planState, ProductId = ProductId, ProductName = "矿石", PlanAmount = 100, Unit = "吨", HandoverType = "0102", HandoverPlaceAddr = "甲港码头" },
+                Plan = new PlanDto { PlanType = 1, PlanCode = "P001", PlanState = planState, ContractId = contractId, ProductId = ProductId, ProductName = "矿石", PlanAmount = 100, Unit = "吨", HandoverType = "0102", HandoverPlaceAddr = "甲港码头" },
                 NodeList = new List<PlanNodeData>
                 {
                     new PlanNodeData { Type = 1, Index = 1, Name = "始发地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { SendAddress = "甲港", Unit = "吨" } } },
@@ -256,6 +256,19 @@ namespace DALREREL.TORNEVEL.Tests.TM
             await Uow(() => service.DataAllConfirm(new ConfirmData { PlanId = plan.Id, PlanNodeSubId = trans.Id }));
             var saved = WithUnitOfWork(() => Resolve<IRepository<PlanNodesTransData, Guid>>().Get(sent.Id));
             Assert.Equal(("鲁A009", true, "一号垛位", 1), (saved.VVCode, saved.IsChange, saved.WHAreaName, saved.ConfirmState));
+        }
+
+        [Fact]
+        public async Task Contract_helpers_list_its_plans_give_the_surplus_and_number_new_plans_and_waybills()
+        {
+            var contractId = Guid.NewGuid();
+            await CreatePlan(1, contractId);
+            var plans = Resolve<PlanAppService>();
+
+            Assert.Equal("P001", WithUnitOfWork(() => plans.GetContractPlanList(new PlanSearchDto { ConId = contractId })).Items.Single().PlanCode);
+            Assert.Equal(400, WithUnitOfWork(() => plans.GetContratSurplus(contractId, 500)));
+            Assert.Matches("^JY" + DateTime.Now.ToString("yyyyMMdd") + "[0-9]{4}B$", WithUnitOfWork(() => plans.GetNewPlanCode(contractId, "甲公司", "乙公司")));
+            Assert.Matches("^SDWL370[0-9]{4}A$", plans.GetNewTransCode("顺达物流", "370", 1));
         }
     }
 }
