@@ -123,7 +123,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task A_delegation_is_created_listed_shown_in_the_agents_inbox_received_and_deleted()
+        public async Task A_delegation_is_created_listed_shown_in_the_agents_inboxes_updates_the_plan_is_received_and_deleted()
         {
             var plan = await CreatePlan(1);
             var trans = Sub(plan.Id, 2);
@@ -133,6 +133,14 @@ namespace DALREREL.TORNEVEL.Tests.TM
             var agent = WithUnitOfWork(() => agents.GetPlanAgentList(new AgentPlanSearchDto { PlanId = plan.Id, NodeSubId = trans.Id })).Items.Single();
             Assert.Equal("Admin", agent.AgentUserName);
             Assert.Equal(1, WithUnitOfWork(() => agents.GetAgentPlanList(new AgentPlanSearchDto { MaxResultCount = 10, Sorting = "Id" })).TotalCount);
+
+            Assert.Equal(1, WithUnitOfWork(() => agents.GetMobileAgentPlanList(new AgentPlanSearchDto { AgentState = 0, MaxResultCount = 10, Sorting = "Id" })).TotalCount);
+
+            //代理人从节点更新计划
+            var sub = WithUnitOfWork(() => agents.GetAgentPlanNode(trans.Id));
+            sub.PlanSendAmount = 45;
+            await Uow(() => agents.UpdatePlanByNodeAsync(sub));
+            Assert.Equal(45, Sub(plan.Id, 2).PlanSendAmount);
 
             await Uow(() => agents.AgentReceive(new EntityDto<Guid>(plan.Id)));
             Assert.Equal(1, WithUnitOfWork(() => agents.GetAgentInfo(new EntityDto<Guid>(agent.Id))).AgentState);
