@@ -26,7 +26,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
                 Plan = new PlanDto { PlanType = 1, PlanCode = "P001", PlanState = planState, ContractId = contractId, ProductId = ProductId, ProductName = "矿石", PlanAmount = 100, Unit = "吨", HandoverType = "0102", HandoverPlaceAddr = "甲港码头" },
                 NodeList = new List<PlanNodeData>
                 {
-                    new PlanNodeData { Type = 1, Index = 1, Name = "始发地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { SendAddress = "甲港", Unit = "吨" } } },
+                    new PlanNodeData { Type = 1, Index = 1, Name = "始发地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { SendAddress = "甲港", SendCoordinate = "116.368904,39.923423", Unit = "吨" } } },
                     new PlanNodeData { Type = 2, Index = 1, Name = "运输1", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { TransType = 1, PlanSendAmount = 50, Unit = "吨" } } },
                     new PlanNodeData { Type = 4, Index = 2, Name = "目的地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { RecAddress = "乙库", Unit = "吨" } } }
                 }
@@ -277,6 +277,22 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal(400, WithUnitOfWork(() => plans.GetContratSurplus(contractId, 500)));
             Assert.Matches("^JY" + DateTime.Now.ToString("yyyyMMdd") + "[0-9]{4}B$", WithUnitOfWork(() => plans.GetNewPlanCode(contractId, "甲公司", "乙公司")));
             Assert.Matches("^SDWL370[0-9]{4}A$", plans.GetNewTransCode("顺达物流", "370", 1));
+        }
+
+        [Fact]
+        public async Task The_sign_in_dashboard_flags_who_signed_in_within_a_nodes_radius()
+        {
+            await CreatePlan(1);
+            WithUnitOfWork(() =>
+            {
+                var signs = Resolve<IRepository<DALREREL.TORNEVEL.Pub.Domain.Entities.Sign, Guid>>();
+                signs.Insert(new DALREREL.TORNEVEL.Pub.Domain.Entities.Sign { OrgId = Session.OrgId, Longitude = "116.370000", Latitude = "39.923423", Adress = "甲港", Remark = "", CreationUserName = "Admin" });
+            });
+
+            //距始发地约93米，在默认500米半径之内
+            var sign = Newtonsoft.Json.Linq.JArray.FromObject(WithUnitOfWork(() => Resolve<PlanNodeAppService>().GetSingListByOrgId())).Single();
+            Assert.True((bool)sign["FlagToL"]);
+            Assert.Equal("Admin", (string)sign["ReadPersonName"]);
         }
     }
 }
