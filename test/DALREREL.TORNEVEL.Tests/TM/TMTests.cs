@@ -171,7 +171,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task A_handover_order_is_created_with_its_plan_given_weighing_data_and_deleted_with_it()
+        public async Task A_handover_order_is_created_with_its_plan_given_and_copied_weighing_data_and_deleted_with_it()
         {
             var handovers = Resolve<HandoverAppService>();
             var created = await Uow(() => handovers.Create(new HandoverDto
@@ -194,6 +194,14 @@ namespace DALREREL.TORNEVEL.Tests.TM
             data.SendSuttle = 25;
             Assert.Equal(25, (await Uow(() => handovers.UpdateTransData(data))).PlanSendAmount);
             Assert.Equal(25, WithUnitOfWork(() => handovers.GetTransData(new EntityDto<Guid>(data.Id))).SendSuttle);
+
+            //从计划复制过磅数据到交货单
+            var source = await CreatePlan();
+            var trans = Sub(source.Id, 2);
+            var sent = await Uow(() => Resolve<TransDataAppService>().Create(new PlanNodesTransDataDto { PlanId = source.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, VVCode = "鲁A002", UnitName = "运输公司", SendTime = DateTime.Now, SendSuttle = 30 }));
+            WithUnitOfWork(() => handovers.CopyPlanTransData(new HandoverAppService.CopyPlanTrans { TransIds = new List<Guid> { sent.Id }, HandoverId = created.Id, HandoverNodesId = created.HandoverNodes[0].Id, VVType = 1 }));
+            Assert.Equal(55, WithUnitOfWork(() => Resolve<IRepository<Handover, Guid>>().Get(created.Id).PlanSendAmount));
+            Assert.Equal("鲁A002", WithUnitOfWork(() => Resolve<IRepository<HandoverNodesTransData, Guid>>().Single(x => x.RefPlanTransDataId == sent.Id).VVCode));
 
             await Uow(() => handovers.Delete(new EntityDto<Guid>(created.Id)));
             Assert.Equal(0, (await Uow(() => handovers.GetAll(new PlanSearchDto { MaxResultCount = 10 }))).TotalCount);
