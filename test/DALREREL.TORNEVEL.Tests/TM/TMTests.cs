@@ -171,7 +171,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task A_handover_order_is_created_with_its_plan_given_and_copied_weighing_data_and_deleted_with_it()
+        public async Task A_handover_order_is_created_with_its_plan_given_copied_and_imported_weighing_data_and_deleted_with_it()
         {
             var handovers = Resolve<HandoverAppService>();
             var created = await Uow(() => handovers.Create(new HandoverDto
@@ -202,6 +202,9 @@ namespace DALREREL.TORNEVEL.Tests.TM
             WithUnitOfWork(() => handovers.CopyPlanTransData(new HandoverAppService.CopyPlanTrans { TransIds = new List<Guid> { sent.Id }, HandoverId = created.Id, HandoverNodesId = created.HandoverNodes[0].Id, VVType = 1 }));
             Assert.Equal(55, WithUnitOfWork(() => Resolve<IRepository<Handover, Guid>>().Get(created.Id).PlanSendAmount));
             Assert.Equal("鲁A002", WithUnitOfWork(() => Resolve<IRepository<HandoverNodesTransData, Guid>>().Single(x => x.RefPlanTransDataId == sent.Id).VVCode));
+            //交货数据导入计划
+            Assert.True(WithUnitOfWork(() => handovers.TransDataImport(new HandoverAppService.ImportInputDto { HandoverId = created.Id, HandoverNodesId = created.HandoverNodes[0].Id, HandoverTransDataIds = new List<Guid> { data.Id }, TransType = 1, PlanId = source.Id, SendNodeId = trans.Id, TransNodeId = trans.Id })));
+            Assert.Equal(25, WithUnitOfWork(() => Resolve<IRepository<PlanNodesTransData, Guid>>().Single(x => x.RefHandoverTransDataId == data.Id).SendSuttle));
 
             await Uow(() => handovers.Delete(new EntityDto<Guid>(created.Id)));
             Assert.Equal(0, (await Uow(() => handovers.GetAll(new PlanSearchDto { MaxResultCount = 10 }))).TotalCount);
