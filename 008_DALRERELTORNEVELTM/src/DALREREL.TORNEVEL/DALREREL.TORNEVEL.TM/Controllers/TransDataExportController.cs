@@ -49,6 +49,7 @@ namespace DALREREL.TORNEVEL.TM.Controllers
         /// 收货单
         /// </summary>
         /// <returns></returns>
+        [NonAction]
         public MemoryStream RecDataToExcel(TransDataExportSearchDto input)
         {
             int _int = 0;
@@ -270,6 +271,7 @@ namespace DALREREL.TORNEVEL.TM.Controllers
         /// 发货单
         /// </summary>
         /// <returns></returns>
+        [NonAction]
         public MemoryStream SendDataToExcel(TransDataExportSearchDto input)
         {
             int _int = 0;
