@@ -171,7 +171,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task A_handover_order_is_created_with_its_plan_given_copied_and_imported_weighing_data_and_deleted_with_it()
+        public async Task A_handover_order_is_created_with_its_plan_given_weighing_data_train_bills_copies_and_imports_and_deleted_with_it()
         {
             var handovers = Resolve<HandoverAppService>();
             var created = await Uow(() => handovers.Create(new HandoverDto
@@ -194,6 +194,9 @@ namespace DALREREL.TORNEVEL.Tests.TM
             data.SendSuttle = 25;
             Assert.Equal(25, (await Uow(() => handovers.UpdateTransData(data))).PlanSendAmount);
             Assert.Equal(25, WithUnitOfWork(() => handovers.GetTransData(new EntityDto<Guid>(data.Id))).SendSuttle);
+            await Uow(() => handovers.UploadTrainBill(new HandoverAppService.HandoverTrainBill { HandoverId = created.Id, HandoverNodesId = created.HandoverNodes[0].Id, BillType = 2, HandoverTransDataIds = new List<string> { data.Id.ToString() },
+                Attachments = new List<AttachmentsDto> { new AttachmentsDto { OldName = "票.jpg", NewName = "b.jpg", Suffix = ".jpg", Size = 1, Url = "/upload/b.jpg" } } }));
+            Assert.Equal("/upload/b.jpg", WithUnitOfWork(() => handovers.GetTransDataBillList(data.Id, null)).Single().BillUrl);
 
             //从计划复制过磅数据到交货单
             var source = await CreatePlan();
