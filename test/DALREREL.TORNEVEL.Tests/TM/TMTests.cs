@@ -166,8 +166,13 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal(0, (await Uow(() => vv.GetAll(new PlanSubSearchDto { PlanId = Guid.NewGuid(), NodesSubId = end.Id, MaxResultCount = 10, Sorting = "Id" }))).TotalCount);
 
             var marks = Resolve<MarkingTaskAppService>();
-            var mark = await Uow(() => marks.Create(new MarkingTaskDto { PlanId = plan.Id, NodeId = end.NodeId, NodeSubId = end.Id }));
+            var agents = Resolve<AgentAppService>();
+            await Uow(() => agents.Create(new PlanNodesAgentDto { PlanId = plan.Id, NodeId = end.NodeId, NodeSubId = end.Id, AgentType = 3, BusinessTypes = "1-1", BusinessContent = "收货", AgentUserIds = "1", AgentUserName = "Admin", AgentUserTel = "13800000000" }));
+            var agentId = WithUnitOfWork(() => agents.GetPlanAgentList(new AgentPlanSearchDto { PlanId = plan.Id })).Items.Single().Id;
+            var mark = await Uow(() => marks.Create(new MarkingTaskDto { PlanId = plan.Id, NodeId = end.NodeId, NodeSubId = end.Id, AgentId = agentId, BusinessTypes = "1-1" }));
+            Assert.Equal("P001", WithUnitOfWork(() => marks.GetList(new DALREREL.TORNEVEL.Core.Dto.RequestQueryBaseDto { MaxResultCount = 10, Sorting = "Id" })).Items.Single().PlanCode);
             Assert.True(await Uow(() => marks.CancelTask(new EntityDto<Guid>(mark.Id))));
+            Assert.Equal(0, WithUnitOfWork(() => marks.GetList(new DALREREL.TORNEVEL.Core.Dto.RequestQueryBaseDto { MaxResultCount = 10, Sorting = "Id" })).TotalCount);
         }
 
         [Fact]
