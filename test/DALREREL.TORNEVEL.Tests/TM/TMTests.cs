@@ -313,5 +313,22 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.True((bool)sign["FlagToL"]);
             Assert.Equal("Admin", (string)sign["ReadPersonName"]);
         }
+
+        [Fact]
+        public async Task Todays_dashboard_counts_only_the_own_organizations_plans()
+        {
+            var plan = await CreatePlan();
+            var trans = Sub(plan.Id, 2);
+            var service = Resolve<TransDataAppService>();
+            var sent = await Uow(() => service.Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, RecNodeId = Sub(plan.Id, 4).Id, VVCode = "鲁A001", UnitName = "运输公司", SendTime = DateTime.Now, SendSuttle = 30 }));
+            sent.RecTime = DateTime.Now; sent.RecSuttle = 29;
+            await Uow(() => service.Receive(sent));
+            var own = Newtonsoft.Json.Linq.JArray.FromObject(WithUnitOfWork(() => service.GetTodayTransDataList())).Single();
+            Assert.Equal((30m, 29m), ((decimal)own["SentSuttle"], (decimal)own["ReceivedSuttle"]));
+
+            WithUnitOfWork(() => Resolve<IRepository<Plan, Guid>>().Get(plan.Id).CreateOrgId = Guid.NewGuid());
+            var other = Newtonsoft.Json.Linq.JArray.FromObject(WithUnitOfWork(() => service.GetTodayTransDataList())).Single();
+            Assert.Equal((0m, 0m), ((decimal)other["SentSuttle"], (decimal)other["ReceivedSuttle"]));
+        }
     }
 }
