@@ -19,16 +19,16 @@ namespace DALREREL.TORNEVEL.Tests.TM
         private static readonly Guid ProductId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-0000000000AA");
 
         //始发地 -> 运输1（汽运）-> 目的地
-        private async Task<PlanDto> CreatePlan(int planState = 0, Guid? contractId = null)
+        private async Task<PlanDto> CreatePlan(int planState = 0, Guid? contractId = null, string contractNo = null, string handoverType = "0102")
         {
             return await Uow(() => Resolve<PlanAppService>().Create(new PlanDataDto
             {
-                Plan = new PlanDto { PlanType = 1, PlanCode = "P001", PlanState = planState, ContractId = contractId, ProductId = ProductId, ProductName = "矿石", PlanAmount = 100, Unit = "吨", HandoverType = "0102", HandoverPlaceAddr = "甲港码头" },
+                Plan = new PlanDto { PlanType = 1, PlanCode = "P001", PlanState = planState, ContractId = contractId, ContractNo = contractNo, SuppCustomerId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-000000000002"), SuppOrgtName = "甲公司", DemanderCustomerId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-0000000000BB"), DemanderOrgName = "乙公司", ProductId = ProductId, ProductName = "矿石", PlanAmount = 100, Unit = "吨", HandoverType = handoverType, HandoverPlaceAddr = "甲港码头" },
                 NodeList = new List<PlanNodeData>
                 {
                     new PlanNodeData { Type = 1, Index = 1, Name = "始发地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { SendAddress = "甲港", SendCoordinate = "116.368904,39.923423", Unit = "吨" } } },
                     new PlanNodeData { Type = 2, Index = 1, Name = "运输1", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { TransType = 1, PlanSendAmount = 50, Unit = "吨" } } },
-                    new PlanNodeData { Type = 4, Index = 2, Name = "目的地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { RecAddress = "乙库", Unit = "吨" } } }
+                    new PlanNodeData { Type = 4, Index = 2, Name = "目的地", IsHandover = contractNo != null, Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { RecAddress = "乙库", Unit = "吨" } } }
                 }
             }));
         }
@@ -329,6 +329,20 @@ namespace DALREREL.TORNEVEL.Tests.TM
             WithUnitOfWork(() => Resolve<IRepository<Plan, Guid>>().Get(plan.Id).CreateOrgId = Guid.NewGuid());
             var other = Newtonsoft.Json.Linq.JArray.FromObject(WithUnitOfWork(() => service.GetTodayTransDataList())).Single();
             Assert.Equal((0m, 0m), ((decimal)other["SentSuttle"], (decimal)other["ReceivedSuttle"]));
+        }
+
+        [Fact]
+        public async Task An_executing_contract_plan_gets_its_handover_order_from_the_handover_node_once()
+        {
+            var plan = await CreatePlan(1, Guid.NewGuid(), "HT001", "0104");
+            var end = Sub(plan.Id, 4);
+            var handovers = Resolve<HandoverAppService>();
+            Assert.Equal(end.Id, (await Uow(() => handovers.Get(new EntityDto<Guid>(plan.Id)))).HandoverNodes.Single().Id);
+
+            //再次审核保存不重复生成交接途经点
+            var plans = Resolve<PlanAppService>();
+            await Uow(() => plans.Update(WithUnitOfWork(() => plans.Get(plan.Id))));
+            Assert.Single((await Uow(() => handovers.Get(new EntityDto<Guid>(plan.Id)))).HandoverNodes);
         }
     }
 }

@@ -98,6 +98,10 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     handoverNode = _handoverNodesRepository.Insert(handoverNode);
                     newHandoverNodes.Add(handoverNode);
                 }
+                else
+                {
+                    newHandoverNodes.Add(handoverNodes.Where(x => x.Id == node.PlanNodesSubs[0].Id).FirstOrDefault());
+                }
               
             }
             else
