@@ -6,7 +6,7 @@ using Abp.TestBase;
 using Castle.MicroKernel.Registration;
 using DALREREL.TORNEVEL.Authorization;
 using DALREREL.TORNEVEL.Core.Extension;
-using DALREREL.TORNEVEL.Web.Host.Startup;
+using DALREREL.Web.Host.Startup;
 using Microsoft.AspNetCore.Hosting;
 using Castle.Windsor.MsDependencyInjection;
 using Microsoft.Extensions.DependencyInjection;
@@ -67,7 +67,7 @@ namespace DALREREL.TORNEVEL.Tests
         }
     }
 
-    [DependsOn(typeof(StartupModule), typeof(AbpTestBaseModule))]
+    [DependsOn(typeof(TORNEVELWebHostModule), typeof(AbpTestBaseModule))]
     public class TORNEVELTestModule : AbpModule
     {
         public override void PreInitialize()

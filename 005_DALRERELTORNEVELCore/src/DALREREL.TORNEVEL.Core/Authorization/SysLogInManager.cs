@@ -1,6 +1,7 @@
 using Abp.Dependency;
 using Abp.Domain.Repositories;
 using Abp.Domain.Uow;
+using Abp.MultiTenancy;
 using Abp.Runtime.Security;
 using Abp.Timing;
 using Abp.UI;
@@ -97,6 +98,8 @@ namespace DALREREL.TORNEVEL.Authorization
             var identity = new ClaimsIdentity("Bearer");
             identity.AddClaim(new Claim(ClaimTypes.NameIdentifier, user.Id.ToString()));
             identity.AddClaim(new Claim(ClaimTypes.Name, user.LoginName));
+            //未启用多租户：与 AbpSession.TenantId 一致的默认租户（SignalR 按租户和用户查找在线客户端）
+            identity.AddClaim(new Claim(AbpClaimTypes.TenantId, MultiTenancyConsts.DefaultTenantId.ToString()));
             identity.AddClaim(new Claim(LoginNameClaimType, user.LoginName));
             identity.AddClaim(new Claim(JwtRegisteredClaimNames.Jti, Guid.NewGuid().ToString()));
             identity.AddClaim(new Claim(JwtRegisteredClaimNames.Iat, DateTimeOffset.UtcNow.ToUnixTimeSeconds().ToString(), ClaimValueTypes.Integer64));

@@ -5,6 +5,7 @@ using Abp.Runtime.Security;
 using Castle.Facilities.Logging;
 using Abp.Extensions;
 using DALREREL.TORNEVEL.Controllers;
+using DALREREL.Web.Host.Startup;
 using DALREREL.TORNEVEL.Extension;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Builder;
@@ -74,7 +75,7 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
                 };
             });
 
-            services.AddSignalR();
+            services.AddSignalR().AddNewtonsoftJsonProtocol();
 
             services.AddCors(options => options.AddPolicy(DefaultCorsPolicyName, builder => builder
                 .WithOrigins(_appConfiguration["App:CorsOrigins"].Split(",", StringSplitOptions.RemoveEmptyEntries).Select(o => o.RemovePostFix("/")).ToArray())
@@ -83,12 +84,12 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
             services.AddSwaggerGen(options =>
             {
                 options.SwaggerDoc("v1", new OpenApiInfo { Title = "TORNEVEL API", Version = "v1" });
-                options.DocInclusionPredicate((docName, description) => true);
+                options.DocInclusionPredicate((docName, description) => description.HttpMethod != null);
                 options.CustomSchemaIds(type => type.FullName);
             });
             services.AddSwaggerByAssembly();
 
-            services.AddAbpWithoutCreatingServiceProvider<StartupModule>(options => options.IocManager.IocContainer.AddFacility<LoggingFacility>(
+            services.AddAbpWithoutCreatingServiceProvider<TORNEVELWebHostModule>(options => options.IocManager.IocContainer.AddFacility<LoggingFacility>(
                 f => f.UseAbpLog4Net().WithConfig("log4net.config")));
         }
 

@@ -36,7 +36,7 @@ namespace DALREREL.Web.Host.Startup
         typeof(CERPSIModule),
         typeof(CERPACModule),
         typeof(MobilePushModule),
-        typeof(DALREREL.TORNEVEL.AspNetCore.SignalR.AbpAspNetCoreSignalRModule)
+        typeof(Abp.AspNetCore.SignalR.AbpAspNetCoreSignalRModule)
     )]
     public class TORNEVELWebHostModule : AbpModule
     {
