@@ -1,5 +1,7 @@
 using Abp.Application.Services.Dto;
 using Abp.Domain.Repositories;
+using Abp.Notifications;
+using DALREREL.TORNEVEL.Authorization.Users;
 using DALREREL.TORNEVEL.AC.Application.Dtos;
 using DALREREL.TORNEVEL.AC.Application.Services;
 using DALREREL.TORNEVEL.AC.Domain.Entities;
@@ -109,8 +111,13 @@ namespace DALREREL.TORNEVEL.Tests.AC
             var service = Resolve<IPaymentAppService>();
             var confirmed = NewContract("AC");
             var invoice = Uow(() => Resolve<IInvoiceAppService>().Create(NewInvoice(confirmed, "2", 100)));
+            //对方机构主账号收到待处理、已确认提醒
+            var userB = Uow(() => Resolve<IRepository<SysUser, long>>().InsertAndGetId(new SysUser { LoginName = "b", UserName = "需方主账号", IsMainAccount = true }));
+            WithUnitOfWork(() => Resolve<IRepository<UserOrganizationUnit, Guid>>().Insert(new UserOrganizationUnit { UserId = userB, OrgId = OtherOrg }));
+            int Notified() => Uow(() => Resolve<IRepository<UserNotificationInfo, Guid>>().GetAll().Count(x => x.UserId == userB));
             var pending = Uow(() => service.Create(NewPayment(confirmed, "1", 30000, invoice.Id)));
             Assert.Equal("1", pending.PaymentState);
+            Assert.Equal(1, Notified());
             Assert.StartsWith("SK", pending.PaymentCode);
             var dto = await UowAsync(() => service.GetEntity(new EntityDto<Guid>(pending.Id), "Y"));
             Assert.Equal(invoice.Id, dto.PaymentInvoices.Single().InvoiceId);
@@ -121,6 +128,7 @@ namespace DALREREL.TORNEVEL.Tests.AC
             Assert.Equal(20000, dto.PaymentMoney);
             Assert.Empty(dto.PaymentInvoices);
             await WithUnitOfWorkAsync(() => service.AuditPayment(new PaymentDto { Id = pending.Id, PaymentState = "2", CheckOpinion = "同意" }));
+            Assert.Equal(3, Notified());
 
             //合同未要求对方审核：提交即通过
             var unconfirmed = NewContract(null);
