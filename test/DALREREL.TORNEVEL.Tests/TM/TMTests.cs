@@ -1,5 +1,6 @@
 using Abp.Application.Services.Dto;
 using Abp.Domain.Repositories;
+using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Application.Services;
 using DALREREL.TORNEVEL.TM.Controllers;
@@ -53,7 +54,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         private Task Uow(Func<Task> func) => WithUnitOfWorkAsync(func);
 
         [Fact]
-        public async Task A_plan_is_created_with_routes_nodes_and_subs_listed_viewed_and_deleted()
+        public async Task A_plan_is_created_with_routes_nodes_and_subs_listed_viewed_edited_and_deleted()
         {
             var plans = Resolve<PlanAppService>();
             var created = await CreatePlan();
@@ -66,6 +67,18 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal("运输1", Sub(created.Id, 2).PlanNode.NodeName);
             Assert.NotNull(WithUnitOfWork(() => plans.GetAgentPlanInfo(created.Id)));
 
+            //编辑并审核：计划量、运输量，删除一个运输节点
+            view.Plan.PlanAmount = 120;
+            view.Plan.PlanState = 1;
+            view.NodeList[1].Data[0].PlanSendAmount = 60;
+            await Uow(() => plans.Update(view));
+            Assert.Equal(60, Sub(created.Id, 2).PlanSendAmount);
+            view = WithUnitOfWork(() => plans.Get(created.Id));
+            Assert.Equal(120, view.Plan.PlanAmount);
+            view.NodeList.RemoveAt(1);
+            await Uow(() => plans.Update(view));
+            Assert.Equal(new[] { 1, 4 }, WithUnitOfWork(() => plans.Get(created.Id)).NodeList.Select(x => x.Type).ToArray());
+
             //节点未全部完成时计划不能关闭
             Assert.Equal(0, await Uow(() => plans.UpdatePlanState(new EntityDto<Guid>(created.Id))));
 
@@ -74,7 +87,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task Dispatch_and_receipt_are_recorded_summed_listed_and_exported()
+        public async Task Dispatch_and_receipt_are_recorded_summed_listed_exported_and_shown_on_the_dashboard()
         {
             var plan = await CreatePlan();
             var trans = Sub(plan.Id, 2);
@@ -97,6 +110,13 @@ namespace DALREREL.TORNEVEL.Tests.TM
 
             var file = (FileStreamResult)WithUnitOfWork(() => Resolve<TransDataExportController>().ExportToExcel(new TransDataExportSearchDto { PlanId = plan.Id, NodesSubId = trans.Id, NodesSubType = 2, SectionName = "运输1" }));
             Assert.True(file.FileStream.Length > 0);
+
+            //核对日（前天）的过磅合计附在今日发货人后
+            await Uow(() => service.Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, VVCode = "鲁A002", UnitName = "运输公司", SendTime = DateTime.Today.AddDays(-2).AddHours(9), SendSuttle = 20 }));
+            var today = WithUnitOfWork(() => service.GetTodayTransData());
+            Assert.Equal(30m, today["SendSuttle"]);
+            Assert.Equal(29m, today["RecSuttle"]);
+            Assert.Contains("昨日累计：1 20", Newtonsoft.Json.JsonConvert.SerializeObject(today["GroupSend"]));
 
             //已接收的数据不能删除
             Assert.Equal(0, await Uow(() => service.Delete(new EntityDto<Guid>(sent.Id))));
@@ -181,6 +201,44 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
             Assert.Equal(1, Sub(plan.Id, 2).RecState);
             Assert.Equal("申请完成", WithUnitOfWork(() => Resolve<IRepository<PlanLog, Guid>>().Single(x => x.PlanId == plan.Id).LogType));
+        }
+
+        [Fact]
+        public async Task A_platform_delegation_is_assigned_to_a_user_and_released_on_delete()
+        {
+            var plan = await CreatePlan(1);
+            var trans = Sub(plan.Id, 2);
+            await Uow(() => Resolve<AgentAppService>().Create(new PlanNodesAgentDto { PlanId = plan.Id, NodeId = trans.NodeId, NodeSubId = trans.Id, AgentType = 1, BusinessTypes = "1-2", BusinessContent = "发货" }));
+            var assign = Resolve<AgentAssignAppService>();
+            var open = (await Uow(() => assign.GetAgentList(new AgentPlanSearchDto { SearchType = 0, MaxResultCount = 10 }))).Items.Single();
+
+            Assert.True(await Uow(() => assign.Save(new List<PlanNodesAgentDto> { new PlanNodesAgentDto { Id = open.Id, AgentUserIds = "1", AgentUserName = "Admin", AgentUserTel = "13800000000" } })));
+            Assert.Equal(1, (await Uow(() => assign.GetAgentList(new AgentPlanSearchDto { SearchType = 1, MaxResultCount = 10 }))).Items.Single().AgentUserId);
+
+            await Uow(() => assign.DeleteAsync(new EntityDto<Guid>(open.Id)));
+            Assert.Null((await Uow(() => assign.GetAgentList(new AgentPlanSearchDto { SearchType = 0, MaxResultCount = 10 }))).Items.Single().AgentUserId);
+        }
+
+        [Fact]
+        public async Task A_weighing_record_is_changed_with_history_given_a_train_bill_and_area_and_confirmed()
+        {
+            var plan = await CreatePlan();
+            var trans = Sub(plan.Id, 2);
+            var service = Resolve<TransDataAppService>();
+            var sent = await Uow(() => service.Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, VVCode = "鲁A001", UnitName = "运输公司", Driver = "张三", DriverTel = "13800000000", LoadWeight = 30, SendTime = DateTime.Now, SendSuttle = 30 }));
+
+            sent.VVCode = "鲁A009"; sent.Remark = "换车";
+            await Uow(() => service.Change(sent));
+            Assert.Equal("鲁A001", WithUnitOfWork(() => service.GetTransDataChangeList(sent.Id)).Items.Single().VVCode);
+
+            await Uow(() => service.UploadTrainBill(new TrainBill { PlanId = plan.Id, NodeSubId = trans.Id, BillType = 2, TransDataIds = new List<string> { sent.Id.ToString() },
+                Attachments = new List<AttachmentsDto> { new AttachmentsDto { OldName = "票.jpg", NewName = "a.jpg", Suffix = ".jpg", Size = 1, Url = "/upload/a.jpg" } } }));
+            Assert.Equal("/upload/a.jpg", WithUnitOfWork(() => service.GetTransDataBillList(sent.Id, 2)).Single().BillUrl);
+
+            await Uow(() => service.AllotWHArea(new Allot { IdList = new List<Guid> { sent.Id }, RecOrSend = 2, WHAreaName = "一号垛位" }));
+            await Uow(() => service.DataAllConfirm(new ConfirmData { PlanId = plan.Id, PlanNodeSubId = trans.Id }));
+            var saved = WithUnitOfWork(() => Resolve<IRepository<PlanNodesTransData, Guid>>().Get(sent.Id));
+            Assert.Equal(("鲁A009", true, "一号垛位", 1), (saved.VVCode, saved.IsChange, saved.WHAreaName, saved.ConfirmState));
         }
     }
 }
