@@ -1,5 +1,6 @@
 using Abp.Application.Services.Dto;
 using Abp.Domain.Repositories;
+using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Application.Services;
 using DALREREL.TORNEVEL.TM.Controllers;
@@ -18,11 +19,11 @@ namespace DALREREL.TORNEVEL.Tests.TM
         private static readonly Guid ProductId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-0000000000AA");
 
         //始发地 -> 运输1（汽运）-> 目的地
-        private async Task<PlanDto> CreatePlan(int planState = 0)
+        private async Task<PlanDto> CreatePlan(int planState = 0, Guid? contractId = null)
         {
             return await Uow(() => Resolve<PlanAppService>().Create(new PlanDataDto
             {
-                Plan = new PlanDto { PlanType = 1, PlanCode = "P001", PlanState = planState, ProductId = ProductId, ProductName = "矿石", PlanAmount = 100, Unit = "吨", HandoverType = "0102", HandoverPlaceAddr = "甲港码头" },
+                Plan = new PlanDto { PlanType = 1, PlanCode = "P001", PlanState = planState, ContractId = contractId, ProductId = ProductId, ProductName = "矿石", PlanAmount = 100, Unit = "吨", HandoverType = "0102", HandoverPlaceAddr = "甲港码头" },
                 NodeList = new List<PlanNodeData>
                 {
                     new PlanNodeData { Type = 1, Index = 1, Name = "始发地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { SendAddress = "甲港", Unit = "吨" } } },
@@ -53,7 +54,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         private Task Uow(Func<Task> func) => WithUnitOfWorkAsync(func);
 
         [Fact]
-        public async Task A_plan_is_created_with_routes_nodes_and_subs_listed_viewed_and_deleted()
+        public async Task A_plan_is_created_with_routes_nodes_and_subs_listed_viewed_edited_and_deleted()
         {
             var plans = Resolve<PlanAppService>();
             var created = await CreatePlan();
@@ -66,6 +67,18 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal("运输1", Sub(created.Id, 2).PlanNode.NodeName);
             Assert.NotNull(WithUnitOfWork(() => plans.GetAgentPlanInfo(created.Id)));
 
+            //编辑并审核：计划量、运输量，删除一个运输节点
+            view.Plan.PlanAmount = 120;
+            view.Plan.PlanState = 1;
+            view.NodeList[1].Data[0].PlanSendAmount = 60;
+            await Uow(() => plans.Update(view));
+            Assert.Equal(60, Sub(created.Id, 2).PlanSendAmount);
+            view = WithUnitOfWork(() => plans.Get(created.Id));
+            Assert.Equal(120, view.Plan.PlanAmount);
+            view.NodeList.RemoveAt(1);
+            await Uow(() => plans.Update(view));
+            Assert.Equal(new[] { 1, 4 }, WithUnitOfWork(() => plans.Get(created.Id)).NodeList.Select(x => x.Type).ToArray());
+
             //节点未全部完成时计划不能关闭
             Assert.Equal(0, await Uow(() => plans.UpdatePlanState(new EntityDto<Guid>(created.Id))));
 
@@ -74,7 +87,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task Dispatch_and_receipt_are_recorded_summed_listed_and_exported()
+        public async Task Dispatch_and_receipt_are_recorded_summed_listed_exported_and_shown_on_the_dashboard()
         {
             var plan = await CreatePlan();
             var trans = Sub(plan.Id, 2);
@@ -97,6 +110,13 @@ namespace DALREREL.TORNEVEL.Tests.TM
 
             var file = (FileStreamResult)WithUnitOfWork(() => Resolve<TransDataExportController>().ExportToExcel(new TransDataExportSearchDto { PlanId = plan.Id, NodesSubId = trans.Id, NodesSubType = 2, SectionName = "运输1" }));
             Assert.True(file.FileStream.Length > 0);
+
+            //核对日（前天）的过磅合计附在今日发货人后
+            await Uow(() => service.Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, VVCode = "鲁A002", UnitName = "运输公司", SendTime = DateTime.Today.AddDays(-2).AddHours(9), SendSuttle = 20 }));
+            var today = WithUnitOfWork(() => service.GetTodayTransData());
+            Assert.Equal(30m, today["SendSuttle"]);
+            Assert.Equal(29m, today["RecSuttle"]);
+            Assert.Contains("昨日累计：1 20", Newtonsoft.Json.JsonConvert.SerializeObject(today["GroupSend"]));
 
             //已接收的数据不能删除
             Assert.Equal(0, await Uow(() => service.Delete(new EntityDto<Guid>(sent.Id))));
@@ -143,7 +163,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task A_handover_order_is_created_with_its_plan_listed_viewed_and_deleted_with_it()
+        public async Task A_handover_order_is_created_with_its_plan_given_weighing_data_and_deleted_with_it()
         {
             var handovers = Resolve<HandoverAppService>();
             var created = await Uow(() => handovers.Create(new HandoverDto
@@ -159,13 +179,21 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.True(plan.IsHandoverUpdata);
             Assert.Equal("一号库", Sub(plan.Id, 1).SubName);
 
+            //交货数据：新增、修改后累计已发运量
+            var data = new HandoverNodesTransDataDto { HandoverId = created.Id, HandoverNodesId = created.HandoverNodes[0].Id, VVCode = "鲁A001", UnitName = "运输公司", SendTime = DateTime.Now, SendSuttle = 20 };
+            data = await Uow(() => handovers.CreateTransData(data));
+            Assert.Equal(20, data.PlanSendAmount);
+            data.SendSuttle = 25;
+            Assert.Equal(25, (await Uow(() => handovers.UpdateTransData(data))).PlanSendAmount);
+            Assert.Equal(25, WithUnitOfWork(() => handovers.GetTransData(new EntityDto<Guid>(data.Id))).SendSuttle);
+
             await Uow(() => handovers.Delete(new EntityDto<Guid>(created.Id)));
             Assert.Equal(0, (await Uow(() => handovers.GetAll(new PlanSearchDto { MaxResultCount = 10 }))).TotalCount);
             Assert.Null(WithUnitOfWork(() => Resolve<IRepository<Plan, Guid>>().FirstOrDefault(plan.Id)));
         }
 
         [Fact]
-        public async Task A_transport_completion_is_applied_for_only_once_every_dispatch_is_received_and_logged()
+        public async Task A_transport_completion_is_applied_for_once_every_dispatch_is_received_then_confirmed_and_revoked_with_logs()
         {
             var plan = await CreatePlan(1);
             var trans = Sub(plan.Id, 2);
@@ -181,6 +209,66 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
             Assert.Equal(1, Sub(plan.Id, 2).RecState);
             Assert.Equal("申请完成", WithUnitOfWork(() => Resolve<IRepository<PlanLog, Guid>>().Single(x => x.PlanId == plan.Id).LogType));
+
+            //确认完成：目的地节点完成；撤销：节点回到执行中并记录日志
+            apply.State = 2;
+            Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
+            Assert.Equal(2, Sub(plan.Id, 4).PlanNode.NodeState);
+            apply.State = 4;
+            Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
+            Assert.Equal(1, Sub(plan.Id, 4).PlanNode.NodeState);
+            Assert.Contains("撤销完成", WithUnitOfWork(() => Resolve<IRepository<PlanLog, Guid>>().GetAllList(x => x.PlanId == plan.Id)).Select(x => x.LogType));
+        }
+
+        [Fact]
+        public async Task A_platform_delegation_is_assigned_to_a_user_and_released_on_delete()
+        {
+            var plan = await CreatePlan(1);
+            var trans = Sub(plan.Id, 2);
+            await Uow(() => Resolve<AgentAppService>().Create(new PlanNodesAgentDto { PlanId = plan.Id, NodeId = trans.NodeId, NodeSubId = trans.Id, AgentType = 1, BusinessTypes = "1-2", BusinessContent = "发货" }));
+            var assign = Resolve<AgentAssignAppService>();
+            var open = (await Uow(() => assign.GetAgentList(new AgentPlanSearchDto { SearchType = 0, MaxResultCount = 10 }))).Items.Single();
+
+            Assert.True(await Uow(() => assign.Save(new List<PlanNodesAgentDto> { new PlanNodesAgentDto { Id = open.Id, AgentUserIds = "1", AgentUserName = "Admin", AgentUserTel = "13800000000" } })));
+            Assert.Equal(1, (await Uow(() => assign.GetAgentList(new AgentPlanSearchDto { SearchType = 1, MaxResultCount = 10 }))).Items.Single().AgentUserId);
+
+            await Uow(() => assign.DeleteAsync(new EntityDto<Guid>(open.Id)));
+            Assert.Null((await Uow(() => assign.GetAgentList(new AgentPlanSearchDto { SearchType = 0, MaxResultCount = 10 }))).Items.Single().AgentUserId);
+        }
+
+        [Fact]
+        public async Task A_weighing_record_is_changed_with_history_given_a_train_bill_and_area_and_confirmed()
+        {
+            var plan = await CreatePlan();
+            var trans = Sub(plan.Id, 2);
+            var service = Resolve<TransDataAppService>();
+            var sent = await Uow(() => service.Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, VVCode = "鲁A001", UnitName = "运输公司", Driver = "张三", DriverTel = "13800000000", LoadWeight = 30, SendTime = DateTime.Now, SendSuttle = 30 }));
+
+            sent.VVCode = "鲁A009"; sent.Remark = "换车";
+            await Uow(() => service.Change(sent));
+            Assert.Equal("鲁A001", WithUnitOfWork(() => service.GetTransDataChangeList(sent.Id)).Items.Single().VVCode);
+
+            await Uow(() => service.UploadTrainBill(new TrainBill { PlanId = plan.Id, NodeSubId = trans.Id, BillType = 2, TransDataIds = new List<string> { sent.Id.ToString() },
+                Attachments = new List<AttachmentsDto> { new AttachmentsDto { OldName = "票.jpg", NewName = "a.jpg", Suffix = ".jpg", Size = 1, Url = "/upload/a.jpg" } } }));
+            Assert.Equal("/upload/a.jpg", WithUnitOfWork(() => service.GetTransDataBillList(sent.Id, 2)).Single().BillUrl);
+
+            await Uow(() => service.AllotWHArea(new Allot { IdList = new List<Guid> { sent.Id }, RecOrSend = 2, WHAreaName = "一号垛位" }));
+            await Uow(() => service.DataAllConfirm(new ConfirmData { PlanId = plan.Id, PlanNodeSubId = trans.Id }));
+            var saved = WithUnitOfWork(() => Resolve<IRepository<PlanNodesTransData, Guid>>().Get(sent.Id));
+            Assert.Equal(("鲁A009", true, "一号垛位", 1), (saved.VVCode, saved.IsChange, saved.WHAreaName, saved.ConfirmState));
+        }
+
+        [Fact]
+        public async Task Contract_helpers_list_its_plans_give_the_surplus_and_number_new_plans_and_waybills()
+        {
+            var contractId = Guid.NewGuid();
+            await CreatePlan(1, contractId);
+            var plans = Resolve<PlanAppService>();
+
+            Assert.Equal("P001", WithUnitOfWork(() => plans.GetContractPlanList(new PlanSearchDto { ConId = contractId })).Items.Single().PlanCode);
+            Assert.Equal(400, WithUnitOfWork(() => plans.GetContratSurplus(contractId, 500)));
+            Assert.Matches("^JY" + DateTime.Now.ToString("yyyyMMdd") + "[0-9]{4}B$", WithUnitOfWork(() => plans.GetNewPlanCode(contractId, "甲公司", "乙公司")));
+            Assert.Matches("^SDWL370[0-9]{4}A$", plans.GetNewTransCode("顺达物流", "370", 1));
         }
     }
 }
