@@ -18,8 +18,17 @@ using Xunit;
 namespace DALREREL.TORNEVEL.Tests.Web
 {
     /// <summary>
+    /// The program runs on ABP's static IocManager.Instance, which some ABP parts share: alone, after the other tests.
+    /// </summary>
+    [CollectionDefinition("Program", DisableParallelization = true)]
+    public class ProgramCollection
+    {
+    }
+
+    /// <summary>
     /// The program itself, started as the README starts it, on a free port and a fresh folder.
     /// </summary>
+    [Collection("Program")]
     public class ProgramTests : IAsyncLifetime
     {
         private IHost _host;
@@ -75,6 +84,10 @@ namespace DALREREL.TORNEVEL.Tests.Web
                 .Build();
             connection.On<System.Text.Json.JsonElement>("getNotification", n => received.TrySetResult(n.GetProperty("notification").GetProperty("data").GetProperty("content").GetString()));
             await connection.StartAsync();
+            //the hub registers the client after the handshake
+            var onlineClients = IocManager.Instance.Resolve<Abp.RealTime.IOnlineClientManager>();
+            for (var i = 0; i < 50 && (await onlineClients.GetAllClientsAsync()).Count == 0; i++)
+                await Task.Delay(100);
 
             using (var uow = IocManager.Instance.Resolve<IUnitOfWorkManager>().Begin())
             {
