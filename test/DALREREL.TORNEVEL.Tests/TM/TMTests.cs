@@ -157,12 +157,18 @@ namespace DALREREL.TORNEVEL.Tests.TM
             var search = new PlanSubSearchDto { PlanId = plan.Id, NodesSubId = end.Id, MaxResultCount = 10, Sorting = "Id" };
 
             var areas = Resolve<WHAreasAppService>();
-            await Uow(() => areas.Create(new PlanNodesWHAreasDto { PlanId = plan.Id, NodeSubId = end.Id, WHAreaName = "一号垛位", StoreAmount = 10, BeginTime = DateTime.Today, EndTime = DateTime.Today.AddDays(1) }));
-            Assert.Equal("一号垛位", (await Uow(() => areas.GetAll(search))).Items.Single().WHAreaName);
+            var area = await Uow(() => areas.Create(new PlanNodesWHAreasDto { PlanId = plan.Id, NodeSubId = end.Id, WHAreaName = "一号垛位", StoreAmount = 10, BeginTime = DateTime.Today, EndTime = DateTime.Today.AddDays(1) }));
+            area.WHAreaName = "二号垛位";
+            await Uow(() => areas.Update(area));
+            Assert.Equal("二号垛位", (await Uow(() => areas.GetAll(search))).Items.Single().WHAreaName);
+            await Uow(() => areas.Delete(new EntityDto<Guid>(area.Id)));
+            Assert.Empty(WithUnitOfWork(() => areas.GetNodeWHAreaList(search)).Items);
 
             var vv = Resolve<VVInfoAppService>();
-            await Uow(() => vv.Create(new PlanNodesVVInfoDto { PlanId = plan.Id, NodeSubId = end.Id, VVCode = "鲁A001", UnitName = "运输公司", Driver = "张三", DriverTel = "13800000000", LoadWeight = 30 }));
-            Assert.Equal("鲁A001", (await Uow(() => vv.GetAll(search))).Items.Single().VVCode);
+            var car = await Uow(() => vv.Create(new PlanNodesVVInfoDto { PlanId = plan.Id, NodeSubId = end.Id, VVCode = "鲁A001", UnitName = "运输公司", Driver = "张三", DriverTel = "13800000000", LoadWeight = 30 }));
+            car.Driver = "李四";
+            await Uow(() => vv.Update(car));
+            Assert.Equal("李四", (await Uow(() => vv.GetAll(search))).Items.Single().Driver);
             Assert.Equal(0, (await Uow(() => vv.GetAll(new PlanSubSearchDto { PlanId = Guid.NewGuid(), NodesSubId = end.Id, MaxResultCount = 10, Sorting = "Id" }))).TotalCount);
 
             var marks = Resolve<MarkingTaskAppService>();
