@@ -54,7 +54,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         private Task Uow(Func<Task> func) => WithUnitOfWorkAsync(func);
 
         [Fact]
-        public async Task A_plan_is_created_with_routes_nodes_and_subs_listed_viewed_edited_and_deleted()
+        public async Task A_plan_is_created_with_routes_nodes_and_subs_listed_viewed_edited_filled_and_deleted()
         {
             var plans = Resolve<PlanAppService>();
             var created = await CreatePlan();
@@ -75,6 +75,14 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal(60, Sub(created.Id, 2).PlanSendAmount);
             view = WithUnitOfWork(() => plans.Get(created.Id));
             Assert.Equal(120, view.Plan.PlanAmount);
+            //代理人补充计划：运输量不得超过计划量
+            view.NodeList[1].IsEdit = true;
+            view.NodeList[1].Data[0].PlanSendAmount = 500;
+            var error = await Assert.ThrowsAsync<Abp.UI.UserFriendlyException>(() => Uow(() => plans.FillUpdate(view)));
+            Assert.Equal("运输1下计划量超限！", error.Message);
+            view.NodeList[1].Data[0].PlanSendAmount = 40;
+            await Uow(() => plans.FillUpdate(view));
+            Assert.Equal(40, Sub(created.Id, 2).PlanSendAmount);
             view.NodeList.RemoveAt(1);
             await Uow(() => plans.Update(view));
             Assert.Equal(new[] { 1, 4 }, WithUnitOfWork(() => plans.Get(created.Id)).NodeList.Select(x => x.Type).ToArray());

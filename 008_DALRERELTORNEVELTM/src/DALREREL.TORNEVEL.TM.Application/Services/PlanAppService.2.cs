@@ -112,7 +112,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 TMPublicService.SendMessage(entity, null, 3, nodeNames,false,null,"");
                 if (applyedSubList.Count > 0)
                 {
-                    List<long> userIds = _planNodesAgentRepository.GetAll().AsNoTracking().Where(x => x.AgentState == 1 && x.AgentUserId != UserService.UserId).Select(x=>x.AgentUserId.Value).Distinct().ToList();
+                    List<long> userIds = _planNodesAgentRepository.GetAll().AsNoTracking().Where(x => x.PlanId == entity.Id && x.AgentState == 1 && x.AgentUserId != UserService.UserId).Select(x=>x.AgentUserId.Value).Distinct().ToList();
                     if (!userIds.Contains(entity.CreatorUserId.Value))
                     {
                         foreach (var item in applyedSubList)

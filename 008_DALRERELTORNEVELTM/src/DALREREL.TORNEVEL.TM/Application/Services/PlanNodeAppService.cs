@@ -153,7 +153,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
 
                 if (isApplyChange)
                 {
-                    var agentList = _planNodesAgentRepoistory.GetAll().AsNoTracking().Where(x => x.AgentState == 1 && x.AgentUserId != UserService.UserId).ToList();
+                    var agentList = _planNodesAgentRepoistory.GetAll().AsNoTracking().Where(x => x.PlanId == entity.PlanId && x.AgentState == 1 && x.AgentUserId != UserService.UserId).ToList();
                     var userIdList = agentList.Select(x => x.AgentUserId.Value).Distinct().ToList();
                     if (!userIdList.Contains(plan.CreatorUserId.Value))
                     {
