@@ -278,12 +278,16 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task A_weighing_record_is_changed_with_history_given_a_train_bill_and_area_and_confirmed()
+        public async Task A_weighing_record_is_edited_changed_with_history_given_a_train_bill_and_area_and_confirmed()
         {
             var plan = await CreatePlan();
             var trans = Sub(plan.Id, 2);
             var service = Resolve<TransDataAppService>();
             var sent = await Uow(() => service.Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, VVCode = "鲁A001", UnitName = "运输公司", Driver = "张三", DriverTel = "13800000000", LoadWeight = 30, SendTime = DateTime.Now, SendSuttle = 30 }));
+
+            sent.SendSuttle = 35;
+            await Uow(() => service.Update(sent));
+            Assert.Equal(35, Sub(plan.Id, 2).RealSendAmount);
 
             sent.VVCode = "鲁A009"; sent.Remark = "换车";
             await Uow(() => service.Change(sent));
