@@ -1,16 +1,15 @@
 using Abp.Application.Services.Dto;
+using Abp.Domain.Repositories;
 using Abp.Net.Mail;
-using Castle.Core.Logging;
-using Castle.MicroKernel.Registration;
 using DALREREL.TORNEVEL.Admin.Application.Dtos;
 using DALREREL.TORNEVEL.Admin.Application.Services;
 using DALREREL.TORNEVEL.Admin.Dtos;
 using DALREREL.TORNEVEL.Authorization;
 using DALREREL.TORNEVEL.Configuration;
+using DALREREL.TORNEVEL.Contract.Domain.Entities;
 using DALREREL.TORNEVEL.Core.Message;
 using DALREREL.TORNEVEL.Organizations;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.EntityFrameworkCore.Storage;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,21 +54,10 @@ namespace DALREREL.TORNEVEL.Tests.Admin
             return Run(() => orgs.GetAll(new AdminQueryDto { KeyWord = name, MaxResultCount = 10 }).Items.Single().Id);
         }
 
-        /// <summary>合同主表由合同模块建立；未加入时按删除客户所查的列建表</summary>
+        /// <summary>客户被合同使用</summary>
         private void AddContract(Guid customerId)
         {
-            UsingDbContext(db =>
-            {
-                db.Database.ExecuteSqlRaw("CREATE TABLE IF NOT EXISTS Con_ContractMain (Id TEXT NOT NULL PRIMARY KEY, DemanderCustomerId TEXT, SuppCustomerId TEXT, IsDeleted INTEGER NOT NULL)");
-                var command = db.Database.GetDbConnection().CreateCommand();
-                command.Transaction = db.Database.CurrentTransaction?.GetDbTransaction();
-                command.CommandText = "SELECT name FROM pragma_table_info('Con_ContractMain') WHERE \"notnull\" = 1 AND dflt_value IS NULL AND name NOT IN ('Id', 'DemanderCustomerId', 'IsDeleted')";
-                var columns = new List<string>();
-                using (var reader = command.ExecuteReader())
-                    while (reader.Read()) columns.Add(reader.GetString(0));
-                return db.Database.ExecuteSqlRaw($"INSERT INTO Con_ContractMain (Id, DemanderCustomerId, IsDeleted{string.Concat(columns.Select(c => ", " + c))}) " +
-                    $"VALUES ('{Guid.NewGuid().ToString().ToUpper()}', '{customerId.ToString().ToUpper()}', 0{string.Concat(columns.Select(c => ", 0"))})");
-            });
+            Run(() => Resolve<IRepository<ContractMain, Guid>>().Insert(new ContractMain { ConNo = "HT", ConName = "合同", DemanderCustomerId = customerId }));
         }
 
         [Fact]
