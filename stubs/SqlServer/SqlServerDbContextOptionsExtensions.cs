@@ -11,12 +11,14 @@ namespace Microsoft.EntityFrameworkCore
         {
             connectionString = SqliteStandIn.ResolveNameOrConnectionString(connectionString);
             SqliteStandIn.EnsureDirectory(connectionString);
-            return optionsBuilder.UseSqlite(connectionString).AddInterceptors(SqliteConnectionPreparer.Instance);
+            return optionsBuilder.UseSqlite(connectionString).AddInterceptors(SqliteConnectionPreparer.Instance)
+                .ReplaceService<Microsoft.EntityFrameworkCore.Query.IMethodCallTranslatorProvider, SqliteGuidMethodCallTranslatorProvider>();
         }
 
         /// <summary>SQLite on an existing (SQLite) connection.</summary>
         public static DbContextOptionsBuilder UseSqlServer(this DbContextOptionsBuilder optionsBuilder, DbConnection connection)
-            => optionsBuilder.UseSqlite(connection).AddInterceptors(SqliteConnectionPreparer.Instance);
+            => optionsBuilder.UseSqlite(connection).AddInterceptors(SqliteConnectionPreparer.Instance)
+                .ReplaceService<Microsoft.EntityFrameworkCore.Query.IMethodCallTranslatorProvider, SqliteGuidMethodCallTranslatorProvider>();
 
         public static DbContextOptionsBuilder<TContext> UseSqlServer<TContext>(this DbContextOptionsBuilder<TContext> optionsBuilder, string connectionString) where TContext : DbContext
             => (DbContextOptionsBuilder<TContext>)UseSqlServer((DbContextOptionsBuilder)optionsBuilder, connectionString);

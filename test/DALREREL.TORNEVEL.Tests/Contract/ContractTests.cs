@@ -215,7 +215,7 @@ namespace DALREREL.TORNEVEL.Tests.Contract
         {
             var conId = (await Create(NewContract("HT-001", 2))).Id.ToString();
             var service = Resolve<ContractAppService>();
-            var product = _productId.ToString().ToUpper(); // the SQLite stand-in compares a nullable Guid's ToString() case-sensitively (see report)
+            var product = _productId.ToString();
 
             Assert.True(await Uow(() => service.ChangeRecipientCount(conId, product, 300)));
             Assert.True(await Uow(() => service.ChangeSendCount(conId.ToUpper(), product, 400)));
