@@ -19,16 +19,16 @@ namespace DALREREL.TORNEVEL.Tests.TM
         private static readonly Guid ProductId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-0000000000AA");
 
         //始发地 -> 运输1（汽运）-> 目的地
-        private async Task<PlanDto> CreatePlan(int planState = 0, Guid? contractId = null)
+        private async Task<PlanDto> CreatePlan(int planState = 0, Guid? contractId = null, string contractNo = null, string handoverType = "0102")
         {
             return await Uow(() => Resolve<PlanAppService>().Create(new PlanDataDto
             {
-                Plan = new PlanDto { PlanType = 1, PlanCode = "P001", PlanState = planState, ContractId = contractId, ProductId = ProductId, ProductName = "矿石", PlanAmount = 100, Unit = "吨", HandoverType = "0102", HandoverPlaceAddr = "甲港码头" },
+                Plan = new PlanDto { PlanType = 1, PlanCode = "P001", PlanState = planState, ContractId = contractId, ContractNo = contractNo, SuppCustomerId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-000000000002"), SuppOrgtName = "甲公司", DemanderCustomerId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-0000000000BB"), DemanderOrgName = "乙公司", ProductId = ProductId, ProductName = "矿石", PlanAmount = 100, Unit = "吨", HandoverType = handoverType, HandoverPlaceAddr = "甲港码头" },
                 NodeList = new List<PlanNodeData>
                 {
-                    new PlanNodeData { Type = 1, Index = 1, Name = "始发地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { SendAddress = "甲港", Unit = "吨" } } },
+                    new PlanNodeData { Type = 1, Index = 1, Name = "始发地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { SendAddress = "甲港", SendCoordinate = "116.368904,39.923423", Unit = "吨" } } },
                     new PlanNodeData { Type = 2, Index = 1, Name = "运输1", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { TransType = 1, PlanSendAmount = 50, Unit = "吨" } } },
-                    new PlanNodeData { Type = 4, Index = 2, Name = "目的地", Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { RecAddress = "乙库", Unit = "吨" } } }
+                    new PlanNodeData { Type = 4, Index = 2, Name = "目的地", IsHandover = contractNo != null, Data = new List<PlanNodesSubDto> { new PlanNodesSubDto { RecAddress = "乙库", Unit = "吨" } } }
                 }
             }));
         }
@@ -123,7 +123,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task A_delegation_is_created_listed_shown_in_the_agents_inbox_received_and_deleted()
+        public async Task A_delegation_is_created_listed_shown_in_the_agents_inboxes_updates_the_plan_is_received_and_deleted()
         {
             var plan = await CreatePlan(1);
             var trans = Sub(plan.Id, 2);
@@ -133,6 +133,14 @@ namespace DALREREL.TORNEVEL.Tests.TM
             var agent = WithUnitOfWork(() => agents.GetPlanAgentList(new AgentPlanSearchDto { PlanId = plan.Id, NodeSubId = trans.Id })).Items.Single();
             Assert.Equal("Admin", agent.AgentUserName);
             Assert.Equal(1, WithUnitOfWork(() => agents.GetAgentPlanList(new AgentPlanSearchDto { MaxResultCount = 10, Sorting = "Id" })).TotalCount);
+
+            Assert.Equal(1, WithUnitOfWork(() => agents.GetMobileAgentPlanList(new AgentPlanSearchDto { AgentState = 0, MaxResultCount = 10, Sorting = "Id" })).TotalCount);
+
+            //代理人从节点更新计划
+            var sub = WithUnitOfWork(() => agents.GetAgentPlanNode(trans.Id));
+            sub.PlanSendAmount = 45;
+            await Uow(() => agents.UpdatePlanByNodeAsync(sub));
+            Assert.Equal(45, Sub(plan.Id, 2).PlanSendAmount);
 
             await Uow(() => agents.AgentReceive(new EntityDto<Guid>(plan.Id)));
             Assert.Equal(1, WithUnitOfWork(() => agents.GetAgentInfo(new EntityDto<Guid>(agent.Id))).AgentState);
@@ -149,21 +157,32 @@ namespace DALREREL.TORNEVEL.Tests.TM
             var search = new PlanSubSearchDto { PlanId = plan.Id, NodesSubId = end.Id, MaxResultCount = 10, Sorting = "Id" };
 
             var areas = Resolve<WHAreasAppService>();
-            await Uow(() => areas.Create(new PlanNodesWHAreasDto { PlanId = plan.Id, NodeSubId = end.Id, WHAreaName = "一号垛位", StoreAmount = 10, BeginTime = DateTime.Today, EndTime = DateTime.Today.AddDays(1) }));
-            Assert.Equal("一号垛位", (await Uow(() => areas.GetAll(search))).Items.Single().WHAreaName);
+            var area = await Uow(() => areas.Create(new PlanNodesWHAreasDto { PlanId = plan.Id, NodeSubId = end.Id, WHAreaName = "一号垛位", StoreAmount = 10, BeginTime = DateTime.Today, EndTime = DateTime.Today.AddDays(1) }));
+            area.WHAreaName = "二号垛位";
+            await Uow(() => areas.Update(area));
+            Assert.Equal("二号垛位", (await Uow(() => areas.GetAll(search))).Items.Single().WHAreaName);
+            await Uow(() => areas.Delete(new EntityDto<Guid>(area.Id)));
+            Assert.Empty(WithUnitOfWork(() => areas.GetNodeWHAreaList(search)).Items);
 
             var vv = Resolve<VVInfoAppService>();
-            await Uow(() => vv.Create(new PlanNodesVVInfoDto { PlanId = plan.Id, NodeSubId = end.Id, VVCode = "鲁A001", UnitName = "运输公司", Driver = "张三", DriverTel = "13800000000", LoadWeight = 30 }));
-            Assert.Equal("鲁A001", (await Uow(() => vv.GetAll(search))).Items.Single().VVCode);
+            var car = await Uow(() => vv.Create(new PlanNodesVVInfoDto { PlanId = plan.Id, NodeSubId = end.Id, VVCode = "鲁A001", UnitName = "运输公司", Driver = "张三", DriverTel = "13800000000", LoadWeight = 30 }));
+            car.Driver = "李四";
+            await Uow(() => vv.Update(car));
+            Assert.Equal("李四", (await Uow(() => vv.GetAll(search))).Items.Single().Driver);
             Assert.Equal(0, (await Uow(() => vv.GetAll(new PlanSubSearchDto { PlanId = Guid.NewGuid(), NodesSubId = end.Id, MaxResultCount = 10, Sorting = "Id" }))).TotalCount);
 
             var marks = Resolve<MarkingTaskAppService>();
-            var mark = await Uow(() => marks.Create(new MarkingTaskDto { PlanId = plan.Id, NodeId = end.NodeId, NodeSubId = end.Id }));
+            var agents = Resolve<AgentAppService>();
+            await Uow(() => agents.Create(new PlanNodesAgentDto { PlanId = plan.Id, NodeId = end.NodeId, NodeSubId = end.Id, AgentType = 3, BusinessTypes = "1-1", BusinessContent = "收货", AgentUserIds = "1", AgentUserName = "Admin", AgentUserTel = "13800000000" }));
+            var agentId = WithUnitOfWork(() => agents.GetPlanAgentList(new AgentPlanSearchDto { PlanId = plan.Id })).Items.Single().Id;
+            var mark = await Uow(() => marks.Create(new MarkingTaskDto { PlanId = plan.Id, NodeId = end.NodeId, NodeSubId = end.Id, AgentId = agentId, BusinessTypes = "1-1" }));
+            Assert.Equal("P001", WithUnitOfWork(() => marks.GetList(new DALREREL.TORNEVEL.Core.Dto.RequestQueryBaseDto { MaxResultCount = 10, Sorting = "Id" })).Items.Single().PlanCode);
             Assert.True(await Uow(() => marks.CancelTask(new EntityDto<Guid>(mark.Id))));
+            Assert.Equal(0, WithUnitOfWork(() => marks.GetList(new DALREREL.TORNEVEL.Core.Dto.RequestQueryBaseDto { MaxResultCount = 10, Sorting = "Id" })).TotalCount);
         }
 
         [Fact]
-        public async Task A_handover_order_is_created_with_its_plan_given_weighing_data_and_deleted_with_it()
+        public async Task A_handover_order_is_created_with_its_plan_given_weighing_data_train_bills_copies_and_imports_and_deleted_with_it()
         {
             var handovers = Resolve<HandoverAppService>();
             var created = await Uow(() => handovers.Create(new HandoverDto
@@ -186,6 +205,20 @@ namespace DALREREL.TORNEVEL.Tests.TM
             data.SendSuttle = 25;
             Assert.Equal(25, (await Uow(() => handovers.UpdateTransData(data))).PlanSendAmount);
             Assert.Equal(25, WithUnitOfWork(() => handovers.GetTransData(new EntityDto<Guid>(data.Id))).SendSuttle);
+            await Uow(() => handovers.UploadTrainBill(new HandoverAppService.HandoverTrainBill { HandoverId = created.Id, HandoverNodesId = created.HandoverNodes[0].Id, BillType = 2, HandoverTransDataIds = new List<string> { data.Id.ToString() },
+                Attachments = new List<AttachmentsDto> { new AttachmentsDto { OldName = "票.jpg", NewName = "b.jpg", Suffix = ".jpg", Size = 1, Url = "/upload/b.jpg" } } }));
+            Assert.Equal("/upload/b.jpg", WithUnitOfWork(() => handovers.GetTransDataBillList(data.Id, null)).Single().BillUrl);
+
+            //从计划复制过磅数据到交货单
+            var source = await CreatePlan();
+            var trans = Sub(source.Id, 2);
+            var sent = await Uow(() => Resolve<TransDataAppService>().Create(new PlanNodesTransDataDto { PlanId = source.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, VVCode = "鲁A002", UnitName = "运输公司", SendTime = DateTime.Now, SendSuttle = 30 }));
+            WithUnitOfWork(() => handovers.CopyPlanTransData(new HandoverAppService.CopyPlanTrans { TransIds = new List<Guid> { sent.Id }, HandoverId = created.Id, HandoverNodesId = created.HandoverNodes[0].Id, VVType = 1 }));
+            Assert.Equal(55, WithUnitOfWork(() => Resolve<IRepository<Handover, Guid>>().Get(created.Id).PlanSendAmount));
+            Assert.Equal("鲁A002", WithUnitOfWork(() => Resolve<IRepository<HandoverNodesTransData, Guid>>().Single(x => x.RefPlanTransDataId == sent.Id).VVCode));
+            //交货数据导入计划
+            Assert.True(WithUnitOfWork(() => handovers.TransDataImport(new HandoverAppService.ImportInputDto { HandoverId = created.Id, HandoverNodesId = created.HandoverNodes[0].Id, HandoverTransDataIds = new List<Guid> { data.Id }, TransType = 1, PlanId = source.Id, SendNodeId = trans.Id, TransNodeId = trans.Id })));
+            Assert.Equal(25, WithUnitOfWork(() => Resolve<IRepository<PlanNodesTransData, Guid>>().Single(x => x.RefHandoverTransDataId == data.Id).SendSuttle));
 
             await Uow(() => handovers.Delete(new EntityDto<Guid>(created.Id)));
             Assert.Equal(0, (await Uow(() => handovers.GetAll(new PlanSearchDto { MaxResultCount = 10 }))).TotalCount);
@@ -269,6 +302,53 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal(400, WithUnitOfWork(() => plans.GetContratSurplus(contractId, 500)));
             Assert.Matches("^JY" + DateTime.Now.ToString("yyyyMMdd") + "[0-9]{4}B$", WithUnitOfWork(() => plans.GetNewPlanCode(contractId, "甲公司", "乙公司")));
             Assert.Matches("^SDWL370[0-9]{4}A$", plans.GetNewTransCode("顺达物流", "370", 1));
+        }
+
+        [Fact]
+        public async Task The_sign_in_dashboard_flags_who_signed_in_within_a_nodes_radius()
+        {
+            await CreatePlan(1);
+            WithUnitOfWork(() =>
+            {
+                var signs = Resolve<IRepository<DALREREL.TORNEVEL.Pub.Domain.Entities.Sign, Guid>>();
+                signs.Insert(new DALREREL.TORNEVEL.Pub.Domain.Entities.Sign { OrgId = Session.OrgId, Longitude = "116.370000", Latitude = "39.923423", Adress = "甲港", Remark = "", CreationUserName = "Admin" });
+            });
+
+            //距始发地约93米，在默认500米半径之内
+            var sign = Newtonsoft.Json.Linq.JArray.FromObject(WithUnitOfWork(() => Resolve<PlanNodeAppService>().GetSingListByOrgId())).Single();
+            Assert.True((bool)sign["FlagToL"]);
+            Assert.Equal("Admin", (string)sign["ReadPersonName"]);
+        }
+
+        [Fact]
+        public async Task Todays_dashboard_counts_only_the_own_organizations_plans()
+        {
+            var plan = await CreatePlan();
+            var trans = Sub(plan.Id, 2);
+            var service = Resolve<TransDataAppService>();
+            var sent = await Uow(() => service.Create(new PlanNodesTransDataDto { PlanId = plan.Id, TransNodeId = trans.Id, SendNodeId = trans.Id, RecNodeId = Sub(plan.Id, 4).Id, VVCode = "鲁A001", UnitName = "运输公司", SendTime = DateTime.Now, SendSuttle = 30 }));
+            sent.RecTime = DateTime.Now; sent.RecSuttle = 29;
+            await Uow(() => service.Receive(sent));
+            var own = Newtonsoft.Json.Linq.JArray.FromObject(WithUnitOfWork(() => service.GetTodayTransDataList())).Single();
+            Assert.Equal((30m, 29m), ((decimal)own["SentSuttle"], (decimal)own["ReceivedSuttle"]));
+
+            WithUnitOfWork(() => Resolve<IRepository<Plan, Guid>>().Get(plan.Id).CreateOrgId = Guid.NewGuid());
+            var other = Newtonsoft.Json.Linq.JArray.FromObject(WithUnitOfWork(() => service.GetTodayTransDataList())).Single();
+            Assert.Equal((0m, 0m), ((decimal)other["SentSuttle"], (decimal)other["ReceivedSuttle"]));
+        }
+
+        [Fact]
+        public async Task An_executing_contract_plan_gets_its_handover_order_from_the_handover_node_once()
+        {
+            var plan = await CreatePlan(1, Guid.NewGuid(), "HT001", "0104");
+            var end = Sub(plan.Id, 4);
+            var handovers = Resolve<HandoverAppService>();
+            Assert.Equal(end.Id, (await Uow(() => handovers.Get(new EntityDto<Guid>(plan.Id)))).HandoverNodes.Single().Id);
+
+            //再次审核保存不重复生成交接途经点
+            var plans = Resolve<PlanAppService>();
+            await Uow(() => plans.Update(WithUnitOfWork(() => plans.Get(plan.Id))));
+            Assert.Single((await Uow(() => handovers.Get(new EntityDto<Guid>(plan.Id)))).HandoverNodes);
         }
     }
 }
