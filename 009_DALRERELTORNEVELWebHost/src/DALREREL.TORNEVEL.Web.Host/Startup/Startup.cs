@@ -84,7 +84,7 @@ namespace DALREREL.TORNEVEL.Web.Host.Startup
             services.AddSwaggerGen(options =>
             {
                 options.SwaggerDoc("v1", new OpenApiInfo { Title = "TORNEVEL API", Version = "v1" });
-                options.DocInclusionPredicate((docName, description) => description.HttpMethod != null);
+                options.DocInclusionPredicate((docName, description) => true);
                 options.CustomSchemaIds(type => type.FullName);
             });
             services.AddSwaggerByAssembly();
