@@ -190,7 +190,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
         }
 
         [Fact]
-        public async Task A_handover_order_is_created_with_its_plan_given_weighing_data_train_bills_copies_and_imports_and_deleted_with_it()
+        public async Task A_handover_order_is_created_with_its_plan_given_weighing_data_train_bills_published_copied_imported_and_deleted_with_it()
         {
             var handovers = Resolve<HandoverAppService>();
             var created = await Uow(() => handovers.Create(new HandoverDto
@@ -216,6 +216,14 @@ namespace DALREREL.TORNEVEL.Tests.TM
             await Uow(() => handovers.UploadTrainBill(new HandoverAppService.HandoverTrainBill { HandoverId = created.Id, HandoverNodesId = created.HandoverNodes[0].Id, BillType = 2, HandoverTransDataIds = new List<string> { data.Id.ToString() },
                 Attachments = new List<AttachmentsDto> { new AttachmentsDto { OldName = "票.jpg", NewName = "b.jpg", Suffix = ".jpg", Size = 1, Url = "/upload/b.jpg" } } }));
             Assert.Equal("/upload/b.jpg", WithUnitOfWork(() => handovers.GetTransDataBillList(data.Id, null)).Single().BillUrl);
+
+            //提交：合同未审核时直接发布，交货数据自动确认
+            var edit = await Uow(() => handovers.Get(new EntityDto<Guid>(created.Id)));
+            edit.HandoverState = 1;
+            edit.HandoverNodes.ForEach(x => x.HandoverNodesTransDatas = null);
+            await Uow(() => handovers.Update(edit));
+            Assert.Equal(2, (await Uow(() => handovers.Get(new EntityDto<Guid>(created.Id)))).HandoverState);
+            Assert.Equal(1, WithUnitOfWork(() => handovers.GetTransData(new EntityDto<Guid>(data.Id))).ConfirmState);
 
             //从计划复制过磅数据到交货单
             var source = await CreatePlan();
