@@ -76,6 +76,8 @@ namespace DALREREL.TORNEVEL.Tests.Web
                          "TM/Plan/GetAll?Sorting=Id", "SI/AssaySub/GetAll?Sorting=Id", "AC/Invoice/GetAll" })
                 Assert.True((bool)(await Call(HttpMethod.Get, "/api/services/" + path, token))["success"], path);
             Assert.True((bool)(await Call(HttpMethod.Get, "/api/services/AC/Invoice/GetAll", null))["unAuthorizedRequest"]);
+            var export = await _client.GetAsync(_url + "/api/UpLoad/Export");
+            Assert.Equal("application/vnd.ms-excel", export.Content.Headers.ContentType.MediaType);
 
             await Call(HttpMethod.Post, "/api/services/Admin/Session/PostRegisterDeviceId?deviceId=device-1", token);
             var received = new TaskCompletionSource<string>();

@@ -1,3 +1,4 @@
+using Abp.Web.Models;
 using Microsoft.AspNetCore.Mvc.Formatters;
 using System.Linq;
 using System.Net.Http;
@@ -12,12 +13,18 @@ namespace DALREREL.TORNEVEL.Controllers
     {
         public bool CanWriteResult(OutputFormatterCanWriteContext context)
         {
-            return context.Object is HttpResponseMessage;
+            return GetMessage(context.Object) != null;
+        }
+
+        //ABP 把动作结果包装在 AjaxResponse 中
+        private static HttpResponseMessage GetMessage(object result)
+        {
+            return result as HttpResponseMessage ?? (result as AjaxResponse)?.Result as HttpResponseMessage;
         }
 
         public async Task WriteAsync(OutputFormatterWriteContext context)
         {
-            var message = (HttpResponseMessage)context.Object;
+            var message = GetMessage(context.Object);
             var response = context.HttpContext.Response;
             response.StatusCode = (int)message.StatusCode;
             foreach (var header in message.Headers.Concat(message.Content?.Headers ?? Enumerable.Empty<System.Collections.Generic.KeyValuePair<string, System.Collections.Generic.IEnumerable<string>>>()))
