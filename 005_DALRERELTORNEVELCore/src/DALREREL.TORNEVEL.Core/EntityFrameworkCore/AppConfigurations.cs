@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using System.Collections.Concurrent;
-using System.Data.Common;
 using DALREREL.TORNEVEL.Core;
 
 namespace DALREREL.TORNEVEL.Core
@@ -38,11 +37,6 @@ namespace DALREREL.TORNEVEL.Core
         public static void Configure(DbContextOptionsBuilder<TDbContext> builder, string connectionString)
         {
             builder.UseSqlServer(connectionString);
-        }
-
-        public static void Configure(DbContextOptionsBuilder<TDbContext> builder, DbConnection connection)
-        {
-            builder.UseSqlServer(connection);
         }
     }
 }
