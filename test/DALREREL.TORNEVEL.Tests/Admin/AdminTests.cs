@@ -209,6 +209,25 @@ namespace DALREREL.TORNEVEL.Tests.Admin
         }
 
         [Fact]
+        public void A_customer_edit_that_drops_a_bank_and_adds_a_contact_stores_the_new_contact()
+        {
+            var customers = Resolve<CustomerAppService>();
+            Run(() => customers.CreateAsync(new CustomerDto
+            {
+                CustomerName = "丁客户",
+                Banks = new List<CustomerBankDto> { new CustomerBankDto { BankName = "农行" }, new CustomerBankDto { BankName = "工行" } },
+                Contacts = new List<CustomerContactDto> { new CustomerContactDto { LinkManName = "王五" } }
+            }));
+            var input = Run(() => customers.Get(new EntityDto<Guid>(Run(() => customers.GetListResultDto(null, null, "丁", null)).Items.Single().Id)));
+            input.Banks.RemoveAll(x => x.BankName == "工行");
+            input.Contacts.Add(new CustomerContactDto { LinkManName = "赵六" });
+
+            Assert.Equal(0, Run(() => customers.UpdateAsync(input)));
+            Assert.Equal("农行", Run(() => customers.GetListBankDto(input.Id, null)).Items.Single().BankName);
+            Assert.Equal(new[] { "王五", "赵六" }, Run(() => customers.GetListContactsDto(input.Id, null)).Items.Select(x => x.LinkManName).OrderBy(x => x));
+        }
+
+        [Fact]
         public async Task A_platform_organization_is_linked_as_customer_and_notified_and_others_are_invited_by_sms_and_mail()
         {
             var orgId = await CreateOrg("甲公司", "jia");

@@ -137,6 +137,29 @@ namespace DALREREL.TORNEVEL.Tests.SI
         }
 
         [Fact]
+        public async Task A_sheet_edit_that_notifies_the_sub_admins_stores_the_added_report_and_sample_rows()
+        {
+            SeedContract();
+            UsingDbContext(db => { foreach (var role in db.Roles) role.IsSubAdmin = true; return db.SaveChanges(); });
+            var main = await CreateMain(0, NewSub());
+            var service = Resolve<AssaySubAppService>();
+            var dto = (AssaySubDto)Prop(await RunAsync(() => service.GetModel(new EntityDto<Guid>(Subs(main.Id)[0].Id))), "AssaySub");
+            dto.AssayLabReports.Add(new AssayLabReportDto { StandardId = Guid.NewGuid(), Name = "灰分", Value = 12 });
+            dto.AssaySampleRanges.Remove(dto.AssaySampleRanges.Single(x => x.VVCode == "V2"));
+            dto.AssaySampleRanges.Add(new AssaySampleRangeDto { VVCode = "V3" });
+            dto.AttFiles = null;
+            dto.AssayMain = null;
+
+            await RunAsync(() => service.UpdateAsync(dto));
+            Assert.NotEmpty(Run(() => Resolve<IRepository<UserNotificationInfo, Guid>>().GetAll().ToList()));
+            WithUnitOfWork(() =>
+            {
+                Assert.Equal(new[] { "水分", "灰分" }, Resolve<IRepository<AssayLabReport, Guid>>().GetAll().Where(x => x.AssaySubId == dto.Id).Select(x => x.Name).OrderBy(x => x));
+                Assert.Equal(new[] { "V1", "V3" }, Resolve<IRepository<AssaySampleRange, Guid>>().GetAll().Where(x => x.AssaySubId == dto.Id).Select(x => x.VVCode).OrderBy(x => x));
+            });
+        }
+
+        [Fact]
         public async Task Workflow_steps_set_the_states_keep_reject_history_notify_the_counterparty_and_confirm_adds_the_assayed_quantity()
         {
             SeedContract();

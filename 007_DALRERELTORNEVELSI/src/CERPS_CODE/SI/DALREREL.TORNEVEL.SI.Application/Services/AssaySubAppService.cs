@@ -586,13 +586,13 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
             {
                 pla.State = 6;
             }
+            List<AssayLabReport> assayLabReports = _assayLabReportRespository.GetAll().Where(x => x.AssaySubId == input.Id).ToList();
+            List<AssaySampleRange> assaySampleRanges = _assaySampleRangeRespository.GetAll().Where(x => x.AssaySubId == input.Id).ToList();
             #region 发送通知
             var notifyData = GetNotifyData(pla.Id, pla.AssayNo, "0401", "commit");
 
             await _notificationService.SendMessageAsync(notifyData, _userService.GetSendUsersId());
             #endregion
-            List<AssayLabReport> assayLabReports = _assayLabReportRespository.GetAll().Where(x => x.AssaySubId == input.Id).ToList();
-            List<AssaySampleRange> assaySampleRanges = _assaySampleRangeRespository.GetAll().Where(x => x.AssaySubId == input.Id).ToList();
 
             if (input.AttFiles?.Count > 0)
             {
