@@ -1,10 +1,12 @@
 // Stand-in for Abp.EntityFrameworkCore (not served): DbContext base that applies ABP audit/soft-delete concepts and raises entity events.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Abp.Domain.Entities;
 using Abp.Domain.Entities.Auditing;
+using Abp.Domain.Uow;
 using Abp.EntityFrameworkCore.SqlServerStandIn;
 using Abp.Events.Bus.Entities;
 using Abp.Runtime.Session;
@@ -24,6 +26,9 @@ namespace Abp.EntityFrameworkCore
 
         /// <summary>Raises ABP's entity events after a save; set by the unit of work.</summary>
         public IEntityChangeEventHelper EntityChangeEventHelper { get; set; } = NullEntityChangeEventHelper.Instance;
+
+        /// <summary>The unit of work the context belongs to (its items list what HardDelete removes for real); set by the unit of work.</summary>
+        public IActiveUnitOfWork UnitOfWork { get; set; }
 
         protected AbpDbContext(DbContextOptions options) : base(options) { }
 
@@ -98,16 +103,23 @@ namespace Abp.EntityFrameworkCore
                 SetDeletionAudit(entry.Entity, userId);
         }
 
-        /// <summary>ISoftDelete entities are not removed: the delete becomes an update of IsDeleted/DeletionTime/DeleterUserId.</summary>
+        /// <summary>ISoftDelete entities are not removed, unless HardDelete listed them: the delete becomes an update of IsDeleted/DeletionTime/DeleterUserId.</summary>
         protected virtual void ApplyAbpConceptsForDeletedEntity(EntityEntry entry, long? userId)
         {
-            if (!(entry.Entity is ISoftDelete softDelete)) return;
+            if (!(entry.Entity is ISoftDelete softDelete) || IsHardDeleteEntity(entry)) return;
             entry.State = EntityState.Unchanged;
             softDelete.IsDeleted = true;
             entry.Property(nameof(ISoftDelete.IsDeleted)).IsModified = true;
             SetDeletionAudit(entry.Entity, userId);
             if (entry.Entity is IHasDeletionTime) entry.Property(nameof(IHasDeletionTime.DeletionTime)).IsModified = true;
             if (entry.Entity is IDeletionAudited) entry.Property(nameof(IDeletionAudited.DeleterUserId)).IsModified = true;
+        }
+
+        /// <summary>True when ABP's HardDelete put the entity's key into the unit of work's items (under "HardDelete", ABP's internal UnitOfWorkExtensionDataTypes.HardDelete).</summary>
+        protected virtual bool IsHardDeleteEntity(EntityEntry entry)
+        {
+            return UnitOfWork?.Items != null && UnitOfWork.Items.TryGetValue("HardDelete", out var keys)
+                && keys is HashSet<string> set && set.Contains(EntityHelper.GetHardDeleteKey(entry.Entity, UnitOfWork.GetTenantId()));
         }
 
         private static void SetDeletionAudit(object entity, long? userId)

@@ -99,6 +99,7 @@ namespace Abp.EntityFrameworkCore.Uow
             {
                 abpContext.AbpSession = AbpSession;
                 abpContext.EntityChangeEventHelper = EntityChangeEventHelper;
+                abpContext.UnitOfWork = this;
             }
             return context;
         }

@@ -11,8 +11,9 @@ using Microsoft.EntityFrameworkCore.Sqlite.Query.Internal;
 namespace Abp.EntityFrameworkCore.SqlServerStandIn
 {
     /// <summary>
-    /// SQLite's translators with one in front: a Guid column's ToString() becomes CAST(x AS TEXT) COLLATE NOCASE, so that
-    /// `x.ProductId.ToString() == productId` matches whether the string is upper case (as stored) or lower case (Guid.ToString()).
+    /// SQLite's translators with one in front: a Guid column's ToString() becomes lower(CAST(x AS TEXT)) COLLATE NOCASE, so that
+    /// `x.ProductId.ToString() == productId` matches whether the string is upper case (as stored) or lower case (Guid.ToString()),
+    /// and `ids.Contains(x.Id.ToString())` (instr, which ignores the collation) finds the ids as Guid.ToString() and JSON write them.
     /// </summary>
 #pragma warning disable EF1001
     public class SqliteGuidMethodCallTranslatorProvider : SqliteMethodCallTranslatorProvider
@@ -39,7 +40,8 @@ namespace Abp.EntityFrameworkCore.SqlServerStandIn
             if (instance == null || method.Name != nameof(ToString) || arguments.Count != 0
                 || (Nullable.GetUnderlyingType(instance.Type) ?? instance.Type) != typeof(Guid))
                 return null;
-            return new CollateExpression(_sqlExpressionFactory.Convert(instance, typeof(string)), "NOCASE");
+            var text = _sqlExpressionFactory.Function("lower", new[] { _sqlExpressionFactory.Convert(instance, typeof(string)) }, true, new[] { true }, typeof(string));
+            return new CollateExpression(text, "NOCASE");
         }
     }
 }

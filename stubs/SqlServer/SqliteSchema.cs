@@ -55,7 +55,7 @@ namespace Abp.EntityFrameworkCore.SqlServerStandIn
                 return Ensured.TryGetValue(connection.DataSource ?? "", out var state) && state.Types.Contains(contextType);
         }
 
-        /// <summary>Creates the context's missing tables (no foreign keys), adds missing columns, creates missing indexes.</summary>
+        /// <summary>Creates the context's missing tables (no foreign keys), adds missing columns, creates missing indexes and the cascade-delete triggers.</summary>
         public static void CreateMissing(DbContext context)
         {
             var connection = (SqliteConnection)context.Database.GetDbConnection();
@@ -66,6 +66,9 @@ namespace Abp.EntityFrameworkCore.SqlServerStandIn
 
             var existing = new HashSet<string>(Query(connection, transaction, "SELECT name FROM sqlite_master WHERE type='table'"), StringComparer.OrdinalIgnoreCase);
             var createdNow = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            // SQL Server's ON DELETE CASCADE between tables of this context (no foreign keys are created here, so no other check applies)
+            var cascades = operations.OfType<CreateTableOperation>().SelectMany(t => t.ForeignKeys)
+                .Where(fk => fk.OnDelete == ReferentialAction.Cascade && !string.Equals(fk.PrincipalTable, fk.Table, StringComparison.OrdinalIgnoreCase)).ToList();
 
             void Run(MigrationOperation op, Func<string, string> patch)
             {
@@ -96,6 +99,9 @@ namespace Abp.EntityFrameworkCore.SqlServerStandIn
                         break;
                 }
             }
+            foreach (var fk in cascades)
+                Execute(connection, transaction, $"CREATE TRIGGER IF NOT EXISTS \"CASCADE_{fk.Name}\" AFTER DELETE ON \"{fk.PrincipalTable}\" BEGIN DELETE FROM \"{fk.Table}\" WHERE "
+                    + string.Join(" AND ", fk.Columns.Select((c, i) => $"\"{c}\" = OLD.\"{fk.PrincipalColumns[i]}\"")) + "; END");
         }
 
         // ALTER TABLE ADD COLUMN needs a default for NOT NULL columns: the CLR default.

@@ -272,6 +272,7 @@ namespace DALREREL.TORNEVEL.Tests.Admin
             Assert.Equal(sales.Id.ToString(), Run(() => Resolve<UserAppService>().Get(new EntityDto<long>(zhang.Id))).DeptId);
 
             Run(() => departments.DeleteUserDepartment(new UserDepartmentDto { UserId = zhang.Id, DepartmentId = buying.Id }));
+            Assert.False(UsingDbContext(db => db.Set<DALREREL.TORNEVEL.Departments.UserDepartment>().IgnoreQueryFilters().Any(x => x.DepartmentId == buying.Id)));
             Assert.Empty(Run(() => departments.GetUserList(buying.Id)).Items);
             Run(() => departments.Delete(new EntityDto<Guid>(sales.Id)));
             Assert.Empty(Run(() => departments.GetUserList(sales.Id)).Items);

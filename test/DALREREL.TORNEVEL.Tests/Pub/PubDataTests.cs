@@ -110,6 +110,8 @@ namespace DALREREL.TORNEVEL.Tests.Pub
             var updated = await Uow(() => Task.FromResult(standards.GetProductStandardDto(standard.Id)));
             Assert.Equal("63", updated.StandardNum);
             Assert.Empty(updated.StandardDeductions);
+            //选择标准时排除已有的标准（id 为小写，如 JSON 所给）
+            Assert.Empty((await Uow(() => standards.GetProductStandardList(new EntityDto<Guid>(product.Id), standard.Id.ToString())) as IEnumerable<object>));
 
             await products.UpdateAsync(new PubProductDto { Id = product.Id, ProductCode = "P001", ProductName = "铁矿石粉", Spell = "TKSF", ProductUnitId = unit, ProductTypeId = unit, Enabled = true, ProductStandards = new List<ProductStandardDto>() });
             var page = await products.GetAllAsync(new RequestQueryBaseDto { KeyWord = "TKS", MaxResultCount = 10 });

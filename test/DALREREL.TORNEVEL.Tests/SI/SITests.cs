@@ -132,8 +132,14 @@ namespace DALREREL.TORNEVEL.Tests.SI
             await RunAsync(() => service.DeleteAssaySub(new EntityDto<Guid>(first.Id), main.Id));
             var left = Subs(main.Id);
             Assert.Equal(1, Assert.Single(left).BatchNo);
+            Assert.False(Run(() => Resolve<IRepository<AssayLabReport, Guid>>().GetAll().Any(x => x.AssaySubId == first.Id)
+                || Resolve<IRepository<AssaySampleRange, Guid>>().GetAll().Any(x => x.AssaySubId == first.Id)));
             await RunAsync(() => service.DeleteAssaySub(new EntityDto<Guid>(left[0].Id), main.Id));
             Assert.False(Run(() => Resolve<IRepository<AssayMain, Guid>>().GetAll().Any(x => x.Id == main.Id)));
+            //删除化验单连同其化验
+            var other = await CreateMain(0, NewSub());
+            await RunAsync(() => Resolve<AssayMainAppService>().DeleteAsync(new EntityDto<Guid>(other.Id)));
+            Assert.Empty(Subs(other.Id));
         }
 
         [Fact]

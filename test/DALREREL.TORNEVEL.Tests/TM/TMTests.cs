@@ -6,6 +6,7 @@ using DALREREL.TORNEVEL.TM.Application.Services;
 using DALREREL.TORNEVEL.TM.Controllers;
 using DALREREL.TORNEVEL.TM.Domain.Entities;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -186,6 +187,7 @@ namespace DALREREL.TORNEVEL.Tests.TM
             var mark = await Uow(() => marks.Create(new MarkingTaskDto { PlanId = plan.Id, NodeId = end.NodeId, NodeSubId = end.Id, AgentId = agentId, BusinessTypes = "1-1" }));
             Assert.Equal("P001", WithUnitOfWork(() => marks.GetList(new DALREREL.TORNEVEL.Core.Dto.RequestQueryBaseDto { MaxResultCount = 10, Sorting = "Id" })).Items.Single().PlanCode);
             Assert.True(await Uow(() => marks.CancelTask(new EntityDto<Guid>(mark.Id))));
+            Assert.False(WithUnitOfWork(() => Resolve<IRepository<MarkingTask, Guid>>().GetAll().IgnoreQueryFilters().Any(x => x.Id == mark.Id)));
             Assert.Equal(0, WithUnitOfWork(() => marks.GetList(new DALREREL.TORNEVEL.Core.Dto.RequestQueryBaseDto { MaxResultCount = 10, Sorting = "Id" })).TotalCount);
         }
 
