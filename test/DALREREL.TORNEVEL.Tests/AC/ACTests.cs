@@ -225,6 +225,13 @@ namespace DALREREL.TORNEVEL.Tests.AC
             var contractId = NewContract("AC");
             NewAssay(contractId, NewHandover(contractId, 30));
             var service = Resolve<ISettleAppService>();
+            //尚无化验、已付现款的合同：结算量为零；一张发票两行，按行金额计开票金额
+            var bare = NewContract("AC");
+            Uow(() => Resolve<IPaymentAppService>().Create(NewPayment(bare, "2", 900)));
+            Uow(() => Resolve<IInvoiceAppService>().Create(NewInvoice(bare, "2", 100, 50)));
+            var empty = Uow(() => service.GetCreateInfo(new EntityDto<Guid>(bare)));
+            Assert.Equal(0, empty.SettleQuantity);
+            Assert.Equal(150, empty.SpotInoviceMoney);
 
             var proposal = Uow(() => service.GetCreateInfo(new EntityDto<Guid>(contractId)));
             var sub = proposal.SettleSubs.Single();

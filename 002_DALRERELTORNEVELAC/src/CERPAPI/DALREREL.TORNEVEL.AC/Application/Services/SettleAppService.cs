@@ -203,13 +203,13 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
 
             if (entity.CalculationMode == 1)
             {
-                entity.SettleAcceptancePrice = entity.SettleMoneySys / entity.SettleQuantity;
+                entity.SettleAcceptancePrice = entity.SettleQuantity == 0 ? 0 : entity.SettleMoneySys / entity.SettleQuantity;
                 entity.SettleSpotPrice = entity.SettleAcceptancePrice * (entity.SpotPrice.Value / entity.AcceptancePrice.Value);
                 entity.SettleAvgPrice = entity.SettleAcceptancePrice;
             }
             else
             {
-                entity.SettleSpotPrice = entity.SettleMoneySys / entity.SettleQuantity;
+                entity.SettleSpotPrice = entity.SettleQuantity == 0 ? 0 : entity.SettleMoneySys / entity.SettleQuantity;
                 entity.SettleAcceptancePrice = entity.SettleSpotPrice * (entity.AcceptancePrice.Value / entity.SpotPrice.Value);
                 entity.SettleAvgPrice = entity.SettleSpotPrice;
             }
@@ -221,8 +221,8 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             entity.CopeAcceptance = entity.SettleMoneySys - entity.PaidAcceptance - (entity.PaidSpot / spotPrice) * acPrice;
             entity.CopeSpot = 0;
             //开票金额
-            entity.AcceptanceInoviceMoney = _invoiceRespository.GetAll().Where(x => x.ContractId == contract.Id && x.InvoiceState == 2).Join(_invoiceSubRespository.GetAll().Where(x => x.PaymentMode == 1), x => x.Id, y => y.InvoiceId, (x, y) => x).Sum(x => x.InvoiceMoney);
-            entity.SpotInoviceMoney = _invoiceRespository.GetAll().Where(x => x.ContractId == contract.Id && x.InvoiceState == 2).Join(_invoiceSubRespository.GetAll().Where(x => x.PaymentMode == 2), x => x.Id, y => y.InvoiceId, (x, y) => x).Sum(x => x.InvoiceMoney);
+            entity.AcceptanceInoviceMoney = _invoiceRespository.GetAll().Where(x => x.ContractId == contract.Id && x.InvoiceState == 2).Join(_invoiceSubRespository.GetAll().Where(x => x.PaymentMode == 1), x => x.Id, y => y.InvoiceId, (x, y) => y).Sum(x => x.InvoiceMoney);
+            entity.SpotInoviceMoney = _invoiceRespository.GetAll().Where(x => x.ContractId == contract.Id && x.InvoiceState == 2).Join(_invoiceSubRespository.GetAll().Where(x => x.PaymentMode == 2), x => x.Id, y => y.InvoiceId, (x, y) => y).Sum(x => x.InvoiceMoney);
             //开票数量
             entity.AcceptanceInoviceQuantity = _invoiceRespository.GetAll().Where(x => x.ContractId == contract.Id && x.InvoiceState == 2).Join(_invoiceSubRespository.GetAll().Where(x => x.PaymentMode == 1), x => x.Id, y => y.InvoiceId, (x, y) => y).Sum(x => x.Quantity);
             entity.SpotInoviceQuantity = _invoiceRespository.GetAll().Where(x => x.ContractId == contract.Id && x.InvoiceState == 2).Join(_invoiceSubRespository.GetAll().Where(x => x.PaymentMode == 2), x => x.Id, y => y.InvoiceId, (x, y) => y).Sum(x => x.Quantity);
@@ -234,7 +234,7 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             }
             else
             {
-                entity.AcceptanceInoviceSurplusQuantity = entity.CopeAcceptance.Value / entity.SettleAcceptancePrice;
+                entity.AcceptanceInoviceSurplusQuantity = entity.SettleAcceptancePrice == 0 ? 0 : entity.CopeAcceptance.Value / entity.SettleAcceptancePrice;
                 entity.SpotInoviceSurplusQuantity = entity.SettleQuantity - entity.AcceptanceInoviceSurplusQuantity - entity.AcceptanceInoviceQuantity - entity.SpotInoviceQuantity;
             }
             entity.SumInoviceQuantity = entity.SpotInoviceQuantity + entity.AcceptanceInoviceQuantity;
