@@ -135,6 +135,13 @@ namespace DALREREL.TORNEVEL.Tests.AC
             Assert.Equal("2", Uow(() => service.Create(NewPayment(unconfirmed, "1", 10000))).PaymentState);
 
             Assert.Single(Uow(() => service.GetPaymentList(null, confirmed)).Items);
+            //其他机构之间的收款单：不列出、不可查看
+            var foreign = NewPayment(confirmed, "2", 500);
+            foreign.SuppDeptId = Guid.NewGuid();
+            foreign.DemanderDeptId = Guid.NewGuid();
+            var foreignId = Uow(() => service.Create(foreign)).Id;
+            Assert.DoesNotContain(Uow(() => service.GetPaymentList(null, null)).Items, x => x.Id == foreignId);
+            Assert.Null(await UowAsync(() => service.GetEntity(new EntityDto<Guid>(foreignId), null)));
             Assert.Equal(2, Uow(() => service.GetAll(new ACQueryDto { Flag = 1, BillState = 2, StartDate = DateTime.Today, EndDate = DateTime.Today, MaxResultCount = 10 })).TotalCount);
             var today = Uow(() => service.GetTodayPaymentList(1));
             Assert.Equal("3.00", today["monthMoney"]);

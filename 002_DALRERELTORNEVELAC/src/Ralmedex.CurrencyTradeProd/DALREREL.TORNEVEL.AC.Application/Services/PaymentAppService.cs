@@ -117,7 +117,7 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             Payment entity = Repository.GetAll()
                 .Include(x => x.Contract)
                 .ThenInclude(m => m.ContractSubs)
-                .Where(x => x.Id == input.Id)
+                .Where(x => x.Id == input.Id && (x.SuppDeptId == userService.OrgId || x.DemanderDeptId == userService.OrgId))
                 .FirstOrDefault();
             PaymentDto dto = null;
             if (entity != null)
@@ -149,6 +149,7 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
             string tableName = "AC_Payment";
 
             Payment entity = Repository.Get(input.Id);
+            if (entity.SuppDeptId != userService.OrgId && entity.DemanderDeptId != userService.OrgId) throw new AbpAuthorizationException("无权操作该单据");
             entity.PaymentInvoices = _piRespository.GetAll().Where(x => x.PaymentId == input.Id).ToList();
 
             ObjectMapper.Map(input, entity);
@@ -236,6 +237,7 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
         public async Task AuditPayment(PaymentDto input)
         {
             Payment entity = Repository.Get(input.Id);
+            if (entity.SuppDeptId != userService.OrgId && entity.DemanderDeptId != userService.OrgId) throw new AbpAuthorizationException("无权操作该单据");
 
             entity.PaymentState = int.Parse(input.PaymentState);
             if (input.PaymentState == "2" || input.PaymentState == "3") acManage.Add("AC_Payment", input.PaymentState, input.Id, input.CheckOpinion);
@@ -247,7 +249,7 @@ namespace DALREREL.TORNEVEL.AC.Application.Services
         [DisableAuditing]
         public ListResultDto<PaymentDto> GetPaymentList(string keyWord, Guid? contractId)
         {
-            var query = Repository.GetAll().Where(x => x.PaymentState == 2);
+            var query = Repository.GetAll().Where(x => x.PaymentState == 2 && (x.SuppDeptId == userService.OrgId || x.DemanderDeptId == userService.OrgId));
             if (contractId != null) query = query.Where(x => x.ContractId == contractId);
             query = query.OrderByDescending(x => x.PaymentCode);
 
