@@ -90,7 +90,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
             {
                 return await _userManager.CreateAsync(user);
             });
-            if (!string.IsNullOrEmpty(input.DeptId))
+            if (!string.IsNullOrEmpty(input.DeptId) && userService.OrgId.HasValue)
                 _userDepartmentRepository.Insert(new UserDepartment { UserId = userObj.Id, OrgId = userService.OrgId.Value, DepartmentId = Guid.Parse(input.DeptId), IsMain = true });
             CurrentUnitOfWork.SaveChanges();
 
@@ -127,7 +127,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
             var entity = Repository.GetAll().Where(x => x.Id == input.Id).FirstOrDefault();
 
             //修改部门
-            if (!string.IsNullOrEmpty(input.DeptId))
+            if (!string.IsNullOrEmpty(input.DeptId) && userService.OrgId.HasValue)
             {
                 var tempDeptId = Guid.Parse(input.DeptId);
                 var userDept = _userDepartmentRepository.GetAll().Where(x => x.UserId == input.Id && x.IsMain).FirstOrDefault();
