@@ -210,6 +210,8 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
         /// <param name="input"></param>
         public bool DeleteCustomer(EntityDto<Guid> input)
         {
+            if (!_associated.GetAll().Any(x => x.CustomerId == input.Id && x.OrgId == _userService.OrgId))
+                return false;
             string sql = @"select COUNT(*) from Con_ContractMain where (DemanderCustomerId=@customerId or SuppCustomerId=@customerId) and IsDeleted=0";
             var count = _dapperRepository.Query<string>(sql, new { customerId = input.Id }).FirstOrDefault();
             if (count == "0")
