@@ -61,7 +61,6 @@ namespace DALREREL.TORNEVEL.Contract.Application
                 .ForMember(x => x.StandardNum, m => m.MapFrom(src => src.StandardNum == null ? (decimal?)null : decimal.Parse(src.StandardNum.Value.ToString("0.##"))))
                 .ForMember(x => x.StandardText, m => m.MapFrom(src => string.Format("{0}{1}", src.Symbol, src.StandardNum == null ? "" : (src.StandardNum.Value.ToString("0.##") + "%"))));
 
-            CreateMap<ContractMain, ContractMainDto>();
             CreateMap<ConDataAuthority, ConDataAuthorityDto>()
                 .ForMember(x => x.ContractMainInfo, m => m.Ignore());
             CreateMap<ConDataAuthorityDto, ConDataAuthority>()
