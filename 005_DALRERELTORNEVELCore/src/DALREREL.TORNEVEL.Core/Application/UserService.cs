@@ -103,7 +103,7 @@ namespace DALREREL.TORNEVEL.Core.Application
                     currentItem.UserId = (long)AbpSession.UserId;
                     currentItem.UserInfo = _repoistory.GetAll().AsNoTracking().Where(x => x.Id == AbpSession.UserId.Value).FirstOrDefault();
                     currentItem.CustomerId = _customerAssociatedRepository.GetAll().AsNoTracking()
-                        .Where(x => x.OrgId == AbpSession.OrgId.Value && x.IsSelf == true).FirstOrDefault().CustomerId;
+                        .Where(x => x.OrgId == AbpSession.OrgId.Value && x.IsSelf == true).FirstOrDefault()?.CustomerId;
 
                     return currentItem;
                 });

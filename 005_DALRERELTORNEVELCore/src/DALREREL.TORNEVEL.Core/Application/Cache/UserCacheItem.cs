@@ -14,7 +14,7 @@ namespace DALREREL.TORNEVEL.Core.Application.Cache
     {
         public long UserId { get; set; }
         public Guid OrgId { get; set; }
-        public Guid CustomerId { get; set; }
+        public Guid? CustomerId { get; set; }
         public SysUser UserInfo { get; set; }
     }
 
