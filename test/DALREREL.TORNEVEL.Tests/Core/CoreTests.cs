@@ -113,12 +113,16 @@ namespace DALREREL.TORNEVEL.Tests.Core
                 settings.ChangeSettingForOrgization("Org.Name", "org-value", orgId);
                 settings.ChangeSettingForUser("User.Notifications", "1,2", userId);
             });
+            //机构继承的密码参数：与应用程序级读到同一明文
+            UsingDbContext(db => db.Settings.Single(x => x.Name == "Sys.DefaultPassword").Inheritable = 1);
 
             WithUnitOfWork(() =>
             {
                 var settings = Resolve<SettingService>();
                 Assert.Equal("init123", settings.GetSettingValueForApplication("Sys.DefaultPassword"));
                 Assert.Equal("org-value", settings.GetSettingValueForOrgization("Org.Name", orgId));
+                Assert.Equal("init123", settings.GetSettingValueForOrgization("Sys.DefaultPassword", orgId));
+                Assert.Equal("init123", settings.GetSettingValueForApplication("Sys.DefaultPassword"));
                 Assert.Equal("1,2", settings.GetSettingValueForUser("User.Notifications", userId));
             });
             var stored = UsingDbContext(db => db.Settings.AsNoTracking().Single(x => x.Name == "Sys.DefaultPassword").Value);

@@ -142,8 +142,7 @@ public class SettingService : IDomainService, ITransientDependency
             var applicationSettingsList = GetApplicationSettingsAsync().Result.Values.ToList().Where(x => x.Inheritable == 1).ToList();
             foreach (var item in applicationSettingsList)
             {
-                //解密
-                item.Value = GetCryptoData(item.Name, item.Value);
+                //已解密
                 dicts[item.Name] = item;
             }
             var setlist = _settingRepository.GetAll().AsNoTracking().Where(x => x.OrgId == orgId).ToList();
@@ -170,8 +169,7 @@ public class SettingService : IDomainService, ITransientDependency
             var applicationSettingsList = GetApplicationSettingsAsync().Result.Values.ToList().Where(x => x.Inheritable == 2).ToList();
             foreach (var item in applicationSettingsList)
             {
-                //解密
-                item.Value = GetCryptoData(item.Name, item.Value);
+                //已解密
                 dicts[item.Name] = item;
             }
             var setlist = _settingRepository.GetAll().AsNoTracking().Where(x => x.UserId == userId).ToList();
@@ -214,14 +212,20 @@ public class SettingService : IDomainService, ITransientDependency
 
     public bool ChangeSettingForApplication(IList<DALREREL.TORNEVEL.Configuration.Setting> list)
     {
-        _applicationSettingCache.RemoveAsync("AbpApplicationSettingsCache");
-        return ChangeSetting(list, null, null);
+        var result = ChangeSetting(list, null, null);
+        _applicationSettingCache.Remove("AbpApplicationSettingsCache");
+        _organizationSettingCache.Clear();
+        _userSettingCache.Clear();
+        return result;
     }
 
     public DALREREL.TORNEVEL.Configuration.Setting ChangeSettingForApplication(string name, string value)
     {
-        _applicationSettingCache.RemoveAsync("AbpApplicationSettingsCache");
-        return ChangeSettingByName(name, value, null, null);
+        var result = ChangeSettingByName(name, value, null, null);
+        _applicationSettingCache.Remove("AbpApplicationSettingsCache");
+        _organizationSettingCache.Clear();
+        _userSettingCache.Clear();
+        return result;
     }
 
     public bool ChangeSettingForOrgization(IList<DALREREL.TORNEVEL.Configuration.Setting> list, Guid orgId)
