@@ -38,6 +38,10 @@ namespace DALREREL.TORNEVEL.Controllers
                 string newFileName = Guid.NewGuid().ToString();
                 //存储文件夹
                 string savedPath = webRootPath + sourcePath;
+                if (!IsUnderRoot(webRootPath, savedPath))
+                {
+                    return BadRequest();
+                }
                 string fileExtensionName = System.IO.Path.GetExtension(sourceFileName);
                 var directoryInfo = new DirectoryInfo(savedPath);
                 if (!directoryInfo.Exists)
@@ -59,6 +63,10 @@ namespace DALREREL.TORNEVEL.Controllers
         {
             string webRootPath = _hostingEnvironment.WebRootPath;
             string fileUrl = webRootPath + url;
+            if (!IsUnderRoot(webRootPath, fileUrl))
+            {
+                return false;
+            }
             if (System.IO.File.Exists(fileUrl))
             {
                 try
@@ -136,6 +144,11 @@ namespace DALREREL.TORNEVEL.Controllers
             {
                 return new HttpResponseMessage(HttpStatusCode.NoContent);
             }
+        }
+        private static bool IsUnderRoot(string root, string path)
+        {
+            string fullRoot = Path.GetFullPath(root).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            return Path.GetFullPath(path).StartsWith(fullRoot, StringComparison.Ordinal);
         }
         public class FileAttr
         {
