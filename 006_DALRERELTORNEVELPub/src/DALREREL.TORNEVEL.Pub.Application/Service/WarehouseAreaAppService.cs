@@ -41,7 +41,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
 
             var query = Repository.GetAll();
 
-            if (!string.IsNullOrEmpty(input.Title))
+            if (input.Id != Guid.Empty)
             {
                 query = query.Where(x => x.WHId == input.Id);
             }
