@@ -31,6 +31,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         {
 
             var entity = this.Repository.GetAllIncluding(x=>x.ProductUnit).AsNoTracking().Where(x => x.Id == input.Id && x.OrgId == this._userService.OrgId).FirstOrDefault();
+            if (entity == null) throw new Abp.Domain.Entities.EntityNotFoundException(typeof(PubProduct), input.Id);
             entity.ProductStandards = _ProductStandardRepository.GetAll().Include(x => x.Standard).Where(x => x.Product.Id == input.Id).AsNoTracking().ToList();
             return base.ObjectMapper.Map<PubProductDto>(entity);
         }
@@ -42,6 +43,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         public PubProductDto GetProductDto(Guid Id)
         {
             var product = this.Repository.GetAllIncluding(x => x.ProductUnit).AsNoTracking().Where(x => x.Id == Id && x.OrgId == this._userService.OrgId).FirstOrDefault();
+            if (product == null) throw new Abp.Domain.Entities.EntityNotFoundException(typeof(PubProduct), Id);
             product.ProductStandards = _ProductStandardRepository.GetAll().Include(x => x.StandardDeductions).Include(x => x.Standard).Where(x => x.Product.Id == Id).AsNoTracking().ToList();
             return base.ObjectMapper.Map<PubProductDto>(product);
         }
@@ -82,6 +84,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         public async override Task<PubProductDto> UpdateAsync(PubProductDto input)
         {
             var entity = Repository.GetAllIncluding(x => x.ProductStandards).Where(x => x.Id == (Guid)input.Id && x.OrgId == this._userService.OrgId).SingleOrDefault();
+            if (entity == null) throw new Abp.Domain.Entities.EntityNotFoundException(typeof(PubProduct), input.Id);
             base.ObjectMapper.Map(input, entity);
             this._ProductStandardRepository.UpdateState(input.ProductStandards.Select(x => x.Id).ToList(), entity.ProductStandards);
             this.Repository.GetDbContext().Entry(entity).State = EntityState.Modified;
