@@ -248,6 +248,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             query = ApplySorting(query, input);
    
             var completedTaskCount =await query.CountAsync();
+            query = ApplyPaging(query, input);
             var signArr =await query.ToListAsync();
 
              return new PagedResultDto<SignDto>(completedTaskCount, ObjectMapper.Map<List<SignDto>>(signArr));
