@@ -4,6 +4,9 @@ using System;
 using System.Text;
 using DALREREL.TORNEVEL.Pub.Domain.Entities;
 using Abp.Domain.Repositories;
+using Abp.EntityFrameworkCore.Repositories;
+using Microsoft.EntityFrameworkCore;
+using System.Linq;
 
 namespace DALREREL.TORNEVEL.Pub.Domain.Service
 {
@@ -29,7 +32,10 @@ namespace DALREREL.TORNEVEL.Pub.Domain.Service
         /// <param name="isUpdate">是否对当前生成的编号进行保存</param>
         public string GetNewBillNumber(string id, bool isUpdate)
         {
-            var entity = _repository.Get(id);
+            //在数据库中递增：并发的请求等待行锁，不会取得同一编号
+            if (isUpdate)
+                _repository.GetDbContext().Database.ExecuteSqlRaw("update Pub_BillNumber set NowId = NowId + 1 where Id = {0}", id);
+            var entity = _repository.GetAll().AsNoTracking().FirstOrDefault(x => x.Id == id);
             if (entity == null)
                 return null;
             //生成新单据编号
@@ -44,7 +50,7 @@ namespace DALREREL.TORNEVEL.Pub.Domain.Service
                 newCode.Append(entity.DateFormat.Replace("yyyy", now.Year.ToString()).Replace("yy", now.Year.ToString().Substring(2, 2)).Replace("mm", m).Replace("dd", d));
             }
             newCode.Append(entity.Separator);
-            string nosNum = (entity.NowId + 1).ToString();
+            string nosNum = (isUpdate ? entity.NowId : entity.NowId + 1).ToString();
             for (int i = nosNum.Length; i < entity.NumberLength; i++)
             {
                 nosNum = "0" + nosNum;
@@ -52,7 +58,6 @@ namespace DALREREL.TORNEVEL.Pub.Domain.Service
             newCode.Append(nosNum);
             if (isUpdate)
             {
-                entity.NowId++;
                 CurrentUnitOfWork.SaveChanges();
             }
             return newCode.ToString();
