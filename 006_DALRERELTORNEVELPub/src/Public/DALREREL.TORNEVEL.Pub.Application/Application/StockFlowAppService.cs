@@ -76,6 +76,7 @@ namespace DALREREL.TORNEVEL.Pub.Application
         public async Task<PagedResultDto<StockFlowSubDto>> GetAllSub(StockFlowSearchDto input)
         {
             var query = _stockFlowSubSubRepository.GetAll().AsNoTracking();
+            query = query.Join(_stockFlowRepository.GetAll().Where(x => x.OrgId == UserService.OrgId.Value), a => a.StockFlowId, b => b.Id, (a, b) => a);
 
             if (input.StockFlowId.HasValue)
             {
@@ -145,6 +146,10 @@ namespace DALREREL.TORNEVEL.Pub.Application
         public async Task<StockInitDto> UpdateStockInit(StockInitDto input)
         {
             var model = _stockInitRepository.Get(input.Id);
+            if (model.OrgId != UserService.OrgId.Value)
+            {
+                throw new AbpAuthorizationException();
+            }
             model = ObjectMapper.Map(input, model);
             model = await _stockInitRepository.UpdateAsync(model);
             return ObjectMapper.Map<StockInitDto>(model);
