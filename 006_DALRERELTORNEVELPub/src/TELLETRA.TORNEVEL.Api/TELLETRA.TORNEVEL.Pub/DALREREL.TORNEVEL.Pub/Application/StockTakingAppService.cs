@@ -336,6 +336,10 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             try
             {
                 var entity = _takingRepository.GetAll().AsNoTracking().Where(x => x.Id == input.Id).ToList().FirstOrDefault();
+                if (!((entity.CheckState == 0 && entity.CheckFirstUserId == _userService.UserId) || (entity.CheckState == 1 && entity.CheckSecondUserId == _userService.UserId)))
+                {
+                    return 0;
+                }
                 var agent = entity.AgentId == null ? null : _takingAgentRepository.GetAll().Where(x => x.Id == entity.AgentId.Value).ToList().FirstOrDefault();
 
                 if (input.State == 1)
