@@ -128,6 +128,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         public async Task<StockTakingAgentDto> Update(StockTakingAgentDto input)
         {
             var entity = _takingAgentRepository.GetAll().AsNoTracking().Where(x => x.Id == input.Id).ToList().FirstOrDefault();
+            input.OrgId = entity.OrgId;
             entity = ObjectMapper.Map<StockTakingAgent>(input);
             entity = await _takingAgentRepository.UpdateAsync(entity);
             //对应子表
@@ -195,7 +196,8 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         [UnitOfWork]
         public async Task Delete(EntityDto<Guid> input)
         {
-            var entity = _takingAgentRepository.GetAll().AsNoTracking().Where(x => x.Id == input.Id).ToList().FirstOrDefault();
+            var entity = _takingAgentRepository.GetAll().AsNoTracking().Where(x => x.Id == input.Id && x.OrgId == _userService.OrgId).ToList().FirstOrDefault();
+            if (entity == null) throw new Abp.Domain.Entities.EntityNotFoundException(typeof(StockTakingAgent), input.Id);
             await _takingAgentSubRepository.DeleteAsync(x=>x.MainId == input.Id);
             await _takingAgentRepository.DeleteAsync(input.Id);
             _msgService.SendMessage(0, entity.WHName, true, new long[] { entity.AgentUserId }, 1, "");
