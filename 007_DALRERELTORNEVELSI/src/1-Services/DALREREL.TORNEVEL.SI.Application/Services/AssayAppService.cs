@@ -147,6 +147,10 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
         {
             var query = _handoverRepository.GetAll().Include(x => x.HandoverNodes)
              .AsNoTracking().FirstOrDefault(x => x.PlanId == input.Id);
+            if (query == null)
+            {
+                return new ListResultDto<dynamic>(new List<dynamic>());
+            }
             return new ListResultDto<dynamic>(query.HandoverNodes.Select(x => new
             {
                 x.HandoverId,
