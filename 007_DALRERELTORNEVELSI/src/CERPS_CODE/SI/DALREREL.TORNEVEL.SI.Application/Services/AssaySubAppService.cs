@@ -578,7 +578,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                 pla.ConfirmOrgId = GetAgentOrgId(assayMain.PlanId.Value);
             }
 
-            if (pla.State == 6 && assayMain.AssayMode == 3)
+            if (assayMain.AssayMode == 3)
             {
                 UpdateAssayInfo(pla.AssayMainId, assayMain.ConSubId, assayMain.AssayMode);
             }
