@@ -56,7 +56,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                 });
             if (!string.IsNullOrEmpty(input.KeyWord))
             {
-                query = query.Where(x => x.AssayNo.Contains(input.KeyWord));
+                query = query.Where(x => x.AssayNo != null && x.AssayNo.Contains(input.KeyWord));
             }
             if (!string.IsNullOrEmpty(input.ConNo))
             {
@@ -64,7 +64,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
             }
             if (!string.IsNullOrEmpty(input.AssayNo))
             {
-                query = query.Where(x => x.AssayNo.Contains(input.AssayNo));
+                query = query.Where(x => x.AssayNo != null && x.AssayNo.Contains(input.AssayNo));
             }
             if (input.AssayCustomerId.HasValue)
             {
@@ -76,7 +76,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
             }
             if (!string.IsNullOrEmpty(input.AssayCustomerName))
             {
-                query = query.Where(x => x.AssayCustomerName.Contains(input.AssayCustomerName));
+                query = query.Where(x => x.AssayCustomerName != null && x.AssayCustomerName.Contains(input.AssayCustomerName));
             }
 
             if (input.State.HasValue && input.State.Value != -1)
@@ -103,7 +103,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
 
             if (input.orgType == 0)
             {
-                query = query.Where(x => x.AssayOrgId.ToString() == "");
+                query = query.Where(x => string.IsNullOrEmpty(x.AssayOrgId));
             }
             else if (input.orgType == 1)
             {
