@@ -110,7 +110,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
 					sub.BatchNo = batchNo;
                 sub.AssayNo = billNumberManage.GetNewBillNumber("AssayNo", true);
 					sub.EntrustDatetime = DateTime.Now;
-                    sub.CreationOrgName = _userService.OrgInfo.OrgName;
+                    sub.CreationOrgName = _userService.OrgInfo != null ? _userService.OrgInfo.OrgName : "";
                     if (sub.AttFiles?.Count > 0)
                     {
                         var file = ObjectMapper.Map<List<Attachments>>(sub.AttFiles);
@@ -129,7 +129,8 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
                 };
                 var notifyData = notify;
                 notifyData.Properties.Add("id", entity.Id);
-                notifyData.Properties.Add("subId", entity.AssaySubs[0].Id);
+                if (entity.AssaySubs.Count > 0)
+                    notifyData.Properties.Add("subId", entity.AssaySubs[0].Id);
                 notifyData.Properties.Add("state", (int)EnumState.二级质量化验确认);
                 notifyData.Properties.Add("listUrl", "/contract/prochangecon");
                 notifyData.Title = "化验通知";
@@ -187,7 +188,7 @@ namespace DALREREL.TORNEVEL.SI.Application.Services
 					sub.BatchNo = ++batchNo;
                 sub.AssayNo = billNumberManage.GetNewBillNumber("AssayNo", true);
 					sub.EntrustDatetime = DateTime.Now;
-                    sub.CreationOrgName = _userService.OrgInfo.OrgName;
+                    sub.CreationOrgName = _userService.OrgInfo != null ? _userService.OrgInfo.OrgName : "";
                     if (sub.AttFiles?.Count > 0)
                     {
                         var file = ObjectMapper.Map<List<Attachments>>(sub.AttFiles);
