@@ -244,7 +244,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         var attache = await _AttachmentManager.FindAsync(refPlan.Id.ToString(), $"RecordLink_Plan_{refPlan.PlanBillType}_Agreement");
                         if (attache != null)
                         {
-                            attache.LinkType = $"RecordLink_PlanNodeTransBill_{planAttachType}";
+                            attache.LinkType = $"RecordLink_PlanNodesTransBill_{planAttachType}";
                             attache.LinkValue = input.Bill.Id.ToString();
                             await _AttachmentManager.UpdateAsync(attache);
 
@@ -387,7 +387,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         var attache = await _AttachmentManager.FindAsync(refPlan.Id.ToString(), $"RecordLink_Plan_{refPlan.PlanBillType}_Agreement");
                         if (attache != null)
                         {
-                            attache.LinkType = $"RecordLink_PlanNodeTransBill_{planAttachType}";
+                            attache.LinkType = $"RecordLink_PlanNodesTransBill_{planAttachType}";
                             attache.LinkValue = input.Bill.Id.ToString();
                             await _AttachmentManager.UpdateAsync(attache);
 
