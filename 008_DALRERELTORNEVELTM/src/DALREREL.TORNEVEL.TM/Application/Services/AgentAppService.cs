@@ -466,7 +466,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     //上一环节
                     if (node.PlanRoute.RouteType == (int)PlanRouteTypeEnum.Return)//返程节点上个节点从当前@目标,如果当前节点是主环节，上个节点是0
                     {
-                        PlanNodes beginNode = plan.PlanNodes.Where(x => x.OrderNum < node.OrderNum && x.PlanRouteId == node.PlanRouteId && x.NodeType != 2).OrderBy(x => x.OrderNum).FirstOrDefault();
+                        PlanNodes beginNode = plan.PlanNodes.Where(x => x.OrderNum < node.OrderNum && x.PlanRouteId == node.PlanRouteId && x.NodeType != 2).OrderByDescending(x => x.OrderNum).FirstOrDefault();
                         if (beginNode == null)
                         {
                             beginNode = plan.PlanNodes.Where(x => x.Id == node.PlanRoute.BeginNodeId).FirstOrDefault();
@@ -563,8 +563,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         if (beginNode != null)
                         {
                             startName = beginNode.NodeName;
+                            beginSubId = subList.Where(x => x.NodeId == beginNode.Id).FirstOrDefault().Id;
                         }
-                        beginSubId = subList.Where(x => x.NodeId == beginNode.Id).FirstOrDefault().Id;
                     }
                     endName = node.NodeName;
                 }
@@ -828,12 +828,12 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                             main.NodeId,
                             main.NodeSubId,
                             HandoverType = DeliveryTypeManage.IsPortClosure(main.Plan.HandoverType) || main.Plan.HandoverType == "0101" ? (int)RecOrSend.Destination : (int)RecOrSend.Middle,
-                            t.Id,
+                            Id = t?.Id,
                             main.Plan.ContractNo,
                             main.Plan.ContractId,
-                            NodeName = t.NodesName,
-                            RepertoryName = t.NodesName.Split("--").Length == 2 ? t.NodesName.Split("--")[1] : "",
-                            AreaName = t.NodesName.Split("--")[0],
+                            NodeName = t?.NodesName,
+                            RepertoryName = t != null && t.NodesName.Split("--").Length == 2 ? t.NodesName.Split("--")[1] : "",
+                            AreaName = t?.NodesName.Split("--")[0],
                             main.Plan.ProductName,
                             main.Plan.PlanAmount,
                             main.AgentType,
@@ -841,7 +841,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                             main.BusinessTypes,
                             main.CreationTime,
                             main.AgentState,
-                            t.TransType
+                            TransType = t?.TransType
                         };
             return new PagedResultDto<object>
             {
@@ -932,10 +932,10 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 plan.PlanAmount,
                 OrgId = plan.CreateOrgId,
                 RelaUnit = plan.SuppOrgId == plan.CreateOrgId ? plan.SuppOrgtName : plan.DemanderOrgName,
-                mainAgent.AgentState,
-                mainAgent.BusinessTypes,
-                mainAgent.AgentUserId,
-                mainAgent.BusinessContent
+                AgentState = mainAgent?.AgentState,
+                BusinessTypes = mainAgent?.BusinessTypes,
+                AgentUserId = mainAgent?.AgentUserId,
+                BusinessContent = mainAgent?.BusinessContent
             };
             object result = new
             {
