@@ -200,7 +200,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 if (input.State == 1)
                     TMPublicService.SendMessage(transNode.Plan, null, 8, transNode.SubName, input.State == 1, userIds);
                 else
-                    TMPublicService.SendMessage(transNode.Plan, agentList[0], 8, transNode.SubName, input.State == 1, userIds);
+                    TMPublicService.SendMessage(transNode.Plan, agentList.FirstOrDefault(), 8, transNode.SubName, input.State == 1, userIds);
             }
             else if (input.State == 4)
             {
@@ -245,7 +245,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         if (!this.ConfirmedValidation.IsValidConfirmed(plan.ContractId.Value, UserService.OrgId.Value, "TM"))
                         {
                             //合同已变更阻止节点处理完成
-                            var handoverNodes = _handoverNodesRepository.GetAll().AsNoTracking().Where(x => x.Id == transNode.Id).FirstOrDefault();
+                            var handoverNodes = _handoverNodesRepository.GetAll().AsNoTracking().Where(x => x.PlanNodeSubId == transNode.Id).FirstOrDefault();
                             handoverNodes.NodeState = 3;
                             var handover = _handoverRepository.GetAll().AsNoTracking().Where(x => x.Id == handoverNodes.HandoverId).FirstOrDefault();
                             handover.HandoverState = 2;
@@ -300,17 +300,17 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     if (input.RecOrSend == 2 && nodeSub.NodeType == 1 && sendCount == 1 && otherCount == 0 && transNode.SendState == 2)
                     {
                         nodeSub.NodeState = 2;
-                        await _planNodesRepository.UpdateAsync(nodeSub);
+                        if (nodeSub.Id == transNode.NodeId) transNode.PlanNode.NodeState = 2; else await _planNodesRepository.UpdateAsync(nodeSub);
                     }
                     else if (input.RecOrSend == 1 && nodeSub.NodeType == 4 && recCount == 1 && otherCount == 0 && !DeliveryTypeManage.IsPortClosure(transNode.Plan.HandoverType))
                     {
                         nodeSub.NodeState = 2;
-                        await _planNodesRepository.UpdateAsync(nodeSub);
+                        if (nodeSub.Id == transNode.NodeId) transNode.PlanNode.NodeState = 2; else await _planNodesRepository.UpdateAsync(nodeSub);
                     }
                     else if (!(sendCount > 1 || recCount != 0) || (sendCount == 0 && recCount <= 1 && otherCount == 0))
                     {
                         nodeSub.NodeState = 2;
-                        await _planNodesRepository.UpdateAsync(nodeSub);
+                        if (nodeSub.Id == transNode.NodeId) transNode.PlanNode.NodeState = 2; else await _planNodesRepository.UpdateAsync(nodeSub);
                     }
                     if (agentList.Count > 0)
                     {
@@ -396,10 +396,10 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             handoverNode.NodeState = input.State;
             handoverNode.StateExplain = input.Remark;
             handoverNode = await _handoverNodesRepository.UpdateAsync(handoverNode);
-            if (input.State == 2 || input.State == 4)
+            if ((input.State == 2 || input.State == 4) && nodeSub != null)
             {
                 //确认完成或撤销时发送消息通知变更任务负责人
-                var userIds = input.State == 2 ? new long[] { agentList[0].CreatorUserId.Value } : agentList.Select(x => x.AgentUserId.Value).Distinct().ToArray();
+                var userIds = input.State == 2 ? agentList.Select(x => x.CreatorUserId.Value).Take(1).ToArray() : agentList.Select(x => x.AgentUserId.Value).Distinct().ToArray();
                 TMPublicService.SendMessage(new Plan() { Id = handover.Id, PlanCode = handover.HandoverCode }, null, 10, nodeSub.SubName, input.State == 2, userIds);
             }
             else if (input.State == 5 && nodeSub != null)
@@ -435,8 +435,11 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     await _handoverRepository.UpdateAsync(handover);
                 }
                 var userIdList = agentList.Select(x => x.AgentUserId.Value).Distinct().ToList();
-                TMPublicService.SendMessage(new Plan() { Id = handover.Id, PlanCode = handover.HandoverCode }, null, 12, nodeSub.SubName, true, agentList.Select(x => x.AgentUserId.Value).Distinct().ToArray());
-                TMPublicService.SendMessage(new Plan() { Id = handover.Id, PlanCode = handover.HandoverCode }, null, 12, nodeSub.SubName, false, new long[] { handover.CreatorUserId.Value });
+                if (nodeSub != null)
+                {
+                    TMPublicService.SendMessage(new Plan() { Id = handover.Id, PlanCode = handover.HandoverCode }, null, 12, nodeSub.SubName, true, agentList.Select(x => x.AgentUserId.Value).Distinct().ToArray());
+                    TMPublicService.SendMessage(new Plan() { Id = handover.Id, PlanCode = handover.HandoverCode }, null, 12, nodeSub.SubName, false, new long[] { handover.CreatorUserId.Value });
+                }
 
             }
             return 1;
