@@ -85,7 +85,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                      UserId = g.Max(x => x.SendUserId)
                  }).AsEnumerable();
 
-            groupSend = groupSend.Select(g => { var userName = g.UserName; checkItems.ForEach(check => {
+            groupSend = groupSend.Select(g => { var userName = System.Net.WebUtility.HtmlEncode(g.UserName); checkItems.ForEach(check => {
                 if (check.UserId.ToString() == g.UserId.ToString())
                 {
                     userName += $"<p style='color:red'>昨日累计：{check.Ss} {check.Kg}kg</p>";
@@ -99,7 +99,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     Suttle = g.Sum(x => x.RecSuttle),
                     UserId = g.Max(x => x.ReceiveUserId)
                 }).AsEnumerable();
-            groupRec = groupRec.Select(g => { var userName = g.UserName; checkItemsRec.ForEach(check => {
+            groupRec = groupRec.Select(g => { var userName = System.Net.WebUtility.HtmlEncode(g.UserName); checkItemsRec.ForEach(check => {
                 if (check.UserId.ToString() == g.UserId.ToString())
                 {
                     userName += $"<p style='color:red'>昨日累计：{check.Ss} {check.Kg}kg</p>";
