@@ -83,7 +83,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
 				PlanCode = item.Plan.PlanCode,
 				NodeSubId = item.NodeSubId,
 				NodeName = GetNodeName(item),
-				SubName = item.PlanNodesSub.SubName,
+				SubName = item.PlanNodesSub?.SubName,
 				AgentOrgName = GetAgentOrgName(item),
 				BusinessTypes = item.BusinessTypes,
 				BusinessContent = item.BusinessContent,
@@ -198,9 +198,9 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
 				await CurrentUnitOfWork.SaveChangesAsync();
 				return true;
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				return false;
+				throw;
 			}
 		}
 
