@@ -115,7 +115,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             str += ro.Next(1000, 9999).ToString();
             var count = conId != default(Guid) ? _planRepository.GetAll().Where(x => x.ContractId == conId).ToList().Count : 0;
             string abc = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            str += abc.Substring(count, 1);
+            str += abc.Substring(count % abc.Length, 1);
             return str;
         }
 

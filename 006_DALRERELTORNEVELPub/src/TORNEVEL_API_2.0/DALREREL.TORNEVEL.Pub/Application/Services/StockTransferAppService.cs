@@ -316,7 +316,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             str += ran.Next(1000, 9999);
             var count = _transferRepository.GetAll().Where(x => x.OrgId == _userService.OrgId && x.OutWHId == outWHId).AsNoTracking().Count();
             string letter = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-            str += letter.Substring(count, 1);
+            str += letter.Substring(count % letter.Length, 1);
             return str;
         }
     }
