@@ -52,7 +52,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 var targetNode = nodesList.Where(x => x.OrderNum > currentNode.OrderNum && x.NodeType == 2 && x.PlanRoute.RouteType == routeType)
                     .OrderBy(x => x.OrderNum).FirstOrDefault();
 
-                AddNodesSub(nodesSubList, targetNode.Id, ref jsonList);
+                if (targetNode != null)
+                    AddNodesSub(nodesSubList, targetNode.Id, ref jsonList);
 
 
                 //如果当前节点是回样线路起点，那么取回样线路的第一个转样点
@@ -72,7 +73,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                 var targetNode = nodesList.Where(x => x.OrderNum < currentNode.OrderNum && x.NodeType == 2 && x.PlanRoute.RouteType == routeType)
                     .OrderByDescending(x => x.OrderNum).FirstOrDefault();
 
-                AddNodesSub(nodesSubList, targetNode.Id, ref jsonList);
+                if (targetNode != null)
+                    AddNodesSub(nodesSubList, targetNode.Id, ref jsonList);
 
 
                 //如果当前节点是回样线路结束点，那么取回样线路的最后一个转样点
