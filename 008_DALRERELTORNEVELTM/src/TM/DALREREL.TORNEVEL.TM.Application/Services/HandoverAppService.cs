@@ -121,14 +121,14 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     {
                         var attrDto = input.HandoverNodes[i].HandoverNodesTransDatas[j];
                         var listAttr = ObjectMapper.Map<List<Attachments>>(attrDto.Attachments);
-                        listAttr = _attachmentManage.BatchInsert(listAttr, "TM_HandoverNodesTransData", attrDto.Id.ToString());
+                        listAttr = _attachmentManage.BatchInsert(listAttr, "TM_HandoverNodesTransData", entity.HandoverNodes[i].HandoverNodesTransDatas[j].Id.ToString());
                         HandoverNodesTransBill billEntity = null;
                         foreach (var item in listAttr)
                         {
                             billEntity = new HandoverNodesTransBill();
                             billEntity.HandoverId = entity.Id;
                             billEntity.HandoverNodesId = entity.HandoverNodes[i].Id;
-                            billEntity.TransDataId = attrDto.Id;
+                            billEntity.TransDataId = entity.HandoverNodes[i].HandoverNodesTransDatas[j].Id;
                             billEntity.BillType = 2;
                             billEntity.AttrId = item.Id;
                             billEntity.BillUrl = item.Url;
@@ -1109,14 +1109,12 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
             //获取仓储人员
             var subs = _planNodesSubRepository.GetAll().Where(x => planIds.Contains(x.PlanId) && x.WHId != null).ToList();
 
-            Handover handover = null;
             List<Guid> conPlanIds = null;
             decimal? PlanSendAmount = null;
             foreach (var item in contractList)
             {
-                handover = handoverDatas.Where(x => x.ContractId == item.Id).FirstOrDefault();
                 conPlanIds = planDatas.Where(x => x.ContractId == item.Id).Select(x => x.Id).ToList();
-                PlanSendAmount = (handover == null || handover.PlanSendAmount == null) ? 0 : handover.PlanSendAmount;
+                PlanSendAmount = handoverDatas.Where(x => x.ContractId == item.Id).Sum(x => x.PlanSendAmount ?? 0);
                 decimal? Rate = PlanSendAmount / Convert.ToDecimal(item.ContractSubs[0].Count) * planRate;
                 result.Add(new { conId = item.Id, conNo = item.ConNo, conExpiryDate = item.ExpiryDate, schedule = Rate.Value.ToString("0.00") + "%", orgId = item.DemanderDeptId, userIds = getUserIds(conPlanIds, agents), warehouseIds = getWarehouseIds(conPlanIds, subs) });
             }
