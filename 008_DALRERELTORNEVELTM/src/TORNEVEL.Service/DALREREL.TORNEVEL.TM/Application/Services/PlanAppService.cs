@@ -89,6 +89,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     {
                         planAgentList.RemoveAll(x => x.NodeId == item.Id);
                     }
+                    sideRoute = null;
                 }
             }
 
@@ -127,7 +128,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
 
                 if (node == null)
                 {
-                    node = new PlanNodes();
+                    node = new PlanNodes { Id = nodeData.Id };
                 }
 
                 node.PlanId = entity.Id;
