@@ -128,7 +128,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         if (item.NodeType == (int)PlanNodeType.BeginNode) continue;
                         upOrLowItem = pns.Where(x => x.NodeIndex <= item.NodeIndex - 1 && x.NodeType != (int)PlanNodeType.TransNode).OrderByDescending(x => x.OrderNum).FirstOrDefault();//上行
                         SectionName = (upOrLowItem != null ? upOrLowItem.NodeName : "") + "--" + item.NodeName;//上行
-                        transNodes = pns.Where(x => x.NodeIndex == upOrLowItem.NodeIndex && x.NodeType == (int)PlanNodeType.TransNode).FirstOrDefault();//运输环节的对象
+                        transNodes = pns.Where(x => x.NodeIndex == upOrLowItem?.NodeIndex && x.NodeType == (int)PlanNodeType.TransNode).FirstOrDefault();//运输环节的对象
                     }
                     else if (businessType == (int)RecOrSend.BySea)//船
                     {
@@ -159,11 +159,11 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                     if(transportSectionList.Where(x=>x.ValueNodeId == item.Id && x.UpAndLowNodeId == upOrLowItem?.Id).Count() == 1)
                     {
                         var _node = transportSectionList.Where(x => x.ValueNodeId == item.Id && x.UpAndLowNodeId == upOrLowItem?.Id).FirstOrDefault();
-                        var subNode = ObjectMapper.Map<List<PlanNodesSubDto>>(transNodes.PlanNodesSubs);
+                        var subNode = transNodes != null ? ObjectMapper.Map<List<PlanNodesSubDto>>(transNodes.PlanNodesSubs) : new List<PlanNodesSubDto>();
                         if (_node.TransNodes == null)
                         _node.TransNodes = transNodes != null ? ObjectMapper.Map<PlanNodesDto>(transNodes) : null;
                         else
-                        _node.TransNodes.PlanNodesSubs = _node.TransNodes.PlanNodesSubs.Union(ObjectMapper.Map<List<PlanNodesSubDto>>(transNodes.PlanNodesSubs)).ToList();
+                        _node.TransNodes.PlanNodesSubs = _node.TransNodes.PlanNodesSubs.Union(subNode).ToList();
                     }
                     else
                     {
