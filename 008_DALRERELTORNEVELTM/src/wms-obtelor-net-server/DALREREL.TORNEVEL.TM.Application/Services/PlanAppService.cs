@@ -170,8 +170,8 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
                         }
                         else
                         {
-                            var sendNode = OtherPlanNodes.Where(x => x.NodeType == (int)PlanNodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
-                            var transNode = OtherPlanNodes.Where(x => x.NodeType != (int)PlanNodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
+                            var sendNode = OtherPlanNodes.Where(x => x.NodeType != (int)PlanNodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
+                            var transNode = OtherPlanNodes.Where(x => x.NodeType == (int)PlanNodeType.TransNode).OrderBy(x => x.OrderNum).FirstOrDefault();
                             foreach (PlanNodesSub item in transNode.PlanNodesSubs)
                             {
                                 if (handoverNodes.Where(x => x.Id == item.Id).Count() == 0)
