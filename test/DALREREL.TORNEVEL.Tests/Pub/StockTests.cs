@@ -60,6 +60,7 @@ namespace DALREREL.TORNEVEL.Tests.Pub
             Assert.Equal("W01", (await warehouses.GetAllAsync(new WarehouseSearchDto { Title = "龙口", MaxResultCount = 10 })).Items.Single().WHCode);
             var areas = await Resolve<WarehouseAreaAppService>().GetAllAsync(new WarehouseSearchDto { Title = "x", Id = _warehouse.Id, MaxResultCount = 10 });
             Assert.Equal("A区", areas.Items.Single().AreaName);
+            Assert.Empty((await Resolve<WarehouseAreaAppService>().GetAllAsync(new WarehouseSearchDto { Id = _other.Id, MaxResultCount = 10 })).Items);
             var picker = await Uow(() => Task.FromResult((ListResultDto<WarehouseDto>)warehouses.GetListWarhouseDto(1, "烟台")));
             Assert.Equal("W02", picker.Items.Single().WHCode);
         }
@@ -119,6 +120,11 @@ namespace DALREREL.TORNEVEL.Tests.Pub
             Assert.Equal(1, await Uow(() => service.UpdateCheckState(new StockTakingTemp { Id = rejected.Id, State = -1, Remark = "数量不符" })));
             var back = await Uow(() => Task.FromResult(service.Get(new EntityDto<Guid>(rejected.Id))));
             Assert.Equal((4, -1, "数量不符"), (back.DataState, back.CheckState, back.Remark));
+            Assert.Empty(await Existing());
+
+            //非指定审核人的审核不生效
+            var others = await Uow(() => service.Create(new StockTakingDto { WHId = _warehouse.Id, WHName = "龙口一号库", TakingCode = "PD003", TakingUser = "admin", TakingTime = DateTime.Today, DataState = 1, CheckState = 0, CheckFirstUserId = Session.UserId + 1, SubList = new List<StockTakingSubDto> { Line(0, 60) } }));
+            Assert.Equal(0, await Uow(() => service.UpdateCheckState(new StockTakingTemp { Id = others.Id, State = 1 })));
             Assert.Empty(await Existing());
 
             var single = await Uow(() => service.Create(new StockTakingDto { WHId = _warehouse.Id, WHName = "龙口一号库", TakingCode = "PD002", TakingUser = "admin", TakingTime = DateTime.Today, DataState = 1, CheckState = 0, CheckFirstUserId = Session.UserId, SubList = new List<StockTakingSubDto> { Line(0, 80) } }));

@@ -110,6 +110,9 @@ namespace DALREREL.TORNEVEL.Tests.SI
             Assert.Equal(2, page.TotalCount);
             Assert.Equal("待化验", Prop(page.Items[0], "StateName"));
             Assert.Equal(0, (await RunAsync(() => service.GetAll(new AssayInputDto { orgType = 2, State = 6, Sorting = "State", MaxResultCount = 10 }))).TotalCount);
+            //尚未分批的化验通知单也在列表中，按化验机构名称查找时不出错
+            await CreateMain(0);
+            Assert.Equal(2, (await RunAsync(() => service.GetAll(new AssayInputDto { AssayCustomerName = "检测", Sorting = "State", MaxResultCount = 10 }))).TotalCount);
 
             var first = Subs(main.Id)[0];
             var model = await RunAsync(() => service.GetModel(new EntityDto<Guid>(first.Id)));
@@ -204,6 +207,17 @@ namespace DALREREL.TORNEVEL.Tests.SI
             Assert.Equal(30.5m, Run(() => Resolve<IRepository<ContractSub, Guid>>().Get(_conSubId).AssayCount));
             Assert.True(await Step("cancellation"));
             Assert.Equal(5, State());
+
+            //联合化验单修改即生效，化验量计入合同
+            var edited = await CreateMain(3, NewSub());
+            Run(() => Resolve<IRepository<AssayRange, Guid>>().Insert(new AssayRange { AssayMainId = edited.Id, VVCode = "V1", HandoverTransDataId = transDataId }));
+            var dto = (AssaySubDto)Prop(await RunAsync(() => service.GetModel(new EntityDto<Guid>(Subs(edited.Id)[0].Id))), "AssaySub");
+            dto.State = 2;
+            dto.AttFiles = null;
+            dto.AssayMain = null;
+            await RunAsync(() => service.UpdateAsync(dto));
+            Assert.Equal(6, Subs(edited.Id)[0].State);
+            Assert.Equal(61m, Run(() => Resolve<IRepository<ContractSub, Guid>>().Get(_conSubId).AssayCount));
         }
 
         [Fact]
@@ -242,6 +256,7 @@ namespace DALREREL.TORNEVEL.Tests.SI
             });
             var assay = Resolve<AssayAppService>();
             Assert.Single(Run(() => assay.GetPlanListDto("JH", _conId)).Items);
+            Assert.Empty(Run(() => assay.GetHandoverNodeList(new EntityDto<Guid>(planId))).Items);
             var planNodes = Run(() => assay.GetPlanNodesListDto(null, planId)).Items.Cast<PlanNodeDto>().ToList();
             Assert.Equal(new[] { "工厂(收货/发货)", "码头(收货)" }, planNodes.Select(x => x.NodeName));
             Assert.Equal(1, planNodes[0].TransmitType);

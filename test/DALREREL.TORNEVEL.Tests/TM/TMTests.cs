@@ -156,6 +156,11 @@ namespace DALREREL.TORNEVEL.Tests.TM
 
             await Uow(() => agents.Delete(new EntityDto<Guid>(agent.Id)));
             Assert.Empty(WithUnitOfWork(() => agents.GetPlanAgentList(new AgentPlanSearchDto { PlanId = plan.Id, NodeSubId = trans.Id })).Items);
+
+            //始发地的收货任务：没有上一环节
+            var start = Sub(plan.Id, 1);
+            await Uow(() => agents.Create(new PlanNodesAgentDto { PlanId = plan.Id, NodeId = start.NodeId, NodeSubId = start.Id, AgentType = 3, BusinessTypes = "1-1", BusinessContent = "收货", AgentUserIds = "1", AgentUserName = "Admin", AgentUserTel = "13800000000" }));
+            Assert.Equal(1, WithUnitOfWork(() => agents.GetMobileAgentPlanList(new AgentPlanSearchDto { AgentState = 0, MaxResultCount = 10, Sorting = "Id" })).TotalCount);
         }
 
         [Fact]
@@ -199,8 +204,10 @@ namespace DALREREL.TORNEVEL.Tests.TM
             {
                 HandoverCode = "JH001", ProductId = ProductId, ProductName = "矿石", PlanAmount = 80, Unit = "吨", HandoverType = "0104", HandoverPlaceAddr = "甲港码头",
                 SuppCustomerId = Guid.Parse("8A0D3C6E-1F2B-4C5D-9E7F-000000000002"), SuppDeptName = "甲公司", DemanderCustomerId = Guid.NewGuid(), DemanderDeptName = "乙公司", SubName = "一号库", HandoverState = 0,
-                HandoverNodes = new List<HandoverNodesDto> { new HandoverNodesDto { HandoverNodesTransDatas = new List<HandoverNodesTransDataDto>() } }
+                HandoverNodes = new List<HandoverNodesDto> { new HandoverNodesDto { HandoverNodesTransDatas = new List<HandoverNodesTransDataDto> { new HandoverNodesTransDataDto { VVCode = "鲁A000", UnitName = "运输公司", SendTime = DateTime.Now,
+                    Attachments = new List<AttachmentsDto> { new AttachmentsDto { OldName = "票.jpg", NewName = "a.jpg", Suffix = ".jpg", Size = 1, Url = "/upload/a.jpg" } } } } } }
             }));
+            Assert.Equal("/upload/a.jpg", WithUnitOfWork(() => handovers.GetTransDataBillList(created.HandoverNodes[0].HandoverNodesTransDatas[0].Id, null)).Single().BillUrl);
 
             Assert.Equal("JH001", (await Uow(() => handovers.GetAll(new PlanSearchDto { MaxResultCount = 10 }))).Items.Single().HandoverCode);
             Assert.Equal("一号库", (await Uow(() => handovers.Get(new EntityDto<Guid>(created.Id)))).SubName);
@@ -269,6 +276,11 @@ namespace DALREREL.TORNEVEL.Tests.TM
             Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
             Assert.Equal(1, Sub(plan.Id, 4).PlanNode.NodeState);
             Assert.Contains("撤销完成", WithUnitOfWork(() => Resolve<IRepository<PlanLog, Guid>>().GetAllList(x => x.PlanId == plan.Id)).Select(x => x.LogType));
+            //没有代理人时驳回；运输环节自身确认发货完成
+            apply.State = 3;
+            Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(apply)));
+            Assert.Equal(1, await Uow(() => nodes.UpdateNodeSubState(new NodeSubTemp { Id = trans.Id, NodeId = trans.Id, RecOrSend = 2, State = 2 })));
+            Assert.Equal(2, Sub(plan.Id, 2).PlanNode.NodeState);
         }
 
         [Fact]
