@@ -31,7 +31,7 @@ public class SettingService : IDomainService, ITransientDependency
     {
         _settingRepository = settingRepository;
         _applicationSettingCache = cacheManager.GetApplicationSettingsCache();
-        _organizationSettingCache = cacheManager.GeOrganizationSettingsCache();
+        _organizationSettingCache = cacheManager.GetOrganizationSettingsCache();
         _userSettingCache = cacheManager.GetUserSettingsCache();
     }
 

@@ -15,7 +15,7 @@ namespace DALREREL.TORNEVEL.Core.Extension
             return cacheManager.GetCache<string, Dictionary<string, Setting>>("ApplicationSetting");
         }
 
-        public static ITypedCache<Guid, Dictionary<string, Setting>> GeOrganizationSettingsCache(this ICacheManager cacheManager)
+        public static ITypedCache<Guid, Dictionary<string, Setting>> GetOrganizationSettingsCache(this ICacheManager cacheManager)
         {
             return cacheManager.GetCache<Guid, Dictionary<string, Setting>>("OrganizationSetting");
         }
