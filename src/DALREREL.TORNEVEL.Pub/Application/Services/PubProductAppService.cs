@@ -83,7 +83,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
 
         public async override Task<PubProductDto> UpdateAsync(PubProductDto input)
         {
-            var entity = Repository.GetAllIncluding(x => x.ProductStandards).Where(x => x.Id == (Guid)input.Id && x.OrgId == this._userService.OrgId).SingleOrDefault();
+            var entity = Repository.GetAllIncluding(x => x.ProductStandards).Where(x => x.Id == input.Id && x.OrgId == this._userService.OrgId).SingleOrDefault();
             if (entity == null) throw new Abp.Domain.Entities.EntityNotFoundException(typeof(PubProduct), input.Id);
             base.ObjectMapper.Map(input, entity);
             this._ProductStandardRepository.UpdateState(input.ProductStandards.Select(x => x.Id).ToList(), entity.ProductStandards);
