@@ -273,10 +273,10 @@ public class SettingService : IDomainService, ITransientDependency
 
             foreach (var item in list)
             {
-                var tmcontext = settinglist.FirstOrDefault(x => x.Name == item.Name);
-                if (tmcontext == null)
+                var setting = settinglist.FirstOrDefault(x => x.Name == item.Name);
+                if (setting == null)
                 {
-                    tmcontext = new DALREREL.TORNEVEL.Configuration.Setting()
+                    setting = new DALREREL.TORNEVEL.Configuration.Setting()
                     {
                         Name = item.Name,
                         Value = SetCryptoData(item.Name, item.Value),
@@ -284,12 +284,12 @@ public class SettingService : IDomainService, ITransientDependency
                         OrgId = orgId,
                         UserId = userId
                     };
-                    _settingRepository.Insert(tmcontext);
+                    _settingRepository.Insert(setting);
                 }
                 else
                 {
-                    tmcontext.Value = SetCryptoData(item.Name, item.Value);
-                    _settingRepository.Update(tmcontext);
+                    setting.Value = SetCryptoData(item.Name, item.Value);
+                    _settingRepository.Update(setting);
                 }
             }
 
@@ -340,10 +340,10 @@ public class SettingService : IDomainService, ITransientDependency
     /// <param name="userId"></param>
     public DALREREL.TORNEVEL.Configuration.Setting ChangeSettingByName(string name, string value, Guid? orgId, long? userId)
     {
-        var tmcontext = _settingRepository.FirstOrDefault(x => x.Name == name && x.OrgId == orgId && x.UserId == userId);
-        if (tmcontext == null)
+        var setting = _settingRepository.FirstOrDefault(x => x.Name == name && x.OrgId == orgId && x.UserId == userId);
+        if (setting == null)
         {
-            tmcontext = new DALREREL.TORNEVEL.Configuration.Setting()
+            setting = new DALREREL.TORNEVEL.Configuration.Setting()
             {
                 OrgId = orgId,
                 UserId = userId,
@@ -351,12 +351,12 @@ public class SettingService : IDomainService, ITransientDependency
                 Value = SetCryptoData(name, value),
                 Inheritable = 0
             };
-            return _settingRepository.Insert(tmcontext);
+            return _settingRepository.Insert(setting);
         }
         else
         {
-            tmcontext.Value = SetCryptoData(name, value);
-            return _settingRepository.Update(tmcontext);
+            setting.Value = SetCryptoData(name, value);
+            return _settingRepository.Update(setting);
         }
     }
 
