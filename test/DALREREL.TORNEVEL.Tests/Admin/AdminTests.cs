@@ -1,4 +1,5 @@
 using Abp.Application.Services.Dto;
+using Abp.Authorization;
 using Abp.Domain.Repositories;
 using Abp.Net.Mail;
 using DALREREL.TORNEVEL.Admin.Application.Dtos;
@@ -313,7 +314,7 @@ namespace DALREREL.TORNEVEL.Tests.Admin
         }
 
         [Fact]
-        public void Settings_are_kept_per_application_organization_and_user()
+        public async Task Settings_are_kept_per_application_organization_and_user()
         {
             var settings = Resolve<SettingAppService>();
             Assert.True(Run(() => settings.Save(new List<Setting> { new Setting { Name = "Sys.ResetPassword", Value = "r1" } })));
@@ -325,6 +326,11 @@ namespace DALREREL.TORNEVEL.Tests.Admin
 
             Run(() => settings.SetUserNotifications(new EntityDto<string>("10,11")));
             Assert.Equal(new[] { "10", "11" }, Run(() => settings.GetUserNotifications()));
+
+            //系统参数只有后台管理的用户可以保存
+            CreateUser("zhang");
+            await LoginAs("zhang", "zhang");
+            await Assert.ThrowsAsync<AbpAuthorizationException>(() => Resolve<IAuthorizationHelper>().AuthorizeAsync(typeof(SettingAppService).GetMethod("Save"), typeof(SettingAppService)));
         }
     }
 }

@@ -29,6 +29,7 @@ namespace DALREREL.TORNEVEL.Admin.Application.Services
             return _settingService.GetAllSettingForApplication();
         }
 
+        [AbpAuthorize("Admin")]
         public bool Save(IList<Setting> settings)
         {
             return _settingService.ChangeSettingForApplication(settings);
