@@ -81,6 +81,12 @@ namespace DALREREL.TORNEVEL.Authorization
             if (!PasswordOperator.VerifyHashedPassword(user.LoginPassword, password))
             {
                 user.AccessFailedCount++;
+                //连续输错 5 次锁定 5 分钟
+                if (shouldLockout && user.IsLockoutEnabled && user.AccessFailedCount >= 5)
+                {
+                    user.LockoutEndDateUtc = Clock.Now.AddMinutes(5);
+                    user.AccessFailedCount = 0;
+                }
                 await _unitOfWorkManager.Current.SaveChangesAsync();
                 return new LoginResult(LoginResultType.InvalidPassword, user);
             }

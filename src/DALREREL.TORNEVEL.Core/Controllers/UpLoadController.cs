@@ -7,6 +7,7 @@ using System.Net.Http.Headers;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.StaticFiles;
 using NPOI.HSSF.UserModel;
 
 namespace DALREREL.TORNEVEL.Controllers
@@ -43,6 +44,11 @@ namespace DALREREL.TORNEVEL.Controllers
                     return BadRequest();
                 }
                 string fileExtensionName = System.IO.Path.GetExtension(sourceFileName);
+                //上传的文件由网站根目录直接提供：不保存浏览器会当作网页或脚本打开的文件（html、xml、svg、js）
+                if (new FileExtensionContentTypeProvider().TryGetContentType(sourceFileName, out string contentType) && (contentType.Contains("html") || contentType.EndsWith("xml") || contentType.EndsWith("javascript")))
+                {
+                    return BadRequest();
+                }
                 var directoryInfo = new DirectoryInfo(savedPath);
                 if (!directoryInfo.Exists)
                 {

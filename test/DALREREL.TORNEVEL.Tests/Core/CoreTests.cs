@@ -38,6 +38,13 @@ namespace DALREREL.TORNEVEL.Tests.Core
             var error = await Assert.ThrowsAsync<UserFriendlyException>(() =>
                 controller.Authenticate(new AuthenticateModel { UserNameOrEmailAddress = "Admin", Password = "wrong" }));
             Assert.Equal("用户名或密码错误", error.Details);
+
+            //启用锁定的账号连续输错密码后被锁定
+            UsingDbContext(db => { db.Users.Single(x => x.LoginName == "Admin").IsLockoutEnabled = true; return db.SaveChanges(); });
+            for (int i = 0; i < 5; i++)
+                await Assert.ThrowsAsync<UserFriendlyException>(() => controller.Authenticate(new AuthenticateModel { UserNameOrEmailAddress = "Admin", Password = "wrong" }));
+            error = await Assert.ThrowsAsync<UserFriendlyException>(() => controller.Authenticate(new AuthenticateModel { UserNameOrEmailAddress = "Admin", Password = "123qwe" }));
+            Assert.Equal("用户已锁定，请稍后再试", error.Details);
         }
 
         [Fact]
@@ -67,6 +74,10 @@ namespace DALREREL.TORNEVEL.Tests.Core
 
             Assert.True(controller.Delete(url));
             Assert.False(File.Exists(path));
+
+            //网页文件不保存
+            var page = new FormFileCollection { new FormFile(new MemoryStream(content), 0, content.Length, "file", "b.html") };
+            Assert.IsType<BadRequestResult>(controller.Post(null, new FormCollection(new Dictionary<string, StringValues> { ["folder"] = "/Contract" }, page)));
         }
 
         [Fact]
