@@ -1,6 +1,7 @@
 using Abp.Application.Services.Dto;
 using Abp.Domain.Repositories;
 using Abp.Notifications;
+using DALREREL.TORNEVEL.Authorization.Users;
 using DALREREL.TORNEVEL.Contract.Application.Dtos;
 using DALREREL.TORNEVEL.Contract.Application.Services;
 using DALREREL.TORNEVEL.Contract.Domain.Entities;
@@ -67,6 +68,8 @@ namespace DALREREL.TORNEVEL.Tests.Contract
             } }
         };
 
+        private static ContractMainDto Others(ContractMainDto input) { input.DemanderDeptId = Guid.NewGuid(); return input; }
+
         private Task<ContractMainDto> Create(ContractMainDto input) => Uow(() => Resolve<ContractAppService>().CreateAsync(input));
 
         private Task<object> ChangeState(Guid id, string optType) => Uow(() => Resolve<ContractAppService>().ChangeConState(new EntityDto<Guid>(id), optType));
@@ -121,6 +124,8 @@ namespace DALREREL.TORNEVEL.Tests.Contract
             var service = Resolve<ContractAppService>();
             var created = await Create(NewContract("HT-001", 2));
             await Create(NewContract("XS-002", 2, weBuy: false));
+            //其他机构之间的合同不列出
+            await Create(Others(NewContract("WB-003", 2)));
 
             Assert.Equal("HT-001", Assert.Single(await Uow(() => service.GetConListByFlag("HT", "2", false)).ContinueWith(t => t.Result.Items)).ConNo);
             Assert.Equal("XS-002", Assert.Single(await Uow(() => service.GetConListByFlag(null, "1", false)).ContinueWith(t => t.Result.Items)).ConNo);
@@ -150,6 +155,7 @@ namespace DALREREL.TORNEVEL.Tests.Contract
             await Create(NewContract("HT-001", 2));
             await Create(NewContract("XS-002", 2, weBuy: false));
             await Create(NewContract("HT-003"));
+            await Create(Others(NewContract("WB-004", 2)));
 
             var year = await Uow(() => service.GetYearContractCount());
             Assert.Equal(1000f, year["DemanderCount"]);
@@ -256,7 +262,13 @@ namespace DALREREL.TORNEVEL.Tests.Contract
             var refused = await Uow(() => service.ChangeConState(byId, "confirm"));
             Assert.Equal("变更合同未提交（对方已撤回）！", P(refused, "ErrorMsg"));
             await Uow(() => service.ChangeConState(byId, "commit"));
+            //由须确认的对方机构确认
+            Assert.Equal(false, P(await Uow(() => service.ChangeConState(byId, "confirm")), "Success"));
+            var userB = await Uow(() => Resolve<IRepository<SysUser, long>>().InsertAndGetId(new SysUser { LoginName = "b", UserName = "供方", IsActive = true, LoginPassword = PasswordOperator.HashPassword("b") }));
+            WithUnitOfWork(() => Resolve<IRepository<UserOrganizationUnit, Guid>>().Insert(new UserOrganizationUnit { UserId = userB, OrgId = OtherOrg }));
+            await LoginAs("b", "b");
             Assert.Equal(true, P(await Uow(() => service.ChangeConState(byId, "confirm")), "Success"));
+            await LoginAs("Admin", "123qwe");
             Assert.Equal(2, (await Uow(() => service.GetAsync(byId))).ConState);
 
             await Uow(async () => { await service.DeleteAsync(byId); return 0; });

@@ -238,7 +238,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Dtos
                         }
                         break;
                     case "confirm":
-                        if (conChange.ConState == 1)
+                        if (conChange.ConState == 1 && conChange.ConfirmedDeptId == _userService.OrgId)
                         {
                             conChange.ConState = 2;
                         }

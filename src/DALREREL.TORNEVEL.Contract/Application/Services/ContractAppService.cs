@@ -666,7 +666,8 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
         [DisableAuditing]
         public async Task<PagedResultDto<ContractMainDto>> GetSelectionAll(ContractInputDto input)
         {
-            var query = Repository.GetAllIncluding(y => y.ContractSubs);
+            var query = Repository.GetAllIncluding(y => y.ContractSubs).Where(x => x.DemanderDeptId == _userService.OrgId || x.SuppDeptId == _userService.OrgId)
+                .AddQueryWhere(AbpSession, prefix: "Con");
 
             if (!string.IsNullOrEmpty(input.ProductName))
                 query = query.Where(x => x.ContractSubs.Any(y => y.ProductInfo.ProductName.Contains(input.ProductName) || y.ProductInfo.ProductCode.Contains(input.ProductName)));
@@ -747,7 +748,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
         public object GetIndexCon()
         {
             int convert = 10000;
-            var conList = Repository.GetAllIncluding(x => x.ContractSubs).AsNoTracking()
+            var conList = Repository.GetAllIncluding(x => x.ContractSubs).AsNoTracking().Where(x => x.DemanderDeptId == _userService.OrgId || x.SuppDeptId == _userService.OrgId)
                 .AddQueryWhere(AbpSession, prefix: "Con")
                 .Where(x => x.ConState != 0 && x.ConState != 1 && x.ConState != 4).ToList();
 
@@ -776,7 +777,7 @@ namespace DALREREL.TORNEVEL.Contract.Application.Services
         [DisableAuditing]
         public ListResultDto<ContractMainDto> GetConList(string keyWord)
         {
-            var query = Repository.GetAll().AsNoTracking()
+            var query = Repository.GetAll().AsNoTracking().Where(x => x.DemanderDeptId == _userService.OrgId || x.SuppDeptId == _userService.OrgId)
                 .AddQueryWhere(AbpSession, prefix: "Con")
                 .Where(x => x.ConState > -1);
             if (!string.IsNullOrEmpty(keyWord)) query = query.Where(x => x.ConNo.Contains(keyWord) || x.ConName.Contains(keyWord));
