@@ -1,4 +1,5 @@
 using Abp.Application.Services.Dto;
+using Abp.Authorization;
 using Abp.Domain.Repositories;
 using DALREREL.TORNEVEL.Pub.Application.Dtos;
 using DALREREL.TORNEVEL.TM.Application.Dtos;
@@ -150,6 +151,9 @@ namespace DALREREL.TORNEVEL.Tests.TM
             sub.PlanSendAmount = 45;
             await Uow(() => agents.UpdatePlanByNodeAsync(sub));
             Assert.Equal(45, Sub(plan.Id, 2).PlanSendAmount);
+            //不是代理人的节点不能更新
+            var notMine = WithUnitOfWork(() => agents.GetAgentPlanNode(Sub(plan.Id, 1).Id));
+            await Assert.ThrowsAsync<AbpAuthorizationException>(() => Uow(() => agents.UpdatePlanByNodeAsync(notMine)));
 
             await Uow(() => agents.AgentReceive(new EntityDto<Guid>(plan.Id)));
             Assert.Equal(1, WithUnitOfWork(() => agents.GetAgentInfo(new EntityDto<Guid>(agent.Id))).AgentState);

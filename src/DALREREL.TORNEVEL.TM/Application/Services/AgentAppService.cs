@@ -949,6 +949,7 @@ namespace DALREREL.TORNEVEL.TM.Application.Services
         public async Task<PlanNodesSubDto> UpdatePlanByNodeAsync(PlanNodesSubDto input)
         {
             PlanNodesSub entity = _subRepoistory.Get(input.Id);
+            if (!_agentRepoistory.GetAll().Any(x => x.NodeSubId == input.Id && x.AgentUserId == AbpSession.UserId)) throw new AbpAuthorizationException("无权操作该单据");
             ObjectMapper.Map<PlanNodesSubDto, PlanNodesSub>(input, entity);
             entity = await _subRepoistory.UpdateAsync(entity);
             return ObjectMapper.Map<PlanNodesSubDto>(entity);
