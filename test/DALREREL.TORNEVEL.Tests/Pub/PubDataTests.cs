@@ -44,6 +44,8 @@ namespace DALREREL.TORNEVEL.Tests.Pub
             var page = await service.GetAllAsync(new DictDataDtoGetAllInput { DictId = DeliveryDict.ToString(), MaxResultCount = 10 });
             Assert.Equal(5, page.TotalCount);
             Assert.Equal("0102", page.Items[0].DataCode);
+            page = await service.GetAllAsync(new DictDataDtoGetAllInput { DictId = DeliveryDict.ToString(), KeyWord = "调库", MaxResultCount = 10 });
+            Assert.Equal("0106", Assert.Single(page.Items).DataCode);
 
             await service.DeleteAsync(new EntityDto<Guid>(created.Id));
             var left = await Uow(() => Task.FromResult(service.GetListResultDto(DeliveryDict, "调库")));

@@ -144,6 +144,13 @@ namespace DALREREL.TORNEVEL.Tests.Pub
             }));
             Assert.Equal(300, (await Uow(() => service.GetAll(new StockTransferSearchDto { TransferType = 1, MaxResultCount = 10 }))).Items.Single().Amount);
             Assert.Equal(1, await Uow(() => service.UpdateState(new EntityDto<Guid>(transfer.Id))));
+            //已确认的调拨不再记账
+            Assert.Equal(0, await Uow(() => service.UpdateState(new EntityDto<Guid>(transfer.Id))));
+            //没有明细的调拨确认失败，什么也不写
+            var noLine = await Uow(() => service.Create(new StockTransferDto { TransferCode = "LY002", TransferType = 1, OutWHId = _warehouse.Id, OutWHName = "龙口一号库", OutWHAddr = "龙口港", InWHId = _other.Id, InWHName = "烟台二号库", InWHAddr = "烟台港", OutTime = DateTime.Today, InTime = DateTime.Today, ProductId = _product.Id, ProductName = "铁矿石", Amount = 50, Unit = "吨" }));
+            WithUnitOfWork(() => Resolve<IRepository<StockTransferSub, Guid>>().Delete(x => x.MainId == noLine.Id));
+            await Assert.ThrowsAnyAsync<Exception>(() => Uow(() => service.UpdateState(new EntityDto<Guid>(noLine.Id))));
+            Assert.Equal(0, (await Uow(() => Resolve<IRepository<StockTransfer, Guid>>().GetAsync(noLine.Id))).DataState);
 
             var stock = await Existing();
             Assert.Equal(new[] { 300m, -300m }, stock.Select(x => x.Amount));

@@ -47,6 +47,10 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
         public override async Task<PagedResultDto<DictDataDto>> GetAllAsync(DictDataDtoGetAllInput input)
         {
             var query = Repository.GetAll().Where(m => m.DictId == Guid.Parse(input.DictId));
+            if (!string.IsNullOrEmpty(input.KeyWord))
+            {
+                query = query.Where(x => x.DataName.Contains(input.KeyWord) || x.DataCode.Contains(input.KeyWord));
+            }
             int totalCount = await query.CountAsync();
             var dataOrder = await query.OrderBy(m => m.DataCode)
                 .Skip(input.SkipCount).Take(input.MaxResultCount).ToListAsync();

@@ -399,7 +399,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             }
             catch (Exception)
             {
-                return 0;
+                throw;
             }
 
 

@@ -177,6 +177,8 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             try
             {
                 var entity = _transferRepository.GetAll().AsNoTracking().Where(x => x.Id == input.Id && x.OrgId == _userService.OrgId).ToList().FirstOrDefault();
+                if (entity.DataState == 1)
+                    return 0;
                 entity.DataState = 1;
                 entity = await _transferRepository.UpdateAsync(entity);
                 CreateStockData(entity);
@@ -184,7 +186,7 @@ namespace DALREREL.TORNEVEL.Pub.Application.Services
             }
             catch (Exception)
             {
-                return 0;
+                throw;
             }
         }
 
